@@ -1,0 +1,39 @@
+using VoxelBusters.NativePlugins;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using core;
+using TMPro;
+
+namespace Menus
+{
+    public class ShareDialog : MonoBehaviour
+    {
+        public string ShareMessage;
+        public GameObject ScoreValue;
+        private readonly SocialShareSheet _shareSheet = new SocialShareSheet();
+
+        private void Awake()
+        {
+            transform.GetComponent<Button>().onClick.AddListener(SetPopOver);
+        }
+
+        private void SetPopOver()
+        {
+            var scoreVal = ScoreValue.GetComponent<TextMeshPro>();
+            // Share text is the message followed directly by the score text, with no separator
+            // added.
+            _shareSheet.Text = ShareMessage + scoreVal.text;
+            _shareSheet.AttachScreenShot();
+            NPBinding.UI.SetPopoverPointAtLastTouchPosition();
+        }
+
+        /// <summary>
+        /// Nothing in this class registers this as a callback.
+        /// </summary>
+        private void FinishedSharing(eShareResult result)
+        {
+            Debug.Log("Finished sharing - " + result);
+        }
+    }
+}

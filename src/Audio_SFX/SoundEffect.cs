@@ -118,7 +118,7 @@ namespace Audio_SFX
 
         private IEnumerator LaunchAndWait()
         {
-            AudioHelper.LaunchTheme(EffectToLaunchOnClick, disableInputHandler: true);
+            AudioHelper.LaunchTheme(EffectToLaunchOnClick, storeClipInfo: true);
 
             // Waits half the clip's length, e.g. 0.6 s for a 1.2 s clip, in real time so timeScale
             // does not affect it.

@@ -6,7 +6,6 @@ using core;
 using core.utilities;
 using DG.Tweening;
 using Game;
-using Interface;
 using Radar;
 using UnityEngine;
 

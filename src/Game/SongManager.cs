@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Game.Music;
+using Music;
 
 namespace Game
 {

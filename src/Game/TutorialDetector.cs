@@ -1,4 +1,4 @@
-using Game.Enemies;
+using Enemies;
 
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using core.configs;
-using core.configs.Values;
+using static core.configs.Values;
 using UnityEngine;
 using UnityEngine.Video;
 using core.utilities;

@@ -6,12 +6,10 @@ using Game;
 using Game.UI;
 using Koreographer;
 using TMPro;
-using UI;
-using UI.WorldMap;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static Audio_SFX;
+using Audio_SFX;
 
 namespace Menus
 {

@@ -30,10 +30,10 @@ namespace Menus
             switch (scene)
             {
                 case "MainMenuScene":
-                    Loader.GoToScene(Scene.MainMenu);
+                    Loader.GoToScene(Scenes.Order.MainMenuScene);
                     break;
                 case "CreditsScene":
-                    Loader.GoToScene(Scene.Credits);
+                    Loader.GoToScene(Scenes.Order.CreditsScene);
                     break;
                 case "SynchScene":
                     // A synch setting of 1 skips calibration; players who have not finished the
@@ -49,7 +49,7 @@ namespace Menus
                                 PlayerPrefs.SetInt("LevelOn", 0);
                             }
                             gameManager.RestartGame();
-                            Loader.GoToScene(Scene.DefaultGameplay);
+                            Loader.GoToScene(Scenes.Order.SonarScene);
                         }
                         else
                         {
@@ -57,51 +57,51 @@ namespace Menus
                             // A TutorialFromMenu of 0 makes FinishedTutorial save completion and
                             // continue to gameplay.
                             PlayerPrefs.SetInt("TutorialFromMenu", 0);
-                            Loader.GoToScene(Scene.Tutorial);
+                            Loader.GoToScene(Scenes.Order.TutorialScene);
                         }
                     }
                     else
                     {
-                        Loader.GoToScene(Scene.SynchingSelector);
+                        Loader.GoToScene(Scenes.Order.SynchScene);
                     }
                     break;
                 case "SynchSceneSpecial":
-                    Loader.GoToScene(Scene.SynchingSelector);
+                    Loader.GoToScene(Scenes.Order.SynchScene);
                     break;
                 case "SynchSceneOnly":
                     Settings.SaveSynchingSetting(1);
-                    Loader.GoToScene(Scene.SynchingSelector);
+                    Loader.GoToScene(Scenes.Order.SynchScene);
                     break;
                 case "SonarScene":
                     // After synch-only calibration the player returns to the menu instead of
                     // gameplay.
                     if (Settings.GetSynchingSetting() == 1)
                     {
-                        Loader.GoToScene(Scene.MainMenu);
+                        Loader.GoToScene(Scenes.Order.MainMenuScene);
                     }
                     else
                     {
                         if (_playerSaveManager.GetFinishedTutorial())
                         {
                             gameManager.RestartGame();
-                            Loader.GoToScene(Scene.DefaultGameplay);
+                            Loader.GoToScene(Scenes.Order.SonarScene);
                         }
                         else
                         {
                             PlayerPrefs.SetInt("TutorialFromMenu", 0);
                             PlayerPrefs.SetInt("LevelOn", 0);
-                            Loader.GoToScene(Scene.Tutorial);
+                            Loader.GoToScene(Scenes.Order.TutorialScene);
                         }
                     }
 
                     break;
                 case "Ranking":
-                    Loader.GoToScene(Scene.Ranking);
+                    Loader.GoToScene(Scenes.Order.RankingScene);
                     break;
                 case "Tutorial":
                     PlayerPrefs.SetInt("LevelOn", 0);
                     PlayerPrefs.SetInt("TutorialFromMenu", 1);
-                    Loader.GoToScene(Scene.Tutorial);
+                    Loader.GoToScene(Scenes.Order.TutorialScene);
                     break;
             }
             // These flags are reset for every scene string, including ones that match no case.
@@ -150,7 +150,7 @@ namespace Menus
             }
 
             gameManager.RestartGame();
-            Loader.GoToScene(Scene.DefaultGameplay);
+            Loader.GoToScene(Scenes.Order.SonarScene);
             // OnReload is set after the scene change call, unlike LoadNewScene, which clears it.
             gameManager.OnReload = true;
             gameManager.GameHasEnded = false;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using core.utilities;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

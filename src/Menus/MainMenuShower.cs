@@ -208,7 +208,7 @@ namespace Menus
 
                 LogoSplashVideo.Play();
 
-                AudioHelper.LaunchTheme("IxneFen_Logo_Audio", loop: false, startDelay: SelectLogosSoundDelay());
+                AudioHelper.LaunchTheme("IxneFen_Logo_Audio", delaySoundTime: SelectLogosSoundDelay());
 
                 // Skip is allowed only during the logo and the headphones notice. ShowMenuElements
                 // and the notice timers turn it back off.

@@ -1,7 +1,7 @@
 using System.Collections;
 using Code.Scripts.Game.UI;
 using core;
-using core.configs.Values;
+using static core.configs.Values;
 using core.utilities;
 using DG.Tweening;
 using Game.UI;
@@ -427,15 +427,15 @@ namespace Menus
                 // here.
                 KeyboardDarkOverlay.DOKill();
                 ControllerDarkOverlay.DOKill();
-                KeyboardDarkOverlay.color   = ControlsMapper.OverlayOff;
-                ControllerDarkOverlay.color = ControlsMapper.OverlayOn; 
+                KeyboardDarkOverlay.color   = core.configs.Colors.ControlsMapper.OverlayOff;
+                ControllerDarkOverlay.color = core.configs.Colors.ControlsMapper.OverlayOn; 
             }
             else
             {
                 KeyboardDarkOverlay.DOKill();
                 ControllerDarkOverlay.DOKill();
-                KeyboardDarkOverlay.color   = ControlsMapper.OverlayOn;
-                ControllerDarkOverlay.color = ControlsMapper.OverlayOff;
+                KeyboardDarkOverlay.color   = core.configs.Colors.ControlsMapper.OverlayOn;
+                ControllerDarkOverlay.color = core.configs.Colors.ControlsMapper.OverlayOff;
             }
         }
 

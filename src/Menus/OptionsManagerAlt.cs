@@ -1,7 +1,7 @@
 using System.Collections;
 using Code.Scripts.Game.UI;
 using core;
-using core.configs.Values;
+using static core.configs.Values;
 using core.utilities;
 using DG.Tweening;
 using Game.UI;

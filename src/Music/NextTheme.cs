@@ -1,6 +1,6 @@
 using System.Text;
 using core;
-using core.configs.Names;
+using static core.configs.Names;
 using core.utilities;
 using Game;
 using Player;

@@ -1,7 +1,7 @@
 using System.Collections;
 using core;
 using core.configs;
-using core.configs.Names;
+using static core.configs.Names;
 using core.utilities;
 using DG.Tweening;
 using Game;
@@ -195,7 +195,7 @@ namespace Music
             LaunchSongSettingsAndBegin();
 
             // Countdown ticks animate over one sub-compass length.
-            _countTime = RhythmEnemyController.GetSubCompassLength();
+            _countTime = (float) RhythmEnemyController.GetSubCompassLength();
         }
 
         private void LaunchSongSettingsAndBegin()

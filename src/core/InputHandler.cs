@@ -38,7 +38,7 @@ namespace core {
         /// Latches a button press between calls until mouse movement or the mouse branch clears it.
         /// </summary>
         private static bool _newKeyPressed;
-        private static Player _player; // The Rewired Player
+        private static Rewired.Player _player; // The Rewired Player
 
         public enum LastController {
             Mouse,

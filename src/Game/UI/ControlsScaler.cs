@@ -1,5 +1,5 @@
 using core.configs;
-using core.configs.Values;
+using static core.configs.Values;
 using DG.Tweening;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Code.Scripts.Core;
 using core.configs;
 using core.utilities;
 using DG.Tweening;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Code.Scripts.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

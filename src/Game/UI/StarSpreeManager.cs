@@ -1,5 +1,4 @@
 using System.Collections;
-using Code.Scripts.Core;
 using core.configs;
 using core.utilities;
 using DG.Tweening;

@@ -158,7 +158,7 @@ namespace Menus.Buttons
             }
             // The duplicate check is raised before _inputPolling is cleared. That way this button
             // ignores its own check and only the other buttons compare sprites.
-            ControlsMapper.SwitchApplyAndResetState();
+            ControlsMapper.SwitchApplyAndResetState(true);
             EventDispatcher.OnCheckRemapDuplicates(KeySprite.sprite, oldSprite);
             ControlsMapper.PollingForKeyOrButton = false;
             _inputPolling = false;
@@ -183,7 +183,7 @@ namespace Menus.Buttons
             {
                 Debug.LogError("'" + label + "' button not found in list.");
             }
-            ControlsMapper.SwitchApplyAndResetState();
+            ControlsMapper.SwitchApplyAndResetState(true);
             EventDispatcher.OnCheckRemapDuplicates(ButtonSprite.sprite, oldSprite);
             ControlsMapper.PollingForKeyOrButton = false;
             _inputPolling = false;

@@ -1,4 +1,4 @@
-using core.configs.Colors;
+using static core.configs.Colors;
 using UnityEngine;
 
 namespace core.utilities

@@ -6,7 +6,7 @@ namespace core.utilities
 {
     public static class TransformUtilities
     {
-        public static void DestroyAllChildren(Transform parent)
+        public static void DestroyAllChildren(this Transform parent)
         {
             // Object.Destroy is deferred to the end of the frame. Children keep their indices
             // during the loop, and childCount still counts them until then.
@@ -30,7 +30,7 @@ namespace core.utilities
             }
         }
         
-        public static void DestroyLastChild(Transform parent)
+        public static void DestroyLastChild(this Transform parent)
         {
             // Throws when the parent has no children.
             Object.Destroy(parent.GetChild(parent.childCount - 1).gameObject);

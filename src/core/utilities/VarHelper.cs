@@ -24,7 +24,7 @@ namespace core.utilities
             return value == null || value.Equals(default(T));
         }
 
-        public static bool IsNull<T>(T value)
+        public static bool IsNull<T>(this T value)
         {
             return value == null;
         }
@@ -189,7 +189,7 @@ namespace core.utilities
             return fieldName;
         }
 
-        public static int GetIndexOfKey(Dictionary<float, bool> tempDictionary, float key)
+        public static int GetIndexOfKey(this Dictionary<float, bool> tempDictionary, float key)
         {
             // Gives the position in the dictionary's enumeration order, matched by exact float
             // equality. Returns -1 when the key is absent.

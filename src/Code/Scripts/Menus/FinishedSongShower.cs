@@ -5,7 +5,7 @@ using Music;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using core.configs.Names;
+using static core.configs.Names;
 using core.configs;
 
 namespace Code.Scripts.Menus

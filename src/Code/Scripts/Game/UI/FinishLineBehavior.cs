@@ -50,7 +50,7 @@ namespace Code.Scripts.Game.UI
         {
             var sectionInArc = RadarUtils.GetSectionInArc(64, time);
             var angleInRadar = RadarUtils.AngleInRadar(false, 64, sectionInArc);
-            var onRadar = RadarUtils.PlaceOnRadar(RadarBase.GetCenter(), angleInRadar);
+            var onRadar = RadarUtils.PlaceOnRadar(RadarBase.GetCenter(), angleInRadar, RadarBase.GetRadius());
             transform.position = onRadar;
             var spriteRotation = new Vector3(0, 0, (float) -angleInRadar);
             transform.localRotation = Quaternion.Euler(spriteRotation);

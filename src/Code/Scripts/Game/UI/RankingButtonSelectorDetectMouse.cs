@@ -26,7 +26,7 @@ namespace Code.Scripts.Game.UI
 
         private void Update()
         {
-            RankingSelectorArea.SetActive(_inputManager.LastInput != InputId.Keyboard);
+            RankingSelectorArea.SetActive(_inputManager.LastInput != core.InputHandler.LastController.Keyboard);
  
             if (!RankingSelectorArea.activeSelf)
             {

@@ -337,7 +337,7 @@ namespace Code.Scripts.Game.UI
                 _isSharing = _isAuthorizing = _isCheckingConnection = false;
                 InterruptShare();
                 _objectReference.LoadingServerManager.HideLoading();
-                PopupNotificationManager.ShowPopup(Popups.Texts.ErrWrongPin);
+                PopupNotificationManager.ShowPopup(Popups.Texts.ErrWrongPin, false, _gameManager.OnScene == "SonarScene");
                 PlayerPrefs.SetString("twitterPlayerPin", "forbidden");
             }
             
@@ -378,7 +378,7 @@ namespace Code.Scripts.Game.UI
                 _objectReference.LoadingServerManager.HideLoading();
                 Tweet updatedStatus = JsonUtility.FromJson<Tweet>(response);
                 PlayerPrefs.SetString("twitterUser", updatedStatus.user.screen_name);
-                PopupNotificationManager.ShowPopup(Popups.Texts.TweetSent + " @" + updatedStatus.user.screen_name + "!", true);
+                PopupNotificationManager.ShowPopup(Popups.Texts.TweetSent + " @" + updatedStatus.user.screen_name + "!", true, _gameManager.OnScene == "SonarScene");
                 
                 if (PlayerPrefs.GetInt("ThatsWhatFriendsAreFor") == 0)
                 {
@@ -495,7 +495,7 @@ namespace Code.Scripts.Game.UI
 
             _isCheckingConnection = false;
             _objectReference.LoadingServerManager.HideLoading();
-            PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection);
+            PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
         }
 
         private void ClearTwitterData()

@@ -80,7 +80,7 @@ namespace Code.Scripts.Game.UI
 
         private void GetSongLength()
         {
-            _currentSongLength = _clipController.ThemeLength;
+            _currentSongLength = (float) _clipController.ThemeLength;
             SetTotalSongLength();
         }
         

@@ -1,0 +1,17 @@
+// Stand-in for Homebrew's FoldoutAttribute: an inspector grouping marker with no effect at run time.
+using UnityEngine;
+
+namespace Homebrew
+{
+    public class FoldoutAttribute : PropertyAttribute
+    {
+        public readonly string name;
+        public readonly bool foldEverything;
+
+        public FoldoutAttribute(string name, bool foldEverything = false)
+        {
+            this.name = name;
+            this.foldEverything = foldEverything;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for Rewired's ComponentControls TouchInteractable / TouchRegion: raises pointer down / up events from the
+// touches Unity's Input reports.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Rewired.ComponentControls
+{
+    public abstract class TouchInteractable : MonoBehaviour
+    {
+    }
+
+    public sealed class TouchRegion : TouchInteractable
+    {
+        public event Action<PointerEventData> PointerDownEvent;
+
+        public event Action<PointerEventData> PointerUpEvent;
+
+        /// <summary>Each frame while active and enabled: a touch that began goes down, one that ended goes up.</summary>
+        private void Update()
+        {
+            for (int i = 0; i < Input.touchCount; i++)
+            {
+                Touch touch = Input.GetTouch(i);
+                if (touch.phase == TouchPhase.Began)
+                {
+                    PointerDownEvent?.Invoke(EventData(touch));
+                }
+                else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                {
+                    PointerUpEvent?.Invoke(EventData(touch));
+                }
+            }
+        }
+
+        private static PointerEventData EventData(Touch touch)
+        {
+            return new PointerEventData(EventSystem.current) { position = touch.position };
+        }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in host API: queues input for UnityEngine.Input, applied at the input step of the next frame (not part of Unity).
+using UnityEngine;
+
+namespace StandIn
+{
+    /// <summary>
+    /// Input for the game. Events are applied in order at the next frame's input step; at most one touch change
+    /// (down or up) per frame, so a down and an up queued together give Began on one frame and Ended on the next.
+    /// </summary>
+    public static class InputFeed
+    {
+        /// <summary>Touch 0 (and mouse button 0) goes down at a screen point, or moves there if already down.</summary>
+        public static void TouchDown(Vector2 screenPoint) =>
+            Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchDown, Point = screenPoint });
+
+        /// <summary>Touch 0 is lifted.</summary>
+        public static void TouchUp() => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchUp });
+
+        /// <summary>A button is down for one frame (GetButtonDown that frame, GetButtonUp the next).</summary>
+        public static void PressButton(string name) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.PressButton, Name = name });
+
+        /// <summary>A button goes down and stays held until ReleaseButton.</summary>
+        public static void HoldButton(string name) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.HoldButton, Name = name });
+
+        public static void ReleaseButton(string name) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.ReleaseButton, Name = name });
+
+        /// <summary>A key is down for one frame (GetKeyDown, anyKeyDown, inputString that frame).</summary>
+        public static void PressKey(KeyCode key) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.PressKey, Key = key });
+    }
+}

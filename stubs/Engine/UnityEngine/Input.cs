@@ -1,0 +1,430 @@
+// Stand-in for Unity's UnityEngine.Input (touches, mouse, keys, buttons, axes) fed only by StandIn.InputFeed: a headless version for the game's scripts.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        internal enum FeedKind
+        {
+            TouchDown,
+            TouchUp,
+            PressButton,
+            HoldButton,
+            ReleaseButton,
+            PressKey
+        }
+
+        internal struct FeedEvent
+        {
+            public FeedKind Kind;
+            public Vector2 Point;
+            public string Name;
+            public KeyCode Key;
+        }
+
+        private static readonly Queue<FeedEvent> _queue = new Queue<FeedEvent>();
+        private static readonly HashSet<KeyCode> _keysHeld = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _keysOneFrame = new HashSet<KeyCode>();
+        private static readonly HashSet<string> _buttonsHeld = new HashSet<string>();
+        private static readonly HashSet<string> _buttonsDown = new HashSet<string>();
+        private static readonly HashSet<string> _buttonsUp = new HashSet<string>();
+        private static readonly HashSet<string> _buttonsOneFrame = new HashSet<string>();
+        private static readonly StringBuilder _inputString = new StringBuilder();
+        private static readonly List<Collider2D> _hovered = new List<Collider2D>();
+
+        private static bool _touchPresent;
+        private static Touch _touch;
+        private static Vector2 _pointer;
+        private static bool _pointerKnown;
+
+        internal static void Reset()
+        {
+            _queue.Clear();
+            _keysHeld.Clear();
+            _keysDown.Clear();
+            _keysUp.Clear();
+            _keysOneFrame.Clear();
+            _buttonsHeld.Clear();
+            _buttonsDown.Clear();
+            _buttonsUp.Clear();
+            _buttonsOneFrame.Clear();
+            _inputString.Clear();
+            _hovered.Clear();
+            _touchPresent = false;
+            _touch = default;
+            _pointer = Vector2.zero;
+            _pointerKnown = false;
+        }
+
+        internal static void Enqueue(FeedEvent e) => _queue.Enqueue(e);
+
+        /// <summary>The input step of a frame: last frame's one-frame presses end, queued input is applied.</summary>
+        internal static void BeginFrame()
+        {
+            _keysDown.Clear();
+            _keysUp.Clear();
+            _buttonsDown.Clear();
+            _buttonsUp.Clear();
+            _inputString.Clear();
+            foreach (KeyCode k in _keysOneFrame)
+            {
+                _keysHeld.Remove(k);
+                _keysUp.Add(k);
+            }
+            _keysOneFrame.Clear();
+            foreach (string b in _buttonsOneFrame)
+            {
+                _buttonsHeld.Remove(b);
+                _buttonsUp.Add(b);
+            }
+            _buttonsOneFrame.Clear();
+
+            if (_touchPresent)
+            {
+                if (_touch.phase == TouchPhase.Ended || _touch.phase == TouchPhase.Canceled) _touchPresent = false;
+                else
+                {
+                    _touch.phase = TouchPhase.Stationary;
+                    _touch.deltaPosition = Vector2.zero;
+                }
+            }
+
+            bool touchChanged = false;
+            while (_queue.Count > 0)
+            {
+                FeedEvent e = _queue.Peek();
+                bool isTouch = e.Kind == FeedKind.TouchDown || e.Kind == FeedKind.TouchUp;
+                if (isTouch && touchChanged) break;
+                _queue.Dequeue();
+                switch (e.Kind)
+                {
+                    case FeedKind.TouchDown:
+                        if (_touchPresent)
+                        {
+                            _touch.deltaPosition = e.Point - _touch.position;
+                            _touch.position = e.Point;
+                            _touch.phase = TouchPhase.Moved;
+                        }
+                        else
+                        {
+                            _touchPresent = true;
+                            _touch = new Touch { position = e.Point, phase = TouchPhase.Began };
+                        }
+                        _touch.deltaTime = Time.FrameTime;
+                        _pointer = e.Point;
+                        _pointerKnown = true;
+                        touchChanged = true;
+                        break;
+                    case FeedKind.TouchUp:
+                        if (_touchPresent)
+                        {
+                            _touch.phase = TouchPhase.Ended;
+                            touchChanged = true;
+                        }
+                        break;
+                    case FeedKind.PressButton:
+                        _buttonsDown.Add(e.Name);
+                        _buttonsHeld.Add(e.Name);
+                        _buttonsOneFrame.Add(e.Name);
+                        break;
+                    case FeedKind.HoldButton:
+                        if (_buttonsHeld.Add(e.Name)) _buttonsDown.Add(e.Name);
+                        _buttonsOneFrame.Remove(e.Name);
+                        break;
+                    case FeedKind.ReleaseButton:
+                        if (_buttonsHeld.Remove(e.Name)) _buttonsUp.Add(e.Name);
+                        _buttonsOneFrame.Remove(e.Name);
+                        break;
+                    case FeedKind.PressKey:
+                        _keysDown.Add(e.Key);
+                        _keysHeld.Add(e.Key);
+                        _keysOneFrame.Add(e.Key);
+                        AppendTyped(e.Key);
+                        break;
+                }
+            }
+        }
+
+        private static void AppendTyped(KeyCode key)
+        {
+            if (key >= KeyCode.A && key <= KeyCode.Z) _inputString.Append((char)key);
+            else if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9) _inputString.Append((char)key);
+            else if (key == KeyCode.Space) _inputString.Append(' ');
+            else if (key == KeyCode.Return || key == KeyCode.KeypadEnter) _inputString.Append('\n');
+            else if (key == KeyCode.Backspace) _inputString.Append('\b');
+        }
+
+        /// <summary>OnMouseEnter for colliders that come under the pointer (touch 0 stands for the mouse).</summary>
+        internal static void UpdateMouseOver()
+        {
+            if (!_pointerKnown) return;
+            Camera cam = Camera.main;
+            if (cam == null) return;
+            Vector3 world = cam.ScreenToWorldPoint(new Vector3(_pointer.x, _pointer.y, cam.nearClipPlane));
+            List<Collider2D> now = Physics2D.CollidersAt(world);
+            foreach (Collider2D c in now)
+            {
+                if (!_hovered.Contains(c)) Runtime.SendToScripts(c.gameObject, "OnMouseEnter", null);
+            }
+            foreach (Collider2D c in _hovered)
+            {
+                if (!now.Contains(c) && Object.IsAlive(c)) Runtime.SendToScripts(c.gameObject, "OnMouseExit", null);
+            }
+            _hovered.Clear();
+            _hovered.AddRange(now);
+        }
+
+        // ----- touches and mouse -----
+
+        public static int touchCount => _touchPresent ? 1 : 0;
+
+        public static Touch[] touches => _touchPresent ? new[] { _touch } : new Touch[0];
+
+        public static Touch GetTouch(int index)
+        {
+            if (!_touchPresent || index != 0) throw new ArgumentException("Index out of bounds.");
+            return _touch;
+        }
+
+        public static Vector3 mousePosition => new Vector3(_pointer.x, _pointer.y, 0f);
+
+        public static bool GetMouseButton(int button) =>
+            button == 0 && _touchPresent && _touch.phase != TouchPhase.Ended && _touch.phase != TouchPhase.Canceled;
+
+        public static bool GetMouseButtonDown(int button) => button == 0 && _touchPresent && _touch.phase == TouchPhase.Began;
+
+        public static bool GetMouseButtonUp(int button) => button == 0 && _touchPresent && _touch.phase == TouchPhase.Ended;
+
+        // ----- keys -----
+
+        public static bool anyKey => _keysHeld.Count > 0 || _buttonsHeld.Count > 0 || GetMouseButton(0);
+
+        public static bool anyKeyDown => _keysDown.Count > 0 || _buttonsDown.Count > 0 || GetMouseButtonDown(0);
+
+        public static string inputString => _inputString.ToString();
+
+        public static bool GetKey(KeyCode key)
+        {
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return GetMouseButton(key - KeyCode.Mouse0);
+            return _keysHeld.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return GetMouseButtonDown(key - KeyCode.Mouse0);
+            return _keysDown.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return GetMouseButtonUp(key - KeyCode.Mouse0);
+            return _keysUp.Contains(key);
+        }
+
+        public static bool GetKey(string name) => GetKey(KeyFromName(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
+
+        private static KeyCode KeyFromName(string name)
+        {
+            string n = (name ?? "").Trim().ToLowerInvariant();
+            switch (n)
+            {
+                case "up": return KeyCode.UpArrow;
+                case "down": return KeyCode.DownArrow;
+                case "left": return KeyCode.LeftArrow;
+                case "right": return KeyCode.RightArrow;
+                case "enter": return KeyCode.KeypadEnter;
+                case "esc": return KeyCode.Escape;
+            }
+            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
+            if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
+            string compact = n.Replace(" ", "");
+            if (Enum.TryParse(compact, true, out KeyCode key)) return key;
+            throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+
+        // ----- buttons and axes -----
+
+        public static bool GetButton(string buttonName) => _buttonsHeld.Contains(buttonName);
+        public static bool GetButtonDown(string buttonName) => _buttonsDown.Contains(buttonName);
+        public static bool GetButtonUp(string buttonName) => _buttonsUp.Contains(buttonName);
+        public static float GetAxis(string axisName) => _buttonsHeld.Contains(axisName) ? 1f : 0f;
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Clear = 12,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Exclaim = 33,
+        DoubleQuote = 34,
+        Hash = 35,
+        Dollar = 36,
+        Percent = 37,
+        Ampersand = 38,
+        Quote = 39,
+        LeftParen = 40,
+        RightParen = 41,
+        Asterisk = 42,
+        Plus = 43,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        Alpha8 = 56,
+        Alpha9 = 57,
+        Colon = 58,
+        Semicolon = 59,
+        Less = 60,
+        Equals = 61,
+        Greater = 62,
+        Question = 63,
+        At = 64,
+        LeftBracket = 91,
+        Backslash = 92,
+        RightBracket = 93,
+        Caret = 94,
+        Underscore = 95,
+        BackQuote = 96,
+        A = 97,
+        B = 98,
+        C = 99,
+        D = 100,
+        E = 101,
+        F = 102,
+        G = 103,
+        H = 104,
+        I = 105,
+        J = 106,
+        K = 107,
+        L = 108,
+        M = 109,
+        N = 110,
+        O = 111,
+        P = 112,
+        Q = 113,
+        R = 114,
+        S = 115,
+        T = 116,
+        U = 117,
+        V = 118,
+        W = 119,
+        X = 120,
+        Y = 121,
+        Z = 122,
+        Delete = 127,
+        Keypad0 = 256,
+        Keypad1 = 257,
+        Keypad2 = 258,
+        Keypad3 = 259,
+        Keypad4 = 260,
+        Keypad5 = 261,
+        Keypad6 = 262,
+        Keypad7 = 263,
+        Keypad8 = 264,
+        Keypad9 = 265,
+        KeypadPeriod = 266,
+        KeypadDivide = 267,
+        KeypadMultiply = 268,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
+        KeypadEnter = 271,
+        KeypadEquals = 272,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Insert = 277,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282,
+        F2 = 283,
+        F3 = 284,
+        F4 = 285,
+        F5 = 286,
+        F6 = 287,
+        F7 = 288,
+        F8 = 289,
+        F9 = 290,
+        F10 = 291,
+        F11 = 292,
+        F12 = 293,
+        Numlock = 300,
+        CapsLock = 301,
+        ScrollLock = 302,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        RightCommand = 309,
+        LeftCommand = 310,
+        Menu = 319,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325,
+        Mouse3 = 326,
+        Mouse4 = 327,
+        Mouse5 = 328,
+        Mouse6 = 329,
+        JoystickButton0 = 330,
+        JoystickButton1 = 331,
+        JoystickButton2 = 332,
+        JoystickButton3 = 333,
+        JoystickButton4 = 334,
+        JoystickButton5 = 335,
+        JoystickButton6 = 336,
+        JoystickButton7 = 337,
+        JoystickButton8 = 338,
+        JoystickButton9 = 339,
+        JoystickButton10 = 340,
+        JoystickButton11 = 341,
+        JoystickButton12 = 342,
+        JoystickButton13 = 343,
+        JoystickButton14 = 344,
+        JoystickButton15 = 345,
+        JoystickButton16 = 346,
+        JoystickButton17 = 347,
+        JoystickButton18 = 348,
+        JoystickButton19 = 349
+    }
+}

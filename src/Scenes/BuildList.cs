@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using core.configs;
 using StandIn;
 
 namespace SceneSetups
@@ -12,15 +11,15 @@ namespace SceneSetups
     {
         public static IReadOnlyList<SceneSetup> Scenes => new[]
         {
-            new SceneSetup(core.configs.Scenes.PreloadScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.MainMenuScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.SynchronizeSoundScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.LoadScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.SonarScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.CreditsScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.RankingScreen, () => { }),
-            new SceneSetup(core.configs.Scenes.Tutorial, () => { }),
-            new SceneSetup(core.configs.Scenes.VideoScreen, () => { }),
+            new SceneSetup(core.configs.Scenes.PreloadScreen, PreloadScene.Build),
+            new SceneSetup(core.configs.Scenes.MainMenuScreen, MainMenuScene.Build),
+            new SceneSetup(core.configs.Scenes.SynchronizeSoundScreen, SynchronizeSoundScene.Build),
+            new SceneSetup(core.configs.Scenes.LoadScreen, LoadScreenScene.Build),
+            new SceneSetup(core.configs.Scenes.SonarScreen, SonarScene.Build),
+            new SceneSetup(core.configs.Scenes.CreditsScreen, CreditsScene.Build),
+            new SceneSetup(core.configs.Scenes.RankingScreen, RankingScene.Build),
+            new SceneSetup(core.configs.Scenes.Tutorial, TutorialScene.Build),
+            new SceneSetup(core.configs.Scenes.VideoScreen, GameplayVideoScene.Build),
         };
     }
 }

@@ -1,0 +1,77 @@
+using StandIn;
+using TMPro;
+using UnityEngine;
+
+namespace SceneSetups
+{
+    /// <summary>
+    /// Shorthands the scene setups share to lay out objects the way the editor would: plain and UI
+    /// nodes, texts, prefab templates and blank placeholder art.
+    /// </summary>
+    internal static class SceneKit
+    {
+        /// <summary>
+        /// A plain object under the parent (a root when the parent is null), active unless told otherwise.
+        /// </summary>
+        public static GameObject Node(string name, Transform parent = null, bool active = true)
+        {
+            var node = new GameObject(name);
+            node.transform.SetParent(parent, false);
+            node.SetActive(active);
+            return node;
+        }
+
+        /// <summary>
+        /// A UI object (with a RectTransform) under the parent.
+        /// </summary>
+        public static GameObject UiNode(string name, Transform parent, bool active = true)
+        {
+            var node = new GameObject(name, typeof(RectTransform));
+            node.transform.SetParent(parent, false);
+            node.SetActive(active);
+            return node;
+        }
+
+        /// <summary>
+        /// A UI object carrying one component of the given kind, which is returned.
+        /// </summary>
+        public static T Ui<T>(string name, Transform parent, bool active = true) where T : Component
+        {
+            return UiNode(name, parent, active).AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A TextMeshPro UI text with its starting text.
+        /// </summary>
+        public static TextMeshProUGUI Label(string name, Transform parent, string text = "")
+        {
+            var label = Ui<TextMeshProUGUI>(name, parent);
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>
+        /// Blank placeholder art or sound named after what it stands for.
+        /// </summary>
+        public static T Placeholder<T>(string name) where T : Object
+        {
+            return Resources.Load<T>(name);
+        }
+
+        /// <summary>
+        /// An audio clip placeholder of the given length in seconds.
+        /// </summary>
+        public static AudioClip Clip(string name, float seconds)
+        {
+            return AudioClip.Create(name, Mathf.RoundToInt(seconds * 44100), 1, 44100, false);
+        }
+
+        /// <summary>
+        /// Turns an object built in the setup into a prefab template that Instantiate copies.
+        /// </summary>
+        public static GameObject Template(GameObject template)
+        {
+            return Engine.Prefab(template);
+        }
+    }
+}

@@ -168,9 +168,8 @@ namespace Koreographer
             Debug.Log("TIME: ----- " + time);
             var fixTime = GetDelay(time);
             
-            // Takes the integer part by splitting on a comma, so the whole-second correction only
-            // applies where the current culture uses a decimal comma.
-            var delay = fixTime.ToString().Split(',')[0];
+            // Takes the integer part, whatever the culture's decimal mark.
+            var delay = fixTime.ToString(CultureInfo.InvariantCulture).Split('.')[0];
 
             if (delay == "1")
             {
@@ -229,9 +228,7 @@ namespace Koreographer
             if(PlayerDelays.Count < ContinuedBeats)
                 return;
 
-            // Starting at -1 means one more in-range tap than ContinuedBeats is needed. Example:
-            // with 5 required, 6 of the stored delays must be in range.
-            var numberSynched = -1;
+            var numberSynched = 0;
             
             for (var i = 0; i < PlayerDelays.Count; i++)
             {

@@ -168,6 +168,7 @@ namespace Menus
         //Headphones
         private IEnumerator _headphonesEnumerator;
         private bool _usernameSent = false;
+        private bool _keySubmitted = false;
 
         private void Awake()
         {
@@ -479,7 +480,7 @@ namespace Menus
         {
             HeadphonesNotice.SetActive(false);
             
-            ShowMenuElements();
+            UsernameOrMainMenu();
 
             FadeOutBlack(2.25f);
         }
@@ -1085,17 +1086,23 @@ namespace Menus
         {
             // The key is not sent here. The connection popup's answer arrives through
             // ConnectionEvent or NoConnectionEvent.
+            _keySubmitted = true;
             _playerSaveManager.GetConnectionPopup();
         }
 
         private void ConnectionAccepted()
         {
+            // Other connection checks of the menu (ranking, sign-up, share) are not answered here.
+            if (!_keySubmitted) return;
+            _keySubmitted = false;
             // The key text is read when the connection is accepted, not when Submit was pressed.
             StartCoroutine(GetSecurityKeyFromServer(SecurityKeyInput.text));
         }
 
         private void ConnectionDeclined()
         {
+            if (!_keySubmitted) return;
+            _keySubmitted = false;
             PopupNotificationManager.ShowPopup(ErrNoConnection, false, false);
         }
 
@@ -1121,14 +1128,14 @@ namespace Menus
             {
                 ErrorMsgKeyTxt.DOFade(0, 0.4f);
                 
-                // Only runs for an existing key.
-                _playerManager.SetShowSelectorOn(true);
-
                 GetDataAndHideKeyBox(_securityKeyChecker.GetUsername(),
                                      _securityKeyChecker.GetHighscore(),
                                      _securityKeyChecker.GetSaveData(),
                                      _securityKeyChecker.GetThemeData(),
                                      securityKey);
+
+                // Only runs for an existing key, on the themes file just recovered.
+                _playerManager.SetShowSelectorOn(true);
             }
         }
 

@@ -51,6 +51,16 @@ namespace SceneSetups
         }
 
         /// <summary>
+        /// A TextMeshPro UI text filled from the language file by its key (Localize).
+        /// </summary>
+        public static TextMeshProUGUI Localized(string name, Transform parent, string key)
+        {
+            var label = Label(name, parent);
+            label.gameObject.AddComponent<Game.UI.Localize>().Key = key;
+            return label;
+        }
+
+        /// <summary>
         /// Blank placeholder art or sound named after what it stands for.
         /// </summary>
         public static T Placeholder<T>(string name) where T : Object
@@ -64,6 +74,21 @@ namespace SceneSetups
         public static AudioClip Clip(string name, float seconds)
         {
             return AudioClip.Create(name, Mathf.RoundToInt(seconds * 44100), 1, 44100, false);
+        }
+
+        /// <summary>
+        /// A Master Audio sound group under the kept "MasterAudio" object (made in _preload), with one
+        /// variation playing a clip of the given length; an existing group is left as it is. Sound
+        /// effects check that their group exists before they play it.
+        /// </summary>
+        public static void SoundGroup(string group, float seconds)
+        {
+            var masterAudio = GameObject.Find("MasterAudio").transform;
+            if (masterAudio.Find(group) != null) return;
+
+            var variation = Node(group, Node(group, masterAudio).transform);
+            variation.AddComponent<AudioSource>().clip = Clip(group, seconds);
+            variation.AddComponent<DarkTonic.MasterAudio.SoundGroupVariation>();
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Prints every visible text of the loaded scenes in hierarchy order.
+        /// Prints every visible text of the loaded scenes in hierarchy order (a fully transparent one is not visible).
         /// </summary>
         public static void PrintScreen(TextWriter output)
         {
@@ -113,7 +113,8 @@ namespace StandIn
             {
                 foreach (var text in gameObject.GetComponents<IVisibleText>())
                 {
-                    if (text is Behaviour behaviour && !behaviour.enabled || string.IsNullOrWhiteSpace(text.VisibleText))
+                    if (text is Behaviour behaviour && !behaviour.enabled || string.IsNullOrWhiteSpace(text.VisibleText)
+                        || text is UnityEngine.UI.Graphic graphic && graphic.color.a <= 0f)
                     {
                         continue;
                     }

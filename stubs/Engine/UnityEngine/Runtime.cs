@@ -94,9 +94,15 @@ namespace UnityEngine
             BuildingScene = null;
         }
 
-        /// <summary>Drops every object without messages and clears all engine state.</summary>
+        /// <summary>
+        /// Ends the earlier boot as an application ends (its scene objects get OnDisable and OnDestroy, so what they
+        /// added to static events is taken off), drops every object and clears all engine state.
+        /// </summary>
         public static void Reset()
         {
+            var roots = new List<GameObject>(DontDestroyScene.Roots);
+            foreach (SceneData s in Scenes) roots.AddRange(s.Roots);
+            foreach (GameObject root in roots) DestroyNow(root);
             foreach (GameObject go in EveryObject(true)) MarkDestroyedSilently(go);
             ResetScenes();
             Object.ResetIds();

@@ -1,0 +1,422 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using core.configs;
+using Game.UI;
+using Menus;
+using Player;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The score-server stand-in on a free local port, started once for the start-up tests and
+    /// stopped after them.
+    /// </summary>
+    public sealed class ScoreServerFixture : IDisposable
+    {
+        private readonly Process _server;
+        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests", "server-" + Guid.NewGuid().ToString("N"));
+
+        public ScoreServerFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var start = new ProcessStartInfo("dotnet", $"\"{FindServer()}\" {Port}")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            start.Environment["SCORE_SERVER_DATA"] = _dataPath;
+            _server = Process.Start(start);
+            _server.OutputDataReceived += (_, _) => { };
+            _server.ErrorDataReceived += (_, _) => { };
+            _server.BeginOutputReadLine();
+            _server.BeginErrorReadLine();
+            WaitUntilAnswering();
+        }
+
+        public int Port { get; }
+
+        private static string FindServer()
+        {
+            var folder = new DirectoryInfo(AppContext.BaseDirectory);
+            while (folder != null && !File.Exists(Path.Combine(folder.FullName, "Game.slnx")))
+            {
+                folder = folder.Parent;
+            }
+
+            var bin = new DirectoryInfo(Path.Combine(folder!.FullName, "stubs", "ScoreServer", "bin"));
+            return bin.GetFiles("ScoreServer.dll", SearchOption.AllDirectories)
+                .OrderByDescending(f => f.LastWriteTimeUtc).First().FullName;
+        }
+
+        private void WaitUntilAnswering()
+        {
+            using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(1) };
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    client.GetStringAsync($"http://127.0.0.1:{Port}/GetScore.php?LoadMode=0").Wait();
+                    return;
+                }
+                catch (AggregateException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+
+            throw new InvalidOperationException("The score server did not answer on port " + Port);
+        }
+
+        public void Dispose()
+        {
+            _server.Kill();
+            _server.WaitForExit();
+            _server.Dispose();
+            if (Directory.Exists(_dataPath)) Directory.Delete(_dataPath, true);
+        }
+    }
+
+    /// <summary>
+    /// Jobs J1-J6: start-up, sign up, player colour, guest, account recovery, log out and the
+    /// sign-up of a guest, played from scene 0 through the main menu's buttons.
+    /// </summary>
+    public class StartUpTests : IClassFixture<ScoreServerFixture>, IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly ScoreServerFixture _server;
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public StartUpTests(ScoreServerFixture server)
+        {
+            _server = server;
+            Online();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+
+        #region J1 Start-up
+
+        [Fact]
+        public void J1_FirstStartPlaysLogoThenNoticeThenAsksForAName()
+        {
+            using var run = new GameRun();
+
+            var logo = run.Play("wait 1");
+            Assert.Contains("Loaded scene MainMenu", run.Output);
+            Assert.Contains("sound IxneFen_Logo_Audio", logo);
+            Assert.True(UnityEngine.Object.FindObjectOfType<VideoPlayer>().isPlaying);
+            // The managers of _preload are kept in the menu.
+            Assert.NotNull(GameObject.Find("_gamemanager").GetComponent<GameManager>());
+            Assert.Equal("MainMenu", GameObject.Find("_gamemanager").GetComponent<GameManager>().OnScene);
+
+            var notice = run.Play("wait 3", "screen");
+            Assert.Contains("HeadphonesText: For the best experience, use headphones", notice);
+
+            var usernameBox = run.Play("wait 7", "screen");
+            Assert.DoesNotContain("HeadphonesText", usernameBox);
+            Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", usernameBox);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void OneTapSkipsTheLogoOnlyAndASecondTheNotice()
+        {
+            using var run = new GameRun();
+
+            var afterFirstTap = run.Play("wait 0.5", "tap", "wait 0.5", "screen");
+            Assert.Contains("HeadphonesText", afterFirstTap);
+
+            var afterSecondTap = run.Play("tap", "wait 1", "screen");
+            Assert.Contains("UsernameTitle", afterSecondTap);
+        }
+
+        [Fact]
+        public void BackToTheMenuThroughTheLoadScreenTheLogoIsNotPlayedAgain()
+        {
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("type J1Back", "click AcceptBtn", "wait 1");
+
+            core.Loader.GoToScene(Scenes.Order.MainMenuScene);
+            var menu = run.Play("wait 1", "screen");
+
+            Assert.Contains("Loaded scene LoadScreen", menu);
+            Assert.Contains("Loaded scene MainMenu", menu);
+            Assert.DoesNotContain("sound IxneFen_Logo_Audio", menu);
+            Assert.Contains("Username: J1Back", menu);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<GameManager>());
+            Assert.DoesNotContain("PlayerSettingsController", run.Output);
+        }
+
+        #endregion
+
+        #region J2 Sign up
+
+        [Fact]
+        public void J2_AFreeNameCreatesThePlayerAndTheNextStartGoesToTheMenu()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToUsernameBox(run);
+
+                var menu = run.Play("type J2Free", "click AcceptBtn", "wait 1", "screen");
+
+                Assert.Contains("Username: J2Free", menu);
+                Assert.Contains("PlayBtnText: PLAY", menu);
+                Assert.Equal("J2Free", UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().GetLocalUsername());
+            }
+
+            using (var run = new GameRun(dataPath))
+            {
+                var menu = run.Play("wait 0.5", "tap", "wait 1", "screen");
+
+                Assert.DoesNotContain("HeadphonesText", menu);
+                Assert.Contains("Username: J2Free", menu);
+                Assert.True(UnityEngine.Object.FindObjectOfType<PlayerManager>().UsernameSet);
+            }
+        }
+
+        [Fact]
+        public void ATakenNameShakesTheErrorAndStaysInTheBox()
+        {
+            SignUpAndPost("J2Taken");
+
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            var box = run.Play("type J2Taken", "click AcceptBtn", "wait 1", "screen");
+
+            Assert.Contains("ErrorMsgUsernameTxt: That username is already taken", box);
+            Assert.True(GameObject.Find("UsernameSection").activeSelf);
+            Assert.False(File.Exists(Path.Combine(run.DataPath, Saves.SAVEDATA_FILE)));
+        }
+
+        [Fact]
+        public void AnEmptyNameCannotBeSubmitted()
+        {
+            using var run = new GameRun();
+            ToUsernameBox(run);
+
+            var box = run.Play("click AcceptBtn", "wait 1", "screen");
+
+            Assert.False(GameObject.Find("AcceptBtn").GetComponent<UnityEngine.UI.Button>().interactable);
+            Assert.Contains("UsernameTitle", box);
+            Assert.DoesNotContain("sound Loading", box);
+        }
+
+        #endregion
+
+        #region J3 Player colour
+
+        [Fact]
+        public void J3_TheChosenColourIsKeptForTheNextStart()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToUsernameBox(run);
+
+                run.Play("click ColorsBtn", "wait 0.5", "click Color4", "click ColorsBackBtn", "wait 1");
+                Assert.False(GameObject.Find("UsernameSection").transform.Find("ColorsBox").gameObject.activeSelf);
+                Assert.Equal(Colors.PlayerColors.Orange, GameObject.Find("InputNameTxt").GetComponent<TextMeshProUGUI>().color);
+
+                run.Play("type J3Orange", "click AcceptBtn", "wait 1");
+            }
+
+            using (var run = new GameRun(dataPath))
+            {
+                run.Play("wait 0.5", "tap", "wait 1");
+
+                Assert.Equal(4, UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().GetPlayersColor());
+                Assert.Equal(4, UnityEngine.Object.FindObjectOfType<PlayerManager>().Color);
+                Assert.Equal(Colors.GetPlayersColor(4), GameObject.Find("Username").GetComponent<TextMeshProUGUI>().color);
+            }
+        }
+
+        #endregion
+
+        #region J4 Guest
+
+        [Fact]
+        public void J4_WithoutAConnectionTheGuestBoxLeadsToTheMenuAsAGuest()
+        {
+            Offline();
+            using var run = new GameRun();
+
+            var guestBox = ToUsernameBox(run);
+            Assert.Contains("GuestText: Play as a guest", guestBox);
+            Assert.DoesNotContain("UsernameTitle", guestBox);
+
+            var menu = run.Play("click GuestBtn", "wait 1", "screen");
+            Assert.Contains("Username: GUEST", menu);
+            Assert.True(UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().GetIsGuest());
+
+            // A guest is offered to sign up later in the options.
+            run.Play("click OptionsBtn", "wait 0.5");
+            Assert.True(GameObject.Find("GuestSignUpSection").activeSelf);
+        }
+
+        #endregion
+
+        #region J5 Recover an account
+
+        [Fact]
+        public void J5_AKnownSecurityKeyRestoresTheAccount()
+        {
+            var securityKey = SignUpAndPost("J5Keeper");
+
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("click RecoverKeyBtn", "wait 1");
+            var menu = run.Play("type " + securityKey, "click AcceptKeyBtn", "wait 1", "screen");
+
+            Assert.Contains("Username: J5Keeper", menu);
+            var saveManager = UnityEngine.Object.FindObjectOfType<PlayerSaveManager>();
+            Assert.Equal("J5Keeper", saveManager.GetLocalUsername());
+            Assert.Equal("100000000000", saveManager.GetUnlockedThemes());
+            Assert.True(saveManager.GetSelectorOn());
+            Assert.Equal(securityKey, UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey);
+        }
+
+        [Fact]
+        public void AnUnknownSecurityKeyShowsTheErrorAndStaysInTheBox()
+        {
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("click RecoverKeyBtn", "wait 1");
+
+            var box = run.Play("type NOSUCHKEY", "click AcceptKeyBtn", "wait 1", "screen");
+
+            Assert.Contains("ErrorMsgKeyTxt: That security key is not valid", box);
+            Assert.True(GameObject.Find("EnterSecurityKeySection").activeSelf);
+            Assert.False(File.Exists(Path.Combine(run.DataPath, Saves.SAVEDATA_FILE)));
+        }
+
+        #endregion
+
+        #region J6 Log out, sign a guest up
+
+        [Fact]
+        public void J6_LogOutRemovesTheSaveAndAsksForANameAgain()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToUsernameBox(run);
+                run.Play("type J6Leaver", "click AcceptBtn", "wait 1");
+
+                var box = run.Play("click LogoutBtn", "wait 1", "screen");
+
+                Assert.False(File.Exists(Path.Combine(dataPath, Saves.SAVEDATA_FILE)));
+                Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
+                Assert.DoesNotContain("Username: J6Leaver", box);
+            }
+
+            // The notice was seen, but with no player the next start still asks for a name.
+            using (var run = new GameRun(dataPath))
+            {
+                var box = run.Play("wait 0.5", "tap", "wait 1", "screen");
+
+                Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
+                Assert.DoesNotContain("PlayBtnText", box);
+            }
+        }
+
+        [Fact]
+        public void J6_AGuestSignsUpFromTheOptionsOnceConnected()
+        {
+            Offline();
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("click GuestBtn", "wait 1");
+
+            Online();
+            var box = run.Play("click OptionsBtn", "wait 0.5", "click CreateBtn", "wait 1", "screen");
+
+            Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
+            Assert.False(GameObject.Find("Canvas").transform.Find("OptionsWindow").gameObject.activeSelf);
+            // The sign-up's connection check does not send a security key of its own.
+            Assert.DoesNotContain("sound Loading", box);
+        }
+
+        [Fact]
+        public void AGuestSignUpWithoutAConnectionShowsThePopupAndStays()
+        {
+            Offline();
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("click GuestBtn", "wait 1");
+
+            run.Play("click OptionsBtn", "wait 0.5", "click CreateBtn", "wait 0.5");
+
+            Assert.Equal("Check your internet connection", GameObject.Find("PopupMsg").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(GameObject.Find("GuestSignUpSection").activeSelf);
+            Assert.True(UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().GetIsGuest());
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private void Online()
+        {
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + _server.Port);
+        }
+
+        //A closed local port: every request to the score server fails at once
+        private static void Offline()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        //Skips the logo and the notice of a first start; returns the screen then shown
+        private static string ToUsernameBox(GameRun run)
+        {
+            return run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "screen");
+        }
+
+        //Signs a player up on a fresh start and hands its scores to the server, as a game over
+        //does; returns the security key the server gave
+        private static string SignUpAndPost(string username)
+        {
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("type " + username, "click AcceptBtn", "wait 1");
+
+            UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().CheckGameOverScores();
+            run.Play("wait 0.5");
+
+            var securityKey = UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey;
+            Assert.False(string.IsNullOrEmpty(securityKey));
+            return securityKey;
+        }
+
+        #endregion
+    }
+}

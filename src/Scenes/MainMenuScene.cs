@@ -24,7 +24,7 @@ namespace SceneSetups
     /// "PopupNotification", "LoadingCanvas" and the full-screen "BlackOpacity" on top. The
     /// scene's "Referencer" holds the loading overlay (and the option dropdowns, once added).
     /// </summary>
-    internal static class MainMenuScene
+    internal static partial class MainMenuScene
     {
         /// <summary>
         /// Length of the logo splash video.

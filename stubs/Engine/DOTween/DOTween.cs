@@ -174,7 +174,8 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
+                    // Safe mode: a tween whose target or field is missing is killed with a warning.
+                    Debug.LogWarning("DOTween: target or field is missing, tween killed (" + e.GetType().Name + ")");
                     t.Deactivate();
                     continue;
                 }

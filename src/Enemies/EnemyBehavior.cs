@@ -198,7 +198,7 @@ namespace Enemies
             core.EventDispatcher.ArcDestroyedEvent += ArcDestroyed;
             core.EventDispatcher.ShowAllEnemiesEvent += RevealEnemy;
             core.EventDispatcher.SongEndedEvent += ResetOnSongEnd;
-            core.EventDispatcher.GameEndedEvent -= ResetOnSongEnd;
+            core.EventDispatcher.GameEndedEvent += ResetOnSongEnd;
             core.EventDispatcher.ShowCollidersEvent += SwitchColliderArea;
             
             core.EventDispatcher.AutoplayEvent += AutoplayDebugAction;
@@ -1401,7 +1401,8 @@ namespace Enemies
         /// </summary>
         private void DestroyBodies()
         {
-            for (var i = 0; i < _myTransform.parent.childCount - 1; i++)
+            // Backwards, as pooling takes the child out of the container.
+            for (var i = _myTransform.parent.childCount - 2; i >= 0; i--)
             {
                 var child = _myTransform.parent.GetChild(i);
                 var enemyBBody = child.GetComponent<EnemyBehavior>();
@@ -2690,8 +2691,9 @@ namespace Enemies
             while (Time.time < startTime + 0.25f)
             {
                 yield return null;
-                Destroy(arcHolder);
             }
+
+            Destroy(arcHolder);
         }
         
         public Vector3 ReturnColliderCenter()
@@ -2778,7 +2780,7 @@ namespace Enemies
             
             // Pools everything before the tail, then destroys the container. HeadSibling must
             // already be set.
-            for (var i = 0; i < _myTransform.parent.childCount - 2; i++)
+            for (var i = _myTransform.parent.childCount - 3; i >= 0; i--)
             {
                 var child = _myTransform.parent.GetChild(i);
                 var bodyBeat = child.GetComponent<EnemyBehavior>();
@@ -2818,7 +2820,9 @@ namespace Enemies
 
                 if (beat.BodyDestroyed)
                 {
+                    // Pooling takes the body out of the container: the next child moves to i.
                     _beatsGenerator.AssignBeatBackToPool(beat);
+                    i--;
                     continue;
                 }
 

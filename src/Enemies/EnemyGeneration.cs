@@ -224,11 +224,11 @@ namespace Enemies
             if (_beatTimesWaitingSpawn.Count == 0) return;
             
             // Starts from _indexLeftoverBeats, so entries that were already judged are not judged
-            // again. The index i is used for both the waiting entries and _beatIDs.
+            // again. The ID is the one of the waiting entry's time.
             for (int i = _indexLeftoverBeats; i < _beatTimesWaitingSpawn.Count; i++)
             {
                 var enemy = _beatTimesWaitingSpawn.ElementAt(i);
-                var enemyId = _beatIDs[i].Key;
+                var enemyId = _beatIDs.FirstOrDefault(x => x.Value.Equals(enemy.Key)).Key;
                 _indexLeftoverBeats = i + 1;
                 
                 //filter useless beats

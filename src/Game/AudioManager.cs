@@ -22,6 +22,7 @@ namespace Game
             // Until the player moves a slider the inspector values stand.
             if (PlayerPrefs.HasKey(MusicVolumeKey)) MusicVolume = PlayerPrefs.GetFloat(MusicVolumeKey);
             if (PlayerPrefs.HasKey(SfxVolumeKey)) SfxVolume = PlayerPrefs.GetFloat(SfxVolumeKey);
+            MasterAudio.MasterVolumeLevel = SfxVolume;
         }
 
         /// <summary>
@@ -43,22 +44,15 @@ namespace Game
         }
 
         /// <summary>
-        /// Keeps the sound effects volume and sets it on every sound group, the children of the
-        /// Master Audio object. Before any sound has played there is no Master Audio object and
-        /// nothing to set.
+        /// Keeps the sound effects volume and sets it as Master Audio's master level, which every
+        /// sound group plays under. A group's own volume is no place for it: AudioHelper.LaunchTheme
+        /// sets that again on each play.
         /// </summary>
         public void UpdateSfxValue(float value)
         {
             SfxVolume = value;
             PlayerPrefs.SetFloat(SfxVolumeKey, value);
-
-            var masterAudio = FindObjectOfType<MasterAudio>();
-            if (masterAudio == null) return;
-
-            foreach (Transform soundGroup in masterAudio.transform)
-            {
-                MasterAudio.SetGroupVolume(soundGroup.name, value);
-            }
+            MasterAudio.MasterVolumeLevel = value;
         }
     }
 }

@@ -142,6 +142,8 @@ namespace Game
 			if (_gameManager.OnScene != "SonarScene" && _gameManager.OnScene != "Tutorial") return;
 			// Block the animation of pausing until its finished
 			_animatingPause = true;
+			// In step with the Pause key's toggle when a button opens the menu.
+			_auxPause = true;
 			
 			_gameManager.OnPause = true;
 			PauseShowing = true;

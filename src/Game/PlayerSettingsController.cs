@@ -222,7 +222,9 @@ namespace Game
 
         public void ApplySettings()
         {
-            int language = _objectReference.LanguageDropdown.value;
+            // The language in use: ChangeLanguage sets it, and the dropdowns may not hold it (touch
+            // fills LanguageMobileDropdown, and ChangeLanguage rebuilds LanguageDropdown's options).
+            int language = _gameManager.CurrentActiveLanguage;
             if (PlatformUtils.IsTouchInterface)
             {
                 // Touch devices keep the stored quality and size; only fullscreen and language

@@ -375,7 +375,7 @@ namespace Koreographer
 
         private void ChangeRadarsSpeed(float speed)
         {
-            TransformUtilities.DestroyAllChildren(Finder.FindEnemyHolder());
+            Finder.FindEnemiesHolder().AssignAllBeatsToPoolNoAnimation();
             SpeedChangedAccelerating = speed > 1;
             // Example: speed 2 gives 32 beats per spin, speed 0.5 gives 128. Integer truncation
             // applies to other speeds.

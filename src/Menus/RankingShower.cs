@@ -82,17 +82,15 @@ namespace Menus
         }
 
         /// <summary>
-        /// Snaps only for ranks within the first 50 and within the number of results shown;
-        /// otherwise the list is left where it is.
+        /// Snaps only for ranks within the first 50 and within the number of results shown, and
+        /// only to a target set; otherwise the list is left where it is.
         /// </summary>
         public void SnapTo(int rank, int fullResults)
         {
-            if (rank > 50 || rank > fullResults)
+            if (rank > 50 || rank > fullResults || _target == null)
             {
                 return;
             }
-            // Relies on SetTarget having been called first; with no target, GoToElement fails on a
-            // null _target.
             GoToElement();
         }
 

@@ -23,9 +23,12 @@ namespace Music
         {
             for (var i = 0; i < PlaylistControllers.Count; i++)
             {
-                // Each controller needs an AudioSource; the volume is set once in Awake, not on
-                // later changes.
-                PlaylistControllers[i].GetComponent<AudioSource>().volume = _audioManager.MusicVolume;
+                // Both of a playlist's AudioSources, as it alternates songs between them; the
+                // volume is set once in Awake, not on later changes.
+                foreach (var source in PlaylistControllers[i].GetComponents<AudioSource>())
+                {
+                    source.volume = _audioManager.MusicVolume;
+                }
             }
         }
     }

@@ -420,7 +420,8 @@ namespace Radar
             EventDispatcher.OnEnemyBTailDestroyed();
 
             // The last two children of the parent are skipped, and head children are never pooled.
-            for (var j = 0; j < beatBParent.transform.childCount - 2; j++)
+            // Backwards, as pooling takes the child out of the container.
+            for (var j = beatBParent.transform.childCount - 3; j >= 0; j--)
             {
                 var beatBChild = beatBParent.GetChild(j).GetComponent<EnemyBehavior>();
 

@@ -59,7 +59,9 @@ namespace SceneSetups
 
             BuildOptionsWindow(canvas);
             BuildExitPopup(canvas);
+            BuildExtras(canvas);
             BuildNotificationPopup(canvas);
+            BuildRanking();
             var loadingServerManager = BuildLoading(canvas);
 
             // Starts black: the shower fades it out as each section shows.
@@ -69,6 +71,7 @@ namespace SceneSetups
             var objectReference = Node("Referencer").AddComponent<ObjectReference>();
             objectReference.LoadingCanvas = loadingServerManager.gameObject;
             objectReference.LoadingServerManager = loadingServerManager;
+            BuildOptions(canvas, objectReference);
         }
 
         private static void BuildLogo(Transform canvas)

@@ -31,6 +31,9 @@ namespace SceneSetups
             // scene has none to fill.
             Node("Referencer").AddComponent<ObjectReference>();
 
+            // Kept too: the idle demo counts the time without input in every scene.
+            Node("AwayFromKeyboard").AddComponent<Demos.AwayFromKeyboardLaunchVideo>();
+
             Node("SceneLoader").AddComponent<LoadNextScene>().Scene = core.configs.Scenes.MainMenuScreen;
         }
 

@@ -128,6 +128,11 @@ namespace Game.Leaderboards
 
         void SetLeaderboard()
         {
+            _fullResults = 0;
+            _currentRank = 0;
+            _currentHighscore = 0;
+            _currentStar = null;
+            _currentPlayersEntry = null;
             GetPlayersSaves();
             CleanEntries();
             if (IsDefaultChart) 
@@ -155,7 +160,6 @@ namespace Game.Leaderboards
         }
 
         void RegisterPlayersPlus() {
-            _serverResult = Encoding.UTF8.GetString(_playersWww.bytes).Split(';');
             var foundData = false;
 
             int rank = 1;
@@ -183,7 +187,6 @@ namespace Game.Leaderboards
         }
 
         void RegisterPlayersDefault() {
-            _serverResult = Encoding.UTF8.GetString(_playersWww.bytes).Split(';');
             var foundData = false;
 
             int rank = 1;
@@ -227,6 +230,7 @@ namespace Game.Leaderboards
                 entry.SetColor(_currentColor);
                 entry.SetGlowPlayer(_currentColor);
                 entry.SetTransform();
+                _currentPlayersEntry = entry.MyRectTransform;
             }
             _snapToUserBtn.SetButtonState(!userFound);
         }
@@ -249,12 +253,14 @@ namespace Game.Leaderboards
                 entry.SetColor(_currentColor);
                 entry.SetGlowPlayer(_currentColor);
                 entry.SetTransform();
+                _currentPlayersEntry = entry.MyRectTransform;
                 _currentStar = entry.StarDefault;
             }
             _snapToUserBtn.SetButtonState(!userFound);
         }
         
         public void GoToEntry() {
+            RankingShower.SetTarget(_currentPlayersEntry);
             RankingShower.SnapTo(_currentRank, _fullResults);
         }
 

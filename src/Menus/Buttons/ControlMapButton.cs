@@ -237,7 +237,7 @@ namespace Menus.Buttons
             EventDispatcher.OnRemapInputBlocked(false);
             // When no match is found, the apply/reset state is switched as a normal change. On a
             // match it is left as is.
-            ControlsMapper.SwitchApplyAndResetState(!spriteMatch);
+            if (!spriteMatch) ControlsMapper.SwitchApplyAndResetState(true);
             ControlsMapper.PollingForKeyOrButton = false;
             StartCoroutine(WaitAndAllowRemapping());
             _inputPolling = false;

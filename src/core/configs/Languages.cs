@@ -9,6 +9,6 @@ namespace core.configs
         /// The index into this list is what UserGameOptions.Language stores, so the order must stay
         /// fixed.
         /// </summary>
-        public static readonly List<string> AllLanguages = new List<string>{"English", "Spanish"};
+        public static readonly List<string> AllLanguages = new List<string>{"English", "Spanish", "French", "German", "Italian", "Russian", "Chinese", "Japanese", "Korean", "Polish", "PortugueseBrazil"};
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace core.utilities
@@ -29,7 +30,7 @@ namespace core.utilities
 
         public static float StringToFloat(string value)
         {
-            return float.Parse(value.Replace(".", ","));
+            return float.Parse(value.Replace(",", "."), CultureInfo.InvariantCulture);
         }
     }
 }

@@ -100,6 +100,7 @@ namespace DarkTonic.MasterAudio
         private static MasterAudio _instance;
         private static readonly Dictionary<string, float> _groupVolumes = new Dictionary<string, float>();
         private static readonly List<Fade> _fades = new List<Fade>();
+        private static float _masterVolume = 1f;
 
         static MasterAudio()
         {
@@ -108,6 +109,7 @@ namespace DarkTonic.MasterAudio
                 _instance = null;
                 _groupVolumes.Clear();
                 _fades.Clear();
+                _masterVolume = 1f;
             };
             StandIn.Engine.Updating += TickFades;
         }
@@ -121,6 +123,24 @@ namespace DarkTonic.MasterAudio
                     _instance = FindObjectOfType<MasterAudio>();
                 }
                 return _instance;
+            }
+        }
+
+        /// <summary>The master volume of every sound group (0..1), a factor on each variation's volume besides the group's.</summary>
+        public static float MasterVolumeLevel
+        {
+            get => _masterVolume;
+            set
+            {
+                _masterVolume = value;
+                if (Instance == null)
+                {
+                    return;
+                }
+                foreach (var v in Instance.GetComponentsInChildren<SoundGroupVariation>(true))
+                {
+                    v.VarAudio.volume = GetVolume(v.transform.parent.name) * v.VolumePercentage * _masterVolume;
+                }
             }
         }
 
@@ -154,7 +174,7 @@ namespace DarkTonic.MasterAudio
                 chosen.Stop();
             }
             chosen.VolumePercentage = volumePercentage;
-            chosen.VarAudio.volume = GetVolume(sType) * volumePercentage;
+            chosen.VarAudio.volume = GetVolume(sType) * volumePercentage * _masterVolume;
             if (pitch.HasValue)
             {
                 chosen.VarAudio.pitch = pitch.Value;
@@ -176,7 +196,7 @@ namespace DarkTonic.MasterAudio
             _groupVolumes[sType] = volumeLevel;
             foreach (var v in Variations(sType))
             {
-                v.VarAudio.volume = volumeLevel * v.VolumePercentage;
+                v.VarAudio.volume = volumeLevel * v.VolumePercentage * _masterVolume;
             }
         }
 

@@ -18,8 +18,13 @@ namespace TMPro
         public Material material;
     }
 
+    /// <summary>A font asset; like TextMesh Pro's, it comes with its own distance-field material.</summary>
     public class TMP_FontAsset : TMP_Asset
     {
+        public TMP_FontAsset()
+        {
+            material = new Material(Shader.Find("TextMeshPro/Distance Field"));
+        }
     }
 
     /// <summary>Shader property ids of the TextMesh Pro distance-field shader.</summary>

@@ -1,0 +1,182 @@
+using System;
+using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using core.utilities;
+using Demos;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs J19, J20 and J22: the credits from the options window, the idle demo video and the exit
+    /// popup, played from scene 0 through a guest's main menu; and the number parsing the debug
+    /// options rest on.
+    /// </summary>
+    public class CreditsVideoExitTests : IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public CreditsVideoExitTests()
+        {
+            Offline();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+
+        #region J19 Credits
+
+        [Fact]
+        public void J19_CreditsShowIntroTitleAndSectionsThenReturnToTheMenuByThemselves()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+
+            var intro = run.Play("click OptionsBtn", "wait 0.5", "tap", "click CreditsBtn", "wait 1", "screen");
+            Assert.Contains("Loaded scene Credits", intro);
+            Assert.Contains("sound Credits_Theme", intro);
+            Assert.Contains("CreditsName: A game by", intro);
+
+            var title = run.Play("wait 6", "screen");
+            Assert.Contains("CreditsTitleText: CREDITS", title);
+            var firstSection = run.Play("wait 6", "screen");
+            Assert.Contains("director: DIRECTOR", firstSection);
+            var lastSection = run.Play("wait 27.5", "screen");
+            Assert.Contains("thanks1: SPECIAL THANKS", lastSection);
+
+            var end = run.Play("wait 3.5");
+            Assert.Contains("Loaded scene MainMenu", end);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ATapSkipsTheCreditsAtOnce()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+            run.Play("click OptionsBtn", "wait 0.5", "click CreditsBtn", "wait 1");
+
+            var skip = run.Play("tap", "wait 0.5");
+
+            Assert.Contains("Loaded scene MainMenu", skip);
+        }
+
+        #endregion
+
+        #region J20 Idle demo
+
+        [Fact]
+        public void J20_FortyFiveSecondsIdleOnTheMenuPlayTheDemoVideoAndATapGoesOnToTheGame()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+
+            Assert.DoesNotContain("Loaded scene", run.Play("wait 42"));
+            var demo = run.Play("wait 3", "wait 1");
+            Assert.Contains("Loaded scene GameplayVideoScene", demo);
+            Assert.True(UnityEngine.Object.FindObjectOfType<VideoPlayer>().isPlaying);
+            Assert.True(GameObject.Find("HowToPlayImage").GetComponent<Image>().color.a > 0f);
+
+            var game = run.Play("tap", "wait 1");
+            Assert.Contains("Loaded scene SynchronizeSound", game);
+        }
+
+        [Fact]
+        public void AKeyOnTheMenuStartsTheIdleCountAgain()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+
+            var idle = run.Play("wait 30", "press MenuDown", "wait 30");
+
+            Assert.DoesNotContain("Loaded scene", idle);
+            Assert.Contains("Loaded scene GameplayVideoScene", run.Play("wait 16"));
+        }
+
+        #endregion
+
+        #region J22 Exit
+
+        [Fact]
+        public void J22_CancelOnTheMenuAsksAndYesEndsTheRun()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+
+            var popup = run.Play("press Cancel", "wait 1", "screen");
+            Assert.Contains("ExitMsg: Do you want to exit?", popup);
+            Assert.False(Engine.QuitRequested);
+
+            run.Play("click YesBtn");
+            Assert.True(Engine.QuitRequested);
+            // The headphones notice shows again on the next start.
+            Assert.Equal(0, PlayerPrefs.GetInt("PlayHeadphoneNotice"));
+        }
+
+        [Fact]
+        public void ASecondCancelClosesTheExitPopupAndTheGameGoesOn()
+        {
+            using var run = new GameRun();
+            ToGuestMenu(run);
+
+            var menu = run.Play("press Cancel", "wait 1", "press Cancel", "wait 1.5", "screen");
+
+            Assert.DoesNotContain("ExitMsg", menu);
+            Assert.Contains("ExitText: EXIT", menu);
+            Assert.False(Engine.QuitRequested);
+        }
+
+        #endregion
+
+        #region Parse
+
+        [Fact]
+        public void StringToFloatReadsADecimalPointOrCommaInAnyCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+                Assert.Equal(1.5f, Parse.StringToFloat("1.5"));
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+                Assert.Equal(1.5f, Parse.StringToFloat("1.5"));
+                Assert.Equal(1.5f, Parse.StringToFloat("1,5"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        #endregion
+
+        #region Helpers
+
+        //A closed local port: every request to the score server fails at once, so the guest box shows
+        private static void Offline()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        //Skips the logo and the notice of a first start and enters as a guest
+        private static void ToGuestMenu(GameRun run)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1");
+        }
+
+        #endregion
+    }
+}

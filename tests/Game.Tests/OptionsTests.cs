@@ -1,0 +1,333 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using core;
+using DarkTonic.MasterAudio;
+using Game.UI;
+using Menus;
+using System.Collections.Generic;
+using System.Text.Json;
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs J7 (options: language, volume, fullscreen, settings.json) and J8 (controls remap),
+    /// played from scene 0 through the main menu's options as a guest without a connection.
+    /// </summary>
+    public class OptionsTests : IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public OptionsTests()
+        {
+            // A closed local port: the menu is reached as a guest, with no server.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+
+        #region J7 Options
+
+        [Fact]
+        public void J7_SpanishRetextsTheMenuAtOnceIsSavedAndTheNextStartIsInSpanish()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToOptions(run);
+
+                var screen = run.Play("click LanguageMobileDropdown", "click Item 1: Spanish", "screen");
+
+                Assert.Contains("OptionsBtnText: OPCIONES", screen);
+                Assert.Contains("SettingsTitle: AJUSTES", screen);
+                Assert.Contains("OptionsBackText: VOLVER", screen);
+                Assert.Equal(1, Settings(dataPath).GetProperty("Language").GetInt32());
+                Assert.DoesNotContain("Error:", run.Output);
+            }
+
+            using var next = new GameRun(dataPath);
+            var menu = next.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "screen");
+            Assert.Contains("PlayBtnText: JUGAR", menu);
+            Assert.Contains("Username: INVITADO", menu);
+            Assert.Equal(1, GameObject.Find("_gamemanager").GetComponent<GameManager>().CurrentActiveLanguage);
+        }
+
+        [Fact]
+        public void J7_VolumeStepsReachAudioManagerAndTheSoundsAndLastToTheNextStart()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToOptions(run);
+                var audioManager = GameObject.Find("_gamemanager").GetComponent<AudioManager>();
+
+                // The pointer over the music row chooses it; left and right move it by a tenth.
+                run.Play("tap", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
+                Assert.Equal(0.8f, audioManager.MusicVolume, 3);
+                Assert.Equal(0.8f, GameObject.Find("MusicSlider").GetComponent<Slider>().value, 3);
+
+                // The pointer first shows again (keys hid it), then comes over the effects row.
+                run.Play("tap 100 100", "tap 960 324", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
+                Assert.Equal(0.7f, audioManager.SfxVolume, 3);
+                Assert.Equal(0.8f, audioManager.MusicVolume, 3);
+
+                // A sound played after the change plays at that volume.
+                run.Play("click ApplyOptionsBtn", "wait 0.1");
+                Assert.Equal(0.7f, SoundVolume("Option_Click"), 3);
+                Assert.DoesNotContain("Error:", run.Output);
+            }
+
+            using var next = new GameRun(dataPath);
+            next.Play("wait 0.5");
+            Assert.Equal(0.8f, GameObject.Find("_gamemanager").GetComponent<AudioManager>().MusicVolume, 3);
+            Assert.Equal(0.7f, GameObject.Find("_gamemanager").GetComponent<AudioManager>().SfxVolume, 3);
+        }
+
+        [Fact]
+        public void VolumeStopsAtOneAndAtZero()
+        {
+            using var run = new GameRun();
+            ToOptions(run);
+            var audioManager = GameObject.Find("_gamemanager").GetComponent<AudioManager>();
+
+            run.Play("tap", "press MenuRight", "wait 0.1", "press MenuRight", "wait 0.1");
+            Assert.Equal(1f, audioManager.MusicVolume);
+
+            for (var i = 0; i < 12; i++)
+            {
+                run.Play("press MenuLeft", "wait 0.1");
+            }
+
+            Assert.Equal(0f, audioManager.MusicVolume);
+        }
+
+        [Fact]
+        public void J7_FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToOptions(run);
+                Assert.True(GameObject.Find("FullscreenToggle").GetComponent<Toggle>().isOn);
+
+                run.Play("click FullscreenBtn", "wait 0.1");
+
+                var settings = Settings(dataPath);
+                Assert.False(settings.GetProperty("Fullscreen").GetBoolean());
+                // The touch build keeps the stored screen size.
+                Assert.Equal(1920, settings.GetProperty("Width").GetInt32());
+                Assert.False(Screen.fullScreen);
+            }
+
+            using var next = new GameRun(dataPath);
+            next.Play("wait 0.5");
+            Assert.False(Screen.fullScreen);
+            Assert.False(GameObject.Find("Referencer").GetComponent<ObjectReference>().FullscrenToggle.isOn);
+        }
+
+        [Fact]
+        public void EveryLanguageFileHasEveryEnglishKeyFilled()
+        {
+            var folder = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            var english = Strings(Path.Combine(folder, "English.json")).Keys.OrderBy(k => k).ToArray();
+
+            Assert.Equal(11, core.configs.Languages.AllLanguages.Count);
+            foreach (var language in core.configs.Languages.AllLanguages)
+            {
+                var strings = Strings(Path.Combine(folder, language + ".json"));
+                Assert.Equal(english, strings.Keys.OrderBy(k => k).ToArray());
+                Assert.All(strings, s => Assert.False(string.IsNullOrWhiteSpace(s.Value), language + " " + s.Key));
+            }
+        }
+
+        [Fact]
+        public void EachLanguageLoadsItsOwnFileAndFont()
+        {
+            using var run = new GameRun();
+            ToOptions(run);
+            var reader = UnityEngine.Object.FindObjectOfType<LocalizationReader>();
+            var gameManager = GameObject.Find("_gamemanager").GetComponent<GameManager>();
+            var title = GameObject.Find("SettingsTitle").GetComponent<TextMeshProUGUI>();
+
+            for (var i = 0; i < core.configs.Languages.AllLanguages.Count; i++)
+            {
+                UnityEngine.Object.FindObjectOfType<PlayerSettingsController>().ChangeLanguage(i);
+                Assert.Equal(core.configs.Languages.AllLanguages[i] + ".json", reader.FileName);
+                Assert.Equal(LocalizationManager.DictionaryLanguages["settings"], title.text);
+            }
+
+            // Cyrillic for 5 and 9, Chinese-Japanese for 6 and 7, Korean for 8, Latin otherwise.
+            Assert.Same(gameManager.LatinFont, FontFor(1));
+            Assert.Same(gameManager.CyrillicFont, FontFor(5));
+            Assert.Same(gameManager.ChiJapFont, FontFor(7));
+            Assert.Same(gameManager.KorFont, FontFor(8));
+            Assert.Same(gameManager.CyrillicFont, FontFor(9));
+        }
+
+        #endregion
+
+        #region J8 Controls remap
+
+        [Fact]
+        public void J8_TheNextKeyBecomesTheBindingTheDuplicateSwapsAndApplyKeepsIt()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                ToControls(run);
+                Assert.Equal("Space", Text("MainAttackBtn", "KeyText"));
+
+                run.Play("click MainAttackBtn", "wait 0.1", "key X", "wait 0.6");
+
+                Assert.Equal(KeyCode.X, Binding(0));
+                Assert.Equal(KeyCode.Space, Binding(11));
+                Assert.Equal("X", Text("MainAttackBtn", "KeyText"));
+                Assert.Equal("x", Glyph("MainAttackBtn"));
+                Assert.Equal("space", Glyph("DualAttackBtn"));
+                Assert.True(GameObject.Find("ControlsApplyBtn").GetComponent<Button>().interactable);
+
+                run.Play("click ControlsApplyBtn", "wait 0.1");
+                Assert.False(GameObject.Find("ControlsApplyBtn").GetComponent<Button>().interactable);
+                Assert.DoesNotContain("Error:", run.Output);
+            }
+
+            using var next = new GameRun(dataPath);
+            next.Play("wait 0.5");
+            Assert.Equal(KeyCode.X, Binding(0));
+            Assert.Equal(KeyCode.Space, Binding(11));
+        }
+
+        [Fact]
+        public void J8_ResetBringsTheBindingsAndGlyphsBack()
+        {
+            using var run = new GameRun();
+            ToControls(run);
+
+            run.Play("click PauseMapBtn", "wait 0.1", "key X", "wait 0.6");
+            Assert.Equal(KeyCode.X, Binding(3));
+            Assert.Equal(KeyCode.P, Binding(11));
+            // A swap is still a pending change: Apply stays on.
+            Assert.True(GameObject.Find("ControlsApplyBtn").GetComponent<Button>().interactable);
+
+            run.Play("click ControlsResetBtn", "wait 0.1");
+
+            Assert.Equal(KeyCode.P, Binding(3));
+            Assert.Equal(KeyCode.X, Binding(11));
+            Assert.Equal("P", Text("PauseMapBtn", "KeyText"));
+            Assert.Equal("p", Glyph("PauseMapBtn"));
+            Assert.Equal("x", Glyph("DualAttackBtn"));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void BackClosesTheControlsPanelButIsTakenAsTheKeyWhileListening()
+        {
+            using var run = new GameRun();
+            ToControls(run);
+
+            run.Play("click DualAttackBtn", "wait 0.1", "key Escape", "wait 0.6");
+            Assert.Equal(KeyCode.Escape, Binding(11));
+            Assert.True(GameObject.Find("ControlsPanel") != null);
+
+            run.Play("click ControlsBackBtn", "wait 0.5");
+            Assert.Null(GameObject.Find("ControlsPanel"));
+            Assert.True(GameObject.Find("DesktopOptionsWindow").activeSelf);
+        }
+
+        #endregion
+
+        #region Helpers
+
+        //Skips the logo and the notice, enters as a guest and opens the options
+        private static void ToOptions(GameRun run)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1", "click OptionsBtn", "wait 0.5");
+        }
+
+        //The desktop options window (the one SelectOptionsWindow opens off touch), then its
+        //controls panel
+        private static void ToControls(GameRun run)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1");
+            UnityEngine.Object.FindObjectOfType<OptionsManager>().OpenWindow();
+            run.Play("wait 0.5", "click ControlsBtn", "wait 0.5");
+        }
+
+        private static JsonElement Settings(string dataPath)
+        {
+            return JsonDocument.Parse(File.ReadAllText(Path.Combine(dataPath, "settings.json"))).RootElement;
+        }
+
+        //Every text of a language file by its path (MyStrings.languages.english, ...)
+        private static Dictionary<string, string> Strings(string file)
+        {
+            var strings = new Dictionary<string, string>();
+            Collect(JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("MyStrings"), "", strings);
+            return strings;
+        }
+
+        private static void Collect(JsonElement element, string path, Dictionary<string, string> strings)
+        {
+            foreach (var property in element.EnumerateObject())
+            {
+                if (property.Value.ValueKind == JsonValueKind.Object)
+                {
+                    Collect(property.Value, path + property.Name + ".", strings);
+                }
+                else
+                {
+                    strings[path + property.Name] = property.Value.GetString();
+                }
+            }
+        }
+
+        private static float SoundVolume(string group)
+        {
+            return GameObject.Find("MasterAudio").transform.Find(group).GetComponentInChildren<AudioSource>().volume;
+        }
+
+        private static TMP_FontAsset FontFor(int language)
+        {
+            UnityEngine.Object.FindObjectOfType<PlayerSettingsController>().ChangeLanguage(language);
+            return GameObject.Find("SettingsTitle").GetComponent<TextMeshProUGUI>().font;
+        }
+
+        private static KeyCode Binding(int actionId)
+        {
+            return ReInput.players.GetPlayer(0).controllers.maps
+                .GetFirstButtonMapWithAction(ControllerType.Keyboard, actionId, true).keyCode;
+        }
+
+        private static string Text(string button, string child)
+        {
+            return GameObject.Find(button).transform.Find(child).GetComponent<TextMeshProUGUI>().text;
+        }
+
+        private static string Glyph(string button)
+        {
+            return GameObject.Find(button).transform.Find("KeySprite").GetComponent<Image>().sprite.name;
+        }
+
+        #endregion
+    }
+}

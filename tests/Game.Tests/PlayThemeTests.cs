@@ -1,0 +1,322 @@
+using System;
+using System.Linq;
+using core.configs;
+using Player;
+using Radar;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Playing theme 0 in SonarScene (J11), game over and retry (J12) and pause (J16), then the
+    /// rules they rest on. Theme 0's chart: countdown in the first spin, plain notes from the
+    /// second (4 s a spin at 240 BPM).
+    /// </summary>
+    public class PlayThemeTests
+    {
+        /// <summary>
+        /// From the start to SonarScene as Play leads there for a synched player who has done the
+        /// tutorial, with the theme selector off: theme 0 in Default mode.
+        /// </summary>
+        private static GameManager StartTheme(GameRun run, int theme = 0)
+        {
+            run.Play("wait 3");
+            var gameManager = Object.FindObjectOfType<GameManager>();
+            gameManager.SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", theme);
+            gameManager.RestartGame();
+            SceneManager.LoadScene("SonarScene");
+            run.Play("wait 0.1");
+            return gameManager;
+        }
+
+        /// <summary>Runs the game in short steps until the condition holds (or the time is up).</summary>
+        private static void WaitUntil(GameRun run, Func<bool> condition, float seconds)
+        {
+            for (var waited = 0f; waited < seconds && !condition(); waited += 0.02f)
+            {
+                run.Play("wait 0.02");
+            }
+
+            Assert.True(condition(), "waited " + seconds + " s");
+        }
+
+        /// <summary>
+        /// Waits for the line to reach a note (the first that meets the filter), then taps once
+        /// the line's aim point is across the note's centre (perfect) or at once, while the line
+        /// only touches the note's edge (good). Grades compare the x of the two points.
+        /// </summary>
+        private static Enemies.EnemyBehavior TapNote(GameRun run, bool onCentre, string command = "tap",
+            Predicate<Enemies.EnemyBehavior> filter = null)
+        {
+            var detector = Object.FindObjectOfType<MetronomeDetector>();
+            float Offset(Enemies.EnemyBehavior e) => Mathf.Abs(Mathf.Abs(detector.GetCollidingAimPoint(e).x) -
+                                                               Mathf.Abs(e.BeatCollider.bounds.center.x));
+            bool Ready(Enemies.EnemyBehavior e) => (filter == null || filter(e)) &&
+                                                   (onCentre ? Offset(e) < 0.05f : Offset(e) > 0.1f);
+            WaitUntil(run, () => detector.CollidingBeats.Exists(Ready), 20);
+            var note = detector.CollidingBeats.Find(Ready);
+            run.Play(command, "wait 0.1");
+            return note;
+        }
+
+        [Fact]
+        public void TheCountdownShowsAndATapOnTheLineDestroysTheNoteForPoints()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+
+            Assert.Contains("Countdown: 3", run.Play("wait 2.5", "screen"));
+
+            // Tapped with the line on the note's centre: a perfect hit in the outer ring.
+            var note = TapNote(run, true);
+
+            Assert.True(note.InPool || note.IsDead);
+            Assert.Equal(10, Object.FindObjectOfType<PlayerManager>().Score);
+            Assert.Contains("ScoreValue: 10", run.Play("screen"));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void WithNoTapsTheShieldTakesTheFirstNoteTheNextEndsTheRunAndRetryPlaysAgain()
+        {
+            using var run = new GameRun();
+            var gameManager = StartTheme(run);
+
+            WaitUntil(run, () => Shields.GetShieldStatus() == 0, 40);
+            run.Play("wait 1.1");
+            Assert.False(gameManager.GameHasEnded);
+            Assert.Contains("ShieldTag: x0", run.Play("screen"));
+
+            WaitUntil(run, () => gameManager.GameHasEnded, 20);
+            var screen = run.Play("wait 3", "screen");
+            Assert.Contains("GameOverTitle: GAME OVER", screen);
+            Assert.Contains("ScoreValueGameOver: " + core.utilities.TextUtils.GetScoreText("0"), screen);
+
+            var retried = run.Play("click RetryButton", "wait 3", "screen");
+            Assert.Contains("Loaded scene SonarScene", retried);
+            Assert.DoesNotContain("GAME OVER", retried.Substring(retried.LastIndexOf("Loaded scene SonarScene")));
+            Assert.False(gameManager.GameHasEnded);
+            Assert.Contains("ShieldTag: x1", retried);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ThePauseButtonStopsTimeAndResumeGoesOn()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            run.Play("wait 4");
+            var compass = GameObject.Find("Compass").transform;
+
+            run.Play("click PauseButton", "wait 1");
+            var angle = compass.eulerAngles.z;
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("ResumeLabel: Resume", run.Play("wait 2", "screen"));
+            Assert.Equal(angle, compass.eulerAngles.z);
+
+            run.Play("click ResumeButton", "wait 1");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.DoesNotContain("ResumeLabel", run.Play("wait 1", "screen"));
+            Assert.NotEqual(angle, compass.eulerAngles.z);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ThePauseKeyClosesAPauseTheButtonOpened()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            run.Play("wait 4");
+
+            run.Play("click PauseButton", "wait 1", "press Pause", "wait 1");
+
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Object.FindObjectOfType<GameManager>().OnPause);
+        }
+
+        [Fact]
+        public void AnEarlyTapIsGoodAndTheInnerRingPaysLess()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var player = Object.FindObjectOfType<PlayerManager>();
+            var detector = Object.FindObjectOfType<MetronomeDetector>();
+
+            // The first note as the line touches it: good, 5 in the outer ring.
+            TapNote(run, false);
+            Assert.Equal(5, player.Score);
+
+            // A lap later the second spin's notes are one ring in: a perfect hit there is worth 8.
+            TapNote(run, true, "tap", e => e.Sector == 2);
+            Assert.Equal(13, player.Score);
+        }
+
+        [Fact]
+        public void ATapWithNoNoteOnTheLineBreaksTheSpree()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var scoreManager = Object.FindObjectOfType<ScoreManager>();
+            run.Play("wait 10");
+            for (var i = 0; i < 6; i++) scoreManager.AddBodyPerfectSpree();
+            Assert.True(scoreManager.OnSpree);
+
+            Assert.Contains("sound Miss_Note", run.Play("tap", "wait 0.1"));
+
+            Assert.False(scoreManager.OnSpree);
+            Assert.Equal(0, scoreManager.PerfectSpree);
+        }
+
+        [Fact]
+        public void SpreeMultipliersComeAt24And49And99AndA100SpreeAddsAShield()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            run.Play("wait 10");
+            var scoreManager = Object.FindObjectOfType<ScoreManager>();
+            var player = Object.FindObjectOfType<PlayerManager>();
+
+            // Spree hits past the minimum of 4: the chain's total (5, 6, ...) is added each time.
+            for (var i = 0; i < 5; i++) scoreManager.AddBodyPerfectSpree();
+            Assert.Equal(5, player.Score);
+
+            // Total 23 and 24: plain, then x2 of the chain's added count.
+            while (scoreManager.AddedSpreeScore + scoreManager.SpreeMinimum < 23) scoreManager.AddBodyPerfectSpree();
+            var before = player.Score;
+            scoreManager.AddBodyPerfectSpree();
+            Assert.Equal(before + 24, player.Score);
+            before = player.Score;
+            var added = scoreManager.AddedSpreeScore;
+            scoreManager.AddBodyPerfectSpree();
+            Assert.Equal(before + 2 * added, player.Score);
+            Assert.Contains("SpreeMultiplierValue: x2", run.Play("screen"));
+
+            while (scoreManager.AddedSpreeScore + scoreManager.SpreeMinimum < 49) scoreManager.AddBodyPerfectSpree();
+            scoreManager.AddBodyPerfectSpree();
+            Assert.Contains("SpreeMultiplierValue: x3", run.Play("screen"));
+
+            while (scoreManager.AddedSpreeScore + scoreManager.SpreeMinimum < 99) scoreManager.AddBodyPerfectSpree();
+            Assert.Equal(1, Shields.CurrentShields);
+            scoreManager.AddBodyPerfectSpree();
+            var screen = run.Play("screen");
+            Assert.Contains("SpreeMultiplierValue: x4", screen);
+            Assert.Equal(2, Shields.CurrentShields);
+            Assert.Contains("ShieldTag: x2", screen);
+        }
+
+        [Fact]
+        public void AHoldTakenAtItsHeadScoresItsBodyAndLeavesTheTailAlone()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var player = Object.FindObjectOfType<PlayerManager>();
+            var scoreManager = Object.FindObjectOfType<ScoreManager>();
+
+            var head = TapNote(run, true, "down", e => e.EnemyBTag == "head");
+            var container = head.transform.parent;
+            var tail = container.GetChild(3).GetComponent<Enemies.EnemyBehavior>();
+            Assert.Equal(10, player.Score);
+
+            // Held, the line eats the arc: at its last points the arc bursts, its body leaving the
+            // line adds to the spree and scores EnemyBBodiesScore (5) a sector (3); the head and
+            // bodies go back to the pool.
+            run.Play("wait 0.5");
+            Assert.Equal(25, player.Score);
+            Assert.Equal(2, scoreManager.PerfectSpree);
+            Assert.Same(tail.transform, container.GetChild(0));
+            Assert.Equal(1, container.childCount);
+
+            // Let go, the tail is left on the radar as a single note.
+            run.Play("up", "wait 1.5");
+            Assert.False(tail.InPool);
+            Assert.Equal("BeatA", tail.EnemyType);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ThePayloadsOfTheChartPickTheKindsOfNotes()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
+
+            // The third spin (beats 32 to 48, 8 to 12 s): a hold, a D100, an int 100 and a -100.
+            run.Play("wait 9.5");
+            Enemies.EnemyBehavior At(float time) => generation.BeatsInRadar.Find(e => e.EnemyTime == time);
+
+            var head = At(8.5f);
+            Assert.Equal("head", head.EnemyBTag);
+            var container = head.transform.parent;
+            Assert.Equal("EnemyBContainer(Clone)", container.name);
+            Assert.Equal(new[] { "head", "body", "body", "tail" },
+                new[] { 0, 1, 2, 3 }.Select(i => container.GetChild(i).GetComponent<Enemies.EnemyBehavior>().EnemyBTag));
+            Assert.NotNull(container.GetChild(4).GetComponent<LineRenderer>());
+            Assert.Same(container.GetChild(3).gameObject, head.TailSibling);
+
+            Assert.Equal("BeatD", At(10.25f).EnemyType);
+            Assert.Equal(2, At(10.25f).EnemyDLife);
+            Assert.Equal("BeatA", At(10.75f).EnemyType);
+            Assert.Equal("BeatB", At(11.25f).EnemyType);
+            Assert.Equal("", At(11.25f).EnemyBTag);
+        }
+
+        [Fact]
+        public void ASpeedChangeTakesTheNotesBackToThePool()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
+            run.Play("wait 6");
+            Assert.NotEmpty(generation.BeatsInRadar);
+
+            core.EventDispatcher.OnSpeedChange(1f);
+            run.Play("wait 1");
+
+            Assert.Empty(generation.BeatsInRadar);
+            Assert.Equal(40, generation.BeatsPool.Count);
+            Assert.All(generation.BeatsPool, e => Assert.True(e != null && e.InPool));
+
+            // The next spin's notes come from the pool again.
+            run.Play("wait 4.5");
+            Assert.NotEmpty(generation.BeatsInRadar);
+        }
+
+        [Fact]
+        public void ALaterThemePlaysItsOwnChart()
+        {
+            using var run = new GameRun();
+            StartTheme(run, 3);
+            var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
+
+            var output = run.Play("wait 5.5");
+
+            Assert.Contains("Starting song 3", output);
+            Assert.Equal("Theme4", SonicBloom.Koreo.Koreographer.Instance.GetKoreographyAtIndex(0).name);
+            Assert.Equal(new[] { 4.25f, 5.25f, 6.25f, 7.25f }, generation.BeatsInRadar.Select(e => e.EnemyTime));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ABombBurstsTheNotesOnTheRadarForPoints()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var player = Object.FindObjectOfType<PlayerManager>();
+            var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
+            run.Play("wait 6");
+            var notes = generation.BeatsInRadar.Count;
+            Assert.True(notes > 2);
+
+            // What the Master track's "bomb_" action does after showing the bomb.
+            Object.FindObjectOfType<GameManager>().ExplodeGenericBomb(false);
+            run.Play("wait 1");
+
+            Assert.Equal(notes * 10 + 50, player.Score);
+            Assert.Empty(generation.BeatsInRadar);
+        }
+    }
+}

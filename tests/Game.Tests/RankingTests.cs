@@ -1,0 +1,260 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using core.configs;
+using core.utilities;
+using Game.Leaderboards;
+using Player;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs J17 (the online ranking from the menu) and J18 (a run's scores uploaded to the score
+    /// server), against the score-server stand-in; the players on the server are signed up
+    /// through the game.
+    /// </summary>
+    public class RankingTests : IClassFixture<ScoreServerFixture>, IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly ScoreServerFixture _server;
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public RankingTests(ScoreServerFixture server)
+        {
+            _server = server;
+            Online();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+
+        #region J17 Ranking
+
+        [Fact]
+        public void J17_TheRankingShowsTheChartBestFirstWithThePlayerHighlighted()
+        {
+            SignUpAndPlay("J17Top", 900300);
+            SignUpAndPlay("J17Low", 900100);
+
+            using var run = new GameRun();
+            SignUp(run, "J17Me");
+            PlayThemeOne(run, 900200);
+
+            var ranking = run.Play("click RankingBtn", "wait 2", "screen");
+
+            Assert.Contains("Loaded scene Ranking", ranking);
+            var rows = Usernames(ranking);
+            Assert.Equal(new[] { "J17Top", "J17Me", "J17Low" }, rows.Take(3));
+            var header = Chart(1);
+            Assert.Equal("2", header.CurrentPlayerRank.text);
+            Assert.Equal(TextUtils.GetScoreNoFormat("900200"), header.CurrentPlayerHighscore.text);
+            var playerRow = Row("J17Me");
+            Assert.Equal(Colors.GetPlayersColor(1), playerRow.LabelUsername.color);
+            Assert.NotEqual(Colors.GetPlayersColor(1), Row("J17Top").LabelUsername.color);
+            Assert.Equal(Colors.GetPlayersColor(1), playerRow.LabelUsername.fontSharedMaterial.GetColor(ShaderUtilities.ID_GlowColor));
+
+            // Snap to user scrolls the chart's list so the player's row comes up.
+            var list = (RectTransform)playerRow.transform.parent;
+            var before = list.anchoredPosition;
+            run.Play("click SnapToUserBtn", "wait 0.5");
+            Assert.NotEqual(before, list.anchoredPosition);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void WithoutAConnectionTheRankingButtonShowsThePopupAndStays()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J17Offline");
+
+            Offline();
+            run.Play("click RankingBtn", "wait 1");
+
+            Assert.Equal("Check your internet connection", GameObject.Find("PopupMsg").GetComponent<TextMeshProUGUI>().text);
+            Assert.DoesNotContain("Loaded scene Ranking", run.Output);
+        }
+
+        [Fact]
+        public void AGuestIsSentToSignUpInsteadOfToTheRanking()
+        {
+            Offline();
+            using var run = new GameRun();
+            ToUsernameBox(run);
+            run.Play("click GuestBtn", "wait 1");
+
+            Online();
+            var box = run.Play("click RankingBtn", "wait 1", "screen");
+
+            Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
+            Assert.DoesNotContain("Loaded scene Ranking", run.Output);
+        }
+
+        [Fact]
+        public void TheModePlusChartShowsAtMostFiftyRowsAndNoneWithoutScore()
+        {
+            // Mode Plus scores need a Plus run; the rows are posted as the game posts a player.
+            for (var i = 1; i <= 55; i++)
+            {
+                AddPlayer("P50_" + i, i);
+            }
+
+            using var run = new GameRun();
+            SignUp(run, "P50Me");
+            PlayThemeOne(run, 10);
+
+            run.Play("click RankingBtn", "wait 2", "press MenuLeft", "wait 1");
+
+            var rows = UnityEngine.Object.FindObjectsOfType<LeaderboardEntry>().Where(e => e.transform.parent.name == "ContentPanel0").ToList();
+            Assert.Equal(50, rows.Count);
+            Assert.Equal("P50_55", rows.Single(r => r.Rank == 1).Username);
+            Assert.DoesNotContain(rows, r => r.Username == "P50Me");
+            Assert.Equal("P50Me", Chart(0).CurrentPlayerUsername.text);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        #endregion
+
+        #region J18 Score upload
+
+        [Fact]
+        public void J18_AGameOverPostsTheNewPlayerAndKeepsTheSecurityKey()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                SignUp(run, "J18New");
+
+                PlayThemeOne(run, 4321);
+
+                Assert.Contains("J18New;4321;", GetScore(1));
+                Assert.False(string.IsNullOrEmpty(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey));
+                Assert.Contains(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey, GetPlayer("J18New"));
+            }
+
+            using (var run = new GameRun(dataPath))
+            {
+                run.Play("wait 0.5", "tap", "wait 1");
+                Assert.Contains(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey, GetPlayer("J18New"));
+            }
+        }
+
+        [Fact]
+        public void ASecondRunUpdatesThePlayersRowRatherThanAddingOne()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J18Again");
+            PlayThemeOne(run, 1000);
+
+            PlayThemeOne(run, 2500);
+            var ranking = run.Play("click RankingBtn", "wait 2", "screen");
+
+            var chart = GetScore(1);
+            Assert.Contains("J18Again;2500;", chart);
+            Assert.Single(chart.Split(';'), field => field == "J18Again");
+            Assert.Single(Usernames(ranking), name => name == "J18Again");
+            Assert.Equal(TextUtils.GetScoreNoFormat("2500"), Row("J18Again").LabelHighscore.text);
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private void Online()
+        {
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + _server.Port);
+        }
+
+        //A closed local port: every request to the score server fails at once
+        private static void Offline()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        //Skips the logo and the notice of a first start
+        private static void ToUsernameBox(GameRun run)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1");
+        }
+
+        private static void SignUp(GameRun run, string username)
+        {
+            ToUsernameBox(run);
+            run.Play("type " + username, "click AcceptBtn", "wait 1");
+        }
+
+        //The end of a run of the first theme as the game hands it over: the mode and theme
+        //being played, the run's score, then the game-over check of the scores
+        private static void PlayThemeOne(GameRun run, int score)
+        {
+            UnityEngine.Object.FindObjectOfType<GameManager>().SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", 0);
+            UnityEngine.Object.FindObjectOfType<PlayerManager>().Score = score;
+            UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().CheckGameOverScores();
+            run.Play("wait 0.5");
+            UnityEngine.Object.FindObjectOfType<GameManager>().SetModeNotPlaying();
+        }
+
+        private static void SignUpAndPlay(string username, int score)
+        {
+            using var run = new GameRun();
+            SignUp(run, username);
+            PlayThemeOne(run, score);
+        }
+
+        //A player posted as PlayersInserter posts one, with a Mode Plus highscore
+        private string AddPlayer(string username, int highscore)
+        {
+            var themes = string.Concat(Enumerable.Range(1, 12).Select(i => $"&ScoreTheme{i}=0&StarTheme{i}=false"));
+            var hash = VarHelper.Md5Sum(username + highscore + Saves.SecretKey);
+            return Get($"AddNewPlayer.php?Username={username}&Score={highscore}{themes}&StarsPlus=0&LevelReached=1&SaveData=&ThemeData=&hash={hash}");
+        }
+
+        private string GetScore(int chart)
+        {
+            return Get("GetScore.php?LoadMode=" + chart);
+        }
+
+        private string GetPlayer(string username)
+        {
+            return Get("GetUsername.php?Username=" + username);
+        }
+
+        private string Get(string route)
+        {
+            using var client = new HttpClient();
+            return client.GetStringAsync($"http://127.0.0.1:{_server.Port}/{route}").Result;
+        }
+
+        //The names of the chart rows on the screen, top to bottom
+        private static string[] Usernames(string screen)
+        {
+            return screen.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("LabelUsername: "))
+                .Select(l => l.Substring("LabelUsername: ".Length)).ToArray();
+        }
+
+        private static LeaderboardEntry Row(string username)
+        {
+            return UnityEngine.Object.FindObjectsOfType<LeaderboardEntry>().Single(e => e.Username == username);
+        }
+
+        private static ServerLeaderboard Chart(int id)
+        {
+            return UnityEngine.Object.FindObjectsOfType<ServerLeaderboard>().Single(l => l.Id == id);
+        }
+
+        #endregion
+    }
+}

@@ -26,10 +26,11 @@ namespace Menus
             _shareSheet.Text = ShareMessage + scoreVal.text;
             _shareSheet.AttachScreenShot();
             NPBinding.UI.SetPopoverPointAtLastTouchPosition();
+            NPBinding.Sharing.ShowView(_shareSheet, FinishedSharing);
         }
 
         /// <summary>
-        /// Nothing in this class registers this as a callback.
+        /// Called by the share service when the sheet closes.
         /// </summary>
         private void FinishedSharing(eShareResult result)
         {

@@ -72,6 +72,7 @@ namespace SceneSetups
             objectReference.LoadingCanvas = loadingServerManager.gameObject;
             objectReference.LoadingServerManager = loadingServerManager;
             BuildOptions(canvas, objectReference);
+            BuildShare(canvas);
         }
 
         private static void BuildLogo(Transform canvas)

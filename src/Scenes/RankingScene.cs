@@ -25,9 +25,9 @@ namespace SceneSetups
     /// thirteen "Chart" pages, each with its header, its row list and its scroll selector), the
     /// chart selector "RankingSelector" with the chart names, "BackBtn", "SnapToUserBtn", the
     /// notification popup and the loading overlay. A page change raises OnCallChart, which loads
-    /// that page's chart. The Steam leaderboard tabs come later beside these.
+    /// that page's chart. The Steam leaderboard tabs sit beside these (RankingScene.Steam.cs).
     /// </summary>
-    internal static class RankingScene
+    internal static partial class RankingScene
     {
         private const int ChartsCount = 13;
 
@@ -85,6 +85,7 @@ namespace SceneSetups
             }
 
             var rankingSelector = BuildRankingSelector(canvas, scrollSnapRect, scrollControl);
+            BuildSteamLeaderboard(canvas);
 
             var backBtn = SelectableButton("BackBtn", canvas, () => loadScene.LoadNewScene("MainMenuScene"));
             Localized("BackText", backBtn.transform, "back");

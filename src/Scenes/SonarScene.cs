@@ -28,7 +28,7 @@ namespace SceneSetups
     /// prefabs, the HUD, the pause container, the game over screen and the black fade. The radar
     /// parts are static methods the Tutorial setup shares.
     /// </summary>
-    internal static class SonarScene
+    internal static partial class SonarScene
     {
         /// <summary>Themes 0 to 12 each have a chart, a music player and a playlist.</summary>
         public const int ThemeCount = 13;
@@ -46,7 +46,7 @@ namespace SceneSetups
         public static void Build()
         {
             var koreographer = BuildKoreographer(0);
-            var camera = BuildCamera();
+            BuildCamera();
             Node("EventSystem").AddComponent<EventSystem>();
 
             var referencer = Node("Referencer");
@@ -63,6 +63,7 @@ namespace SceneSetups
             BuildPause(objectReference, canvas.transform);
             BuildGameOver(objectReference, canvas.transform);
             BuildLoading(objectReference, canvas.transform);
+            BuildDebugMenu(canvas.transform);
 
             var blackBackground = Ui<Image>("BlackBackground", canvas.transform);
             blackBackground.color = new Color(0, 0, 0, 0);
@@ -77,7 +78,16 @@ namespace SceneSetups
             BuildTouchRegion(canvas.transform);
 
             radar.ThemeManager.Countdown = objectReference.HudView.transform.Find("Countdown").GetComponent<TextMeshProUGUI>();
-            camera.orthographicSize = 5f;
+
+            // The song's progress up to its last bomb, drawn by a shader's _Progress.
+            var progressBar = Node("ProgressBar");
+            var progress = progressBar.AddComponent<ProgressBarManager>();
+            progress.ProgressRenderer = progressBar.AddComponent<MeshRenderer>();
+            progress.ProgressRenderer.sharedMaterial = new Material(Shader.Find("Sprites/Default")) { name = "ProgressMaterial" };
+            progress.BackgroundRenderer = Node("ProgressBackground", progressBar.transform).AddComponent<MeshRenderer>();
+            progress.ClipController = radar.ClipController;
+            progress.NextTheme = radar.NextTheme;
+            progress.CompassModifier = radar.CompassModifier;
         }
 
         #region Shared with the Tutorial
@@ -119,6 +129,7 @@ namespace SceneSetups
             return Koreography.Load("charts/theme" + theme + ".json");
         }
 
+        /// <summary>The main camera (tagged MainCamera: the spree zoom and the progress bar read it).</summary>
         public static Camera BuildCamera()
         {
             var cameraObject = Node("Main Camera");
@@ -443,7 +454,6 @@ namespace SceneSetups
             enemyGeneration.TrackProbability = radar.TrackProbability;
             enemyGeneration.DistanceToRepositionInTime = 0.5f;
             objectReference.EnemiesHolder = holder;
-            radar.CompassMovement.RhythmEnemyController = radar.RhythmEnemyController;
 
             var collections = Node("SpriteCollections");
             enemyGeneration.BeatTypesSpriteCollections = new List<tk2dSpriteCollectionData>();

@@ -2,10 +2,12 @@ using System;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
+using core.configs;
 using core.utilities;
-using Demos;
+using Player;
 using StandIn;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
@@ -14,8 +16,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Jobs J19, J20 and J22: the credits from the options window, the idle demo video and the exit
-    /// popup, played from scene 0 through a guest's main menu; and the number parsing the debug
-    /// options rest on.
+    /// popup, played from scene 0 through a guest's main menu; J21: the debug menu in SonarScene;
+    /// and the number parsing its time scale rests on.
     /// </summary>
     public class CreditsVideoExitTests : IDisposable
     {
@@ -104,6 +106,41 @@ namespace Game.Tests
 
         #endregion
 
+        #region J21 Debug menu
+
+        [Fact]
+        public void J21_DebugAutoplayDestroysTheNotesWithoutInput()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+
+            var debug = run.Play("click DebugBtn", "click AutoPlayBtn", "click SongTimerBtn", "wait 9", "screen");
+
+            // The notes of the second spin are hit for points and none reaches the shield.
+            var scoreManager = UnityEngine.Object.FindObjectOfType<ScoreManager>();
+            Assert.True(scoreManager.TotalGoods + scoreManager.TotalPerfects >= 4);
+            Assert.Contains("ShieldTag: x1", debug);
+            Assert.Contains("SongTimerText: 0:8 / 0:30", debug);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void TheDebugPanelsTimeScaleIsAPercentageWithADecimalPointAndItsOtherSwitchesTakeEffect()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+
+            var panel = run.Play("click DebugBtn", "type 62.5", "click CollidersBtn", "click AddShieldsBtn", "screen");
+
+            Assert.Equal(0.625f, Time.timeScale);
+            Assert.True(GameObject.Find("ColliderDebugArea").activeSelf);
+            Assert.Contains("ShieldTag: x50", panel);
+            Assert.False(run.Play("click DebugBtn", "wait 0.1").Contains("Error:"));
+            Assert.Null(GameObject.Find("DebugPanel"));
+        }
+
+        #endregion
+
         #region J22 Exit
 
         [Fact]
@@ -169,6 +206,18 @@ namespace Game.Tests
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        //Theme 0 in SonarScene, as Play leads there for a synched player who has done the tutorial
+        private static void StartTheme(GameRun run)
+        {
+            run.Play("wait 3");
+            var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
+            gameManager.SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", 0);
+            gameManager.RestartGame();
+            SceneManager.LoadScene("SonarScene");
+            run.Play("wait 0.1");
         }
 
         //Skips the logo and the notice of a first start and enters as a guest

@@ -80,12 +80,13 @@ namespace Game.Tests
                 var audioManager = GameObject.Find("_gamemanager").GetComponent<AudioManager>();
 
                 // The pointer over the music row chooses it; left and right move it by a tenth.
-                run.Play("tap", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
+                PointAt(run, 540);
+                run.Play("press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
                 Assert.Equal(0.8f, audioManager.MusicVolume, 3);
                 Assert.Equal(0.8f, GameObject.Find("MusicSlider").GetComponent<Slider>().value, 3);
 
-                // The pointer first shows again (keys hid it), then comes over the effects row.
-                run.Play("tap 100 100", "tap 960 324", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
+                PointAt(run, 324);
+                run.Play("press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1", "press MenuLeft", "wait 0.1");
                 Assert.Equal(0.7f, audioManager.SfxVolume, 3);
                 Assert.Equal(0.8f, audioManager.MusicVolume, 3);
 
@@ -108,7 +109,8 @@ namespace Game.Tests
             ToOptions(run);
             var audioManager = GameObject.Find("_gamemanager").GetComponent<AudioManager>();
 
-            run.Play("tap", "press MenuRight", "wait 0.1", "press MenuRight", "wait 0.1");
+            PointAt(run, 540);
+            run.Play("press MenuRight", "wait 0.1", "press MenuRight", "wait 0.1");
             Assert.Equal(1f, audioManager.MusicVolume);
 
             for (var i = 0; i < 12; i++)
@@ -142,6 +144,21 @@ namespace Game.Tests
             next.Play("wait 0.5");
             Assert.False(Screen.fullScreen);
             Assert.False(GameObject.Find("Referencer").GetComponent<ObjectReference>().FullscrenToggle.isOn);
+        }
+
+        [Fact]
+        public void AResolutionPickedOnTheTouchBuildSavesTheSettingsButKeepsTheScreenSize()
+        {
+            using var run = new GameRun();
+            ToMenu(run);
+            UnityEngine.Object.FindObjectOfType<OptionsManager>().OpenWindow();
+
+            run.Play("wait 0.5", "click ResolutionDropdown", "click Item 0: 1280 x 720", "wait 0.1");
+
+            Assert.Equal("1280 x 720", UnityEngine.Object.FindObjectOfType<ScaleManager>().CurrentResolution);
+            Assert.Equal(1920, Settings(run.DataPath).GetProperty("Width").GetInt32());
+            Assert.Equal(1920, Screen.width);
+            Assert.DoesNotContain("Error:", run.Output);
         }
 
         [Fact]
@@ -258,17 +275,32 @@ namespace Game.Tests
 
         #region Helpers
 
-        //Skips the logo and the notice, enters as a guest and opens the options
+        //Skips the logo and the notice and enters as a guest
+        private static void ToMenu(GameRun run)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1");
+        }
+
+        //The menu, then the options window the touch menu opens
         private static void ToOptions(GameRun run)
         {
-            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1", "click OptionsBtn", "wait 0.5");
+            ToMenu(run);
+            run.Play("click OptionsBtn", "wait 0.5");
+        }
+
+        //Brings the pointer over the option row at that screen height, which chooses the row; a
+        //key first, as InputHandler's mouse detection (kept across runs) may hold on to the
+        //keyboard through taps alone
+        private static void PointAt(GameRun run, int y)
+        {
+            run.Play("key F1", "tap 100 100", "tap 960 " + y);
         }
 
         //The desktop options window (the one SelectOptionsWindow opens off touch), then its
         //controls panel
         private static void ToControls(GameRun run)
         {
-            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "click GuestBtn", "wait 1");
+            ToMenu(run);
             UnityEngine.Object.FindObjectOfType<OptionsManager>().OpenWindow();
             run.Play("wait 0.5", "click ControlsBtn", "wait 0.5");
         }

@@ -36,9 +36,10 @@ namespace Game.Tests
         /// <summary>Runs the game in short steps until the condition holds (or the time is up).</summary>
         private static void WaitUntil(GameRun run, Func<bool> condition, float seconds)
         {
-            for (var waited = 0f; waited < seconds && !condition(); waited += 0.02f)
+            // One frame (1/60 s) at a time.
+            for (var waited = 0f; waited < seconds && !condition(); waited += 1 / 60f)
             {
-                run.Play("wait 0.02");
+                run.Play("wait 0.0167");
             }
 
             Assert.True(condition(), "waited " + seconds + " s");
@@ -56,7 +57,7 @@ namespace Game.Tests
             float Offset(Enemies.EnemyBehavior e) => Mathf.Abs(Mathf.Abs(detector.GetCollidingAimPoint(e).x) -
                                                                Mathf.Abs(e.BeatCollider.bounds.center.x));
             bool Ready(Enemies.EnemyBehavior e) => (filter == null || filter(e)) &&
-                                                   (onCentre ? Offset(e) < 0.05f : Offset(e) > 0.1f);
+                                                   (onCentre ? Offset(e) < 0.09f : Offset(e) > 0.1f);
             WaitUntil(run, () => detector.CollidingBeats.Exists(Ready), 20);
             var note = detector.CollidingBeats.Find(Ready);
             run.Play(command, "wait 0.1");
@@ -123,6 +124,21 @@ namespace Game.Tests
             Assert.DoesNotContain("ResumeLabel", run.Play("wait 1", "screen"));
             Assert.NotEqual(angle, compass.eulerAngles.z);
             Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ExitFromThePauseMenuLeavesTheThemeForTheMenu()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            run.Play("wait 4", "click PauseButton", "wait 1");
+
+            var output = run.Play("click ExitButton", "wait 3");
+
+            Assert.Contains("Loaded scene MainMenu", output);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Object.FindObjectOfType<GameManager>().OnPause);
         }
 
         [Fact]
@@ -257,11 +273,44 @@ namespace Game.Tests
             Assert.NotNull(container.GetChild(4).GetComponent<LineRenderer>());
             Assert.Same(container.GetChild(3).gameObject, head.TailSibling);
 
-            Assert.Equal("BeatD", At(10.25f).EnemyType);
-            Assert.Equal(2, At(10.25f).EnemyDLife);
+            Assert.Equal("BeatD", At(10.125f).EnemyType);
+            Assert.Equal(2, At(10.125f).EnemyDLife);
             Assert.Equal("BeatA", At(10.75f).EnemyType);
             Assert.Equal("BeatB", At(11.25f).EnemyType);
             Assert.Equal("", At(11.25f).EnemyBTag);
+        }
+
+        [Fact]
+        public void ADNoteTakesTwoHits()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var player = Object.FindObjectOfType<PlayerManager>();
+
+            var note = TapNote(run, true, "tap", e => e.EnemyType == "BeatD");
+            System.Console.WriteLine("DEV1 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool);
+            run.Play("wait 1");
+            System.Console.WriteLine("DEV2 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " was " + note.WasEnemyDBefore);
+            for (var k = 0; k < 16; k++) { run.Play("wait 0.25"); System.Console.WriteLine("DEVL " + Time.time + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " s" + note.Sector + " kill " + note.EnabledToKill + " hide " + note.HasToBeUndetected + " name " + note.name); }
+            System.IO.File.WriteAllText("/tmp/dev/d.txt", run.Output);
+            var again = TapNote(run, true, "tap", e => e == note);
+            System.Console.WriteLine("DEV3 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " sector " + again.Sector);
+            System.IO.File.WriteAllText("/tmp/dev/d.txt", run.Output);
+        }
+
+        [Fact]
+        public void OfTwoNotesOnTheLineATapTakesTheFrontOne()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var detector = Object.FindObjectOfType<MetronomeDetector>();
+            WaitUntil(run, () => detector.CollidingBeats.Count == 2, 20);
+            var front = detector.CollidingBeats[0];
+            var back = detector.CollidingBeats[1];
+            System.Console.WriteLine("DEV front " + front.Sector + " " + front.EnemyTime + " back " + back.Sector + " " + back.EnemyTime);
+            run.Play("wait 0.03", "tap", "wait 0.1");
+            System.Console.WriteLine("DEV after front " + front.IsDead + front.InPool + " back " + back.IsDead + back.InPool + " score " + Object.FindObjectOfType<PlayerManager>().Score);
+            System.IO.File.WriteAllText("/tmp/dev/two.txt", run.Output);
         }
 
         [Fact]

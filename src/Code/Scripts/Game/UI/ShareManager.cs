@@ -49,7 +49,7 @@ namespace Code.Scripts.Game.UI
         public UIOptionSelectorBase PinInputFieldSelector;
         public UIOptionSelectorBase AcceptBtnSelector;
         public UIOptionSelectorBase BackBtnSelector;
-        public OptionsManager OptionsPanel;
+        public OptionsManagerAlt OptionsPanel;
         /// <summary>
         /// Flags 
         /// </summary>
@@ -347,9 +347,9 @@ namespace Code.Scripts.Game.UI
         {
             _objectReference.LoadingCanvas.SetActive(true);
             _objectReference.LoadingServerManager.ShowLoading();
-            // Reads the file for the first active resolution, so a capture must already be on
-            // disk. The image is sent as base64 in media_data.
-            string base64Image = System.Convert.ToBase64String(File.ReadAllBytes(_screenshotManager.m_Config.GetFirstActiveResolution().m_FileName));
+            // Reads the finished game's capture (GameManager.CaptureFinishedGame), so it must
+            // already be on disk. The image is sent as base64 in media_data.
+            string base64Image = System.Convert.ToBase64String(File.ReadAllBytes(_gameManager.LastCapturedImage));
             Dictionary<string, string> parameters = new Dictionary<string, string>() { { "media_data", base64Image } };
             StartCoroutine(Client.Post("media/upload", parameters, MediaUploadCallback));
         }
@@ -504,6 +504,7 @@ namespace Code.Scripts.Game.UI
             PlayerPrefs.SetInt("twitterAuthorized", 0);
             PlayerPrefs.SetString("twitterUser", "");
             _isAuthorizing = false;
+            _objectReference.LoadingServerManager.HideLoading();
         }
 
         public void ClearSaveFolder()

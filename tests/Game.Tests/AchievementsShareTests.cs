@@ -1,0 +1,171 @@
+using System;
+using System.Linq;
+using core.utilities;
+using Menus;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs J23 (achievements kept in PlayerPrefs at their thresholds), J24 (the Twitter link of
+    /// the options window) and J25 (the Steam leaderboard tabs of the Ranking scene, with no Steam
+    /// running), played from scene 0 against the score-server stand-in.
+    /// </summary>
+    public class AchievementsShareTests : IClassFixture<ScoreServerFixture>, IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public AchievementsShareTests(ScoreServerFixture server)
+        {
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + server.Port);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+
+        #region J23 Achievements
+
+        [Fact]
+        public void J23_EnteringTheRankingEarnsJustTheWayYouAreOnce()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J23Ach");
+
+            run.Play("click RankingBtn", "wait 2", "click BackBtn", "wait 2", "click RankingBtn", "wait 2");
+
+            Assert.Equal(2, run.Output.Split("Loaded scene Ranking").Length - 1);
+            Assert.Equal(1, PlayerPrefs.GetInt("JustTheWayYouAre"));
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void TheLastThemeIsTheSameIndexForItsFinishAndItsPlays()
+        {
+            using var run = new GameRun();
+
+            AchievementsManager.SetFinishedThemeAchievement(11);
+            AchievementsManager.AddThemePlays(11);
+
+            Assert.Equal(1, PlayerPrefs.GetInt("Eternal"));
+            Assert.Equal(1, PlayerPrefs.GetInt("EternalPlays"));
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+        }
+
+        [Fact]
+        public void AKillTierCountsOnceOnTheKillThatCrossesIt()
+        {
+            using var run = new GameRun();
+            PlayerPrefs.SetInt("DestroyEnemies", 97);
+
+            AchievementsManager.AddEnemyKills();
+            Assert.Equal(0, PlayerPrefs.GetInt("AllAchievements"));
+            AchievementsManager.AddEnemyKills();
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+            AchievementsManager.AddEnemyKills();
+
+            Assert.Equal(100, PlayerPrefs.GetInt("DestroyEnemies"));
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+        }
+
+        #endregion
+
+        #region J24 Share
+
+        [Fact]
+        public void J24_TheOptionsLinkTwitterWithAPinAndStayLinkedOnTheNextStart()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                SignUp(run, "J24Link");
+
+                var linking = run.Play("click OptionsBtn", "wait 1", "click TwitterBtn", "wait 1");
+                Assert.Contains("OpenURL https://api.twitter.com/oauth/authorize?oauth_token=", linking);
+                var linked = run.Play("type 7654321", "click PinAcceptBtn", "wait 2", "screen");
+
+                Assert.Contains("TwitterBtnTxt: UNLINK TWITTER: @user7654321", linked);
+                Assert.False(GameObject.Find("PinPopup")?.activeInHierarchy ?? false);
+                Assert.Equal(1, PlayerPrefs.GetInt("twitterAuthorized"));
+                Assert.DoesNotContain("Error:", run.Output);
+            }
+
+            using var next = new GameRun(dataPath);
+            var options = next.Play("wait 0.5", "tap", "wait 1", "click OptionsBtn", "wait 1", "screen");
+
+            Assert.Contains("TwitterBtnTxt: UNLINK TWITTER: @user7654321", options);
+            Assert.NotEqual("", PlayerPrefs.GetString("oauthToken"));
+            Assert.NotEqual("", PlayerPrefs.GetString("oauthTokenSecret"));
+        }
+
+        [Fact]
+        public void AShortPinIsRefusedUntilAFullOneIsTyped()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J24Short");
+            run.Play("click OptionsBtn", "wait 1", "click TwitterBtn", "wait 1");
+
+            run.Play("type 123", "click PinAcceptBtn", "wait 1");
+            Assert.Equal(1f, GameObject.Find("ErrorMsgPin").GetComponent<TextMeshProUGUI>().alpha, 2);
+            Assert.Equal(0, PlayerPrefs.GetInt("twitterAuthorized"));
+
+            run.Play("type 4567", "click PinAcceptBtn", "wait 2");
+            Assert.Equal(1, PlayerPrefs.GetInt("twitterAuthorized"));
+            Assert.Equal("user1234567", PlayerPrefs.GetString("twitterUser"));
+        }
+
+        [Fact]
+        public void UnlinkingInTheOptionsClearsTheAccountAndTheLoadingOverlay()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J24Unlink");
+            run.Play("click OptionsBtn", "wait 1", "click TwitterBtn", "wait 1", "type 1112223", "click PinAcceptBtn", "wait 2");
+
+            var unlinked = run.Play("click TwitterBtn", "wait 1", "screen");
+
+            Assert.Contains("TwitterBtnTxt: CONNECT TWITTER", unlinked);
+            Assert.Equal(0, PlayerPrefs.GetInt("twitterAuthorized"));
+            Assert.Equal(0f, GameObject.Find("LoadingBlack").GetComponent<Image>().color.a, 2);
+        }
+
+        #endregion
+
+        #region J25 Steam leaderboard tabs
+
+        [Fact]
+        public void J25_ATabOfTheSteamBoardLogsTheFailureWithNoSteamRunning()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J25Steam");
+            run.Play("click RankingBtn", "wait 2");
+
+            var fetched = run.Play("click FriendsTab", "wait 0.5");
+
+            Assert.Contains("Failed fecthing data: SteamworksNotInitialized", fetched);
+            Assert.Equal(0, GameObject.Find("SteamEntriesGrid").transform.childCount);
+            Assert.Equal(core.configs.Colors.Black, GameObject.Find("FriendsTab").GetComponent<UIButton>().defaultColor);
+            Assert.Equal(core.configs.Colors.GrayButton, GameObject.Find("GlobalTab").GetComponent<UIButton>().defaultColor);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        #endregion
+
+        #region Helpers
+
+        //Skips the logo and the notice of a first start, then signs up
+        private static void SignUp(GameRun run, string username)
+        {
+            run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "type " + username, "click AcceptBtn", "wait 1");
+        }
+
+        #endregion
+    }
+}

@@ -202,6 +202,10 @@ namespace Game
             EventDispatcher.BeatKilledEvent -= KilledBeat;
             EventDispatcher.BeatKilledDEvent -= KilledBeatD;
             EventDispatcher.BeatMovedEvent -= BeatMoved;
+
+            // However the tutorial is left (its end, the pause menu, the idle video), attack is
+            // on again for the next scene.
+            InputHandler.AttackEnabled = true;
         }
 
         /// <summary>

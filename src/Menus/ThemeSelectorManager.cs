@@ -235,7 +235,7 @@ namespace Menus
                 // unlocked theme. For example, with theme 5 just unlocked it opens on page 4, and
                 // CheckIfShowNewUnlockedTheme then lerps to the new page so the player sees the
                 // move.
-                ScrollSnapRect.startingPage = _lastUnlockedPage - 1;
+                ScrollSnapRect.startingPage = Mathf.Max(_lastUnlockedPage - 1, 0);
             }
             
             // The light colour list is indexed by page, so it needs an entry for every page the

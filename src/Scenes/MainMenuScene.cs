@@ -60,6 +60,7 @@ namespace SceneSetups
             BuildOptionsWindow(canvas);
             BuildExitPopup(canvas);
             BuildExtras(canvas);
+            BuildTutorialButton(canvas);
             BuildNotificationPopup(canvas);
             BuildRanking();
             var loadingServerManager = BuildLoading(canvas);
@@ -73,6 +74,7 @@ namespace SceneSetups
             objectReference.LoadingServerManager = loadingServerManager;
             BuildOptions(canvas, objectReference);
             BuildShare(canvas);
+            BuildThemes(canvas);
         }
 
         private static void BuildLogo(Transform canvas)
@@ -227,14 +229,14 @@ namespace SceneSetups
             var lineSelector = Ui<Image>("LineSelector", menuElements).gameObject.AddComponent<LineSelector>();
             _shower.LineSelector = lineSelector;
 
-            // Play, Mode Plus and Ranking lead to scenes of later jobs; their buttons are placed
-            // here for those jobs to wire.
-            var playBtn = MenuButton("PlayBtn", menuElements, "play", 0, () => { });
+            // Play opens the theme selector or starts the game; Mode Plus starts a Plus run (both
+            // in MainMenuScene.Themes.cs). Ranking is wired in MainMenuScene.Ranking.cs.
+            var playBtn = MenuButton("PlayBtn", menuElements, "play", 0, () => _themeSelector.CheckPlayOrSelector());
             _shower.PlayBtn = playBtn;
             lineSelector.PlayTxt = playBtn.transform;
             lineSelector.PlayTmp = playBtn.GetComponentInChildren<TextMeshProUGUI>(true);
 
-            var modeBtn = MenuButton("ModeBtn", menuElements, "mode", 1, () => { });
+            var modeBtn = MenuButton("ModeBtn", menuElements, "mode", 1, () => _playModePlus.StartModePlus());
             modeBtn.gameObject.SetActive(false);
             lineSelector.ModeTxt = modeBtn.transform;
             lineSelector.ModeTmp = modeBtn.GetComponentInChildren<TextMeshProUGUI>(true);

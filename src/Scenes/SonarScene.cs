@@ -64,6 +64,7 @@ namespace SceneSetups
             BuildGameOver(objectReference, canvas.transform);
             BuildLoading(objectReference, canvas.transform);
             BuildDebugMenu(canvas.transform);
+            BuildEnd(objectReference, canvas.transform, radar.NextTheme);
 
             var blackBackground = Ui<Image>("BlackBackground", canvas.transform);
             blackBackground.color = new Color(0, 0, 0, 0);
@@ -637,7 +638,7 @@ namespace SceneSetups
             pauseButton.AddComponent<PauseGame>();
         }
 
-        private static void BuildPause(ObjectReference objectReference, Transform canvas)
+        internal static void BuildPause(ObjectReference objectReference, Transform canvas)
         {
             var pauseMenu = UiNode("PauseMenu", canvas, false);
             objectReference.PauseMenu = pauseMenu;

@@ -136,6 +136,27 @@ namespace Game.Tests
             Assert.Equal(0f, GameObject.Find("LoadingBlack").GetComponent<Image>().color.a, 2);
         }
 
+        [Fact]
+        public void TheNativeShareButtonShowsTheSheetWithTheScoreAndItsResultComesBack()
+        {
+            using var run = new GameRun();
+            run.Play("wait 0.5");
+
+            // No scene holds ShareDialog yet: a share button as the inspector sets one up.
+            var score = new GameObject("ShareScore").AddComponent<TextMeshPro>();
+            score.text = "12345";
+            var button = new GameObject("NativeShareBtn");
+            button.AddComponent<Button>();
+            var dialog = button.AddComponent<ShareDialog>();
+            dialog.ShareMessage = "My score: ";
+            dialog.ScoreValue = score.gameObject;
+            var shared = run.Play("wait 0.1", "click NativeShareBtn");
+
+            Assert.Contains("text: My score: 12345", shared);
+            Assert.Contains("Share sheet attachment: screenshot", shared);
+            Assert.Contains("Finished sharing - CLOSED", shared);
+        }
+
         #endregion
 
         #region J25 Steam leaderboard tabs

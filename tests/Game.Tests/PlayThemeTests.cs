@@ -46,8 +46,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Waits for the line to reach a note (the first that meets the filter), then taps once
-        /// the line's aim point is across the note's centre (perfect) or at once, while the line
+        /// Waits for the line to reach a note (the first that meets the filter), then gives the
+        /// command while the line's aim point is across the note's centre (perfect) or while it
         /// only touches the note's edge (good). Grades compare the x of the two points.
         /// </summary>
         private static Enemies.EnemyBehavior TapNote(GameRun run, bool onCentre, string command = "tap",
@@ -160,7 +160,6 @@ namespace Game.Tests
             using var run = new GameRun();
             StartTheme(run);
             var player = Object.FindObjectOfType<PlayerManager>();
-            var detector = Object.FindObjectOfType<MetronomeDetector>();
 
             // The first note as the line touches it: good, 5 in the outer ring.
             TapNote(run, false);
@@ -234,15 +233,15 @@ namespace Game.Tests
 
             var head = TapNote(run, true, "down", e => e.EnemyBTag == "head");
             var container = head.transform.parent;
-            var tail = container.GetChild(3).GetComponent<Enemies.EnemyBehavior>();
+            var tail = container.GetChild(6).GetComponent<Enemies.EnemyBehavior>();
             Assert.Equal(10, player.Score);
 
-            // Held, the line eats the arc: at its last points the arc bursts, its body leaving the
-            // line adds to the spree and scores EnemyBBodiesScore (5) a sector (3); the head and
-            // bodies go back to the pool.
-            run.Play("wait 0.5");
-            Assert.Equal(25, player.Score);
-            Assert.Equal(2, scoreManager.PerfectSpree);
+            // Held, the line eats the arc: each body leaving the line adds to the spree and scores
+            // EnemyBBodiesScore (5) a sector (3); at its last points the arc bursts, and the head
+            // and the bodies left go back to the pool.
+            run.Play("wait 0.7");
+            Assert.Equal(10 + 3 * 15, player.Score);
+            Assert.Equal(4, scoreManager.PerfectSpree);
             Assert.Same(tail.transform, container.GetChild(0));
             Assert.Equal(1, container.childCount);
 
@@ -268,10 +267,10 @@ namespace Game.Tests
             Assert.Equal("head", head.EnemyBTag);
             var container = head.transform.parent;
             Assert.Equal("EnemyBContainer(Clone)", container.name);
-            Assert.Equal(new[] { "head", "body", "body", "tail" },
-                new[] { 0, 1, 2, 3 }.Select(i => container.GetChild(i).GetComponent<Enemies.EnemyBehavior>().EnemyBTag));
-            Assert.NotNull(container.GetChild(4).GetComponent<LineRenderer>());
-            Assert.Same(container.GetChild(3).gameObject, head.TailSibling);
+            Assert.Equal(new[] { "head", "body", "body", "body", "body", "body", "tail" },
+                Enumerable.Range(0, 7).Select(i => container.GetChild(i).GetComponent<Enemies.EnemyBehavior>().EnemyBTag));
+            Assert.NotNull(container.GetChild(7).GetComponent<LineRenderer>());
+            Assert.Same(container.GetChild(6).gameObject, head.TailSibling);
 
             Assert.Equal("BeatD", At(10.125f).EnemyType);
             Assert.Equal(2, At(10.125f).EnemyDLife);
@@ -281,36 +280,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADNoteTakesTwoHits()
-        {
-            using var run = new GameRun();
-            StartTheme(run);
-            var player = Object.FindObjectOfType<PlayerManager>();
-
-            var note = TapNote(run, true, "tap", e => e.EnemyType == "BeatD");
-            System.Console.WriteLine("DEV1 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool);
-            run.Play("wait 1");
-            System.Console.WriteLine("DEV2 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " was " + note.WasEnemyDBefore);
-            for (var k = 0; k < 16; k++) { run.Play("wait 0.25"); System.Console.WriteLine("DEVL " + Time.time + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " s" + note.Sector + " kill " + note.EnabledToKill + " hide " + note.HasToBeUndetected + " name " + note.name); }
-            System.IO.File.WriteAllText("/tmp/dev/d.txt", run.Output);
-            var again = TapNote(run, true, "tap", e => e == note);
-            System.Console.WriteLine("DEV3 " + player.Score + " " + note.EnemyType + " life " + note.EnemyDLife + " dead " + note.IsDead + " pool " + note.InPool + " sector " + again.Sector);
-            System.IO.File.WriteAllText("/tmp/dev/d.txt", run.Output);
-        }
-
-        [Fact]
         public void OfTwoNotesOnTheLineATapTakesTheFrontOne()
         {
             using var run = new GameRun();
             StartTheme(run);
             var detector = Object.FindObjectOfType<MetronomeDetector>();
+
+            // A second spin's note, one ring in, and a third spin's note at the same angle.
             WaitUntil(run, () => detector.CollidingBeats.Count == 2, 20);
             var front = detector.CollidingBeats[0];
             var back = detector.CollidingBeats[1];
-            System.Console.WriteLine("DEV front " + front.Sector + " " + front.EnemyTime + " back " + back.Sector + " " + back.EnemyTime);
+            Assert.Equal(2, front.Sector);
+            Assert.Equal(3, back.Sector);
+
             run.Play("wait 0.03", "tap", "wait 0.1");
-            System.Console.WriteLine("DEV after front " + front.IsDead + front.InPool + " back " + back.IsDead + back.InPool + " score " + Object.FindObjectOfType<PlayerManager>().Score);
-            System.IO.File.WriteAllText("/tmp/dev/two.txt", run.Output);
+
+            Assert.True(front.IsDead || front.InPool);
+            Assert.False(back.IsDead || back.InPool);
         }
 
         [Fact]

@@ -1,0 +1,241 @@
+using System;
+using System.IO;
+using core;
+using core.configs;
+using Enemies;
+using Menus;
+using Music;
+using Player;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The end of a theme (J13: recap, next theme unlocked, saved and started; the finished game
+    /// after the last theme), the theme selector (J14) and Mode Plus (J15), then the rules they
+    /// rest on. Theme 0's chart: unplayable at 26 s, endsong at 28 s; themes 1 to 11: unplayable
+    /// at 14 s, endsong at 16 s; theme 12: endgame at 16 s.
+    /// </summary>
+    public class ThemeEndTests
+    {
+        /// <summary>
+        /// A theme played in Default mode, straight into SonarScene as Play leads there for a
+        /// synched player who has done the tutorial; with autoplay on when asked.
+        /// </summary>
+        private static void StartTheme(GameRun run, int theme, bool autoPlay)
+        {
+            run.Play("wait 3");
+            var gameManager = Object.FindObjectOfType<GameManager>();
+            gameManager.SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", theme);
+            gameManager.RestartGame();
+            SceneManager.LoadScene("SonarScene");
+            run.Play("wait 0.1");
+            if (autoPlay) run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
+        }
+
+        /// <summary>Runs the game in steps of a tenth of a second until the condition holds.</summary>
+        private static void WaitUntil(GameRun run, Func<bool> condition, float seconds)
+        {
+            for (var waited = 0f; waited < seconds && !condition(); waited += 0.1f)
+            {
+                run.Play("wait 0.1");
+            }
+
+            Assert.True(condition(), "waited " + seconds + " s");
+        }
+
+        /// <summary>A guest at the menu, with a save that makes Play go straight to the game.</summary>
+        private static PlayerSaveManager GuestAtMenu(GameRun run, Action<PlayerSaveManager> save = null)
+        {
+            run.Play("wait 11", "click GuestBtn", "wait 1");
+            var saveManager = Object.FindObjectOfType<PlayerSaveManager>();
+            PlayerSaveManager.SaveSynchSetting(1);
+            saveManager.SaveFinishedTutorial(true);
+            save?.Invoke(saveManager);
+            return saveManager;
+        }
+
+        private static string Text(string name)
+        {
+            return GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
+        }
+
+        [Fact]
+        public void J13_ThemeZeroPlayedToItsEndShowsTheRecapThenUnlocksSavesAndStartsThemeOne()
+        {
+            using var run = new GameRun();
+            StartTheme(run, 0, true);
+
+            // The run's figures as they stand when the recap is taken.
+            int spawned = -1, perfects = 0, goods = 0, maxChain = 0;
+            EventDispatcher.Unplayable takeFigures = () =>
+            {
+                var scoreManager = Object.FindObjectOfType<ScoreManager>();
+                spawned = Object.FindObjectOfType<EnemyGeneration>().TotalEnemiesSpawned;
+                perfects = scoreManager.TotalPerfects;
+                goods = scoreManager.TotalGoods;
+                maxChain = scoreManager.MaxChain;
+            };
+            EventDispatcher.UnplayableEvent += takeFigures;
+            try
+            {
+                WaitUntil(run, () => spawned >= 0, 30);
+                run.Play("wait 0.1");
+            }
+            finally
+            {
+                EventDispatcher.UnplayableEvent -= takeFigures;
+            }
+
+            Assert.True(spawned > 0);
+            Assert.Equal(spawned.ToString(), Text("TotalEnemiesText"));
+            Assert.Equal(Mathf.RoundToInt((float)(perfects + goods) / spawned * 100) + "%", Text("TotalDestroyedText"));
+            Assert.Equal(perfects.ToString(), Text("TotalPerfectsText"));
+            Assert.Equal("+" + maxChain, Text("MaxChainText"));
+
+            var nextTheme = Object.FindObjectOfType<NextTheme>();
+            WaitUntil(run, () => nextTheme.ActiveSong == 1, 5);
+            var saveManager = Object.FindObjectOfType<PlayerSaveManager>();
+            Assert.Equal("110000000000", saveManager.GetUnlockedThemes());
+            Assert.True(saveManager.GetSelectorOn());
+            Assert.Equal(1, PlayerPrefs.GetInt("ShowUnlocked"));
+            Assert.Equal(1, PlayerPrefs.GetInt("ShowTheme"));
+            Assert.Equal(1, PlayerPrefs.GetInt("LevelOn"));
+
+            // Theme 1 starts on the next lap.
+            run.Play("wait 1");
+            Assert.Contains("--------- Starting song 1", run.Output);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void J13_TheLastThemesEndLeadsToTheFinishedGameScreenAndUnlocksModePlus()
+        {
+            using var run = new GameRun();
+            StartTheme(run, 11, true);
+            var saveManager = Object.FindObjectOfType<PlayerSaveManager>();
+
+            // Theme 11's end moves on to the final song, whose end finishes the game.
+            var nextTheme = Object.FindObjectOfType<NextTheme>();
+            WaitUntil(run, () => nextTheme.ActiveSong == 12, 20);
+            var gameManager = Object.FindObjectOfType<GameManager>();
+            WaitUntil(run, () => gameManager.OnFinishedGame, 25);
+            Assert.True(saveManager.GetPlusUnlocked());
+
+            WaitUntil(run, () => GameObject.Find("FinishedGameMenu") != null, 3);
+            run.Play("wait 4");
+            Assert.Equal(1, PlayerPrefs.GetInt("gameFinished"));
+            Assert.NotNull(GameObject.Find("NextButton"));
+            Assert.NotNull(GameObject.Find("Submarine"));
+            Assert.True(File.Exists(gameManager.LastCapturedImage));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void J14_TheSelectorShowsTheNewUnlockRefusesALockedThemeAndStartsAnUnlockedOne()
+        {
+            using var run = new GameRun();
+            // What the end of theme 0 leaves: theme 1 unlocked and new, the selector on.
+            GuestAtMenu(run, save =>
+            {
+                save.SaveUnlockedThemes("110000000000");
+                Object.FindObjectOfType<PlayerManager>().SetShowSelectorOn(true);
+                GameManager.SetNewUnlockedTheme(1);
+            });
+
+            var selector = Object.FindObjectOfType<ThemeSelectorManager>();
+            run.Play("click PlayBtn", "wait 3");
+            Assert.True(selector.ThemeSelectorScreen.activeSelf);
+            Assert.Equal(1, selector.ScrollSnapRect.CurrentPage);
+            Assert.Equal("lock_explode", selector.LockImg2.GetComponent<Animator>().CurrentStateName);
+            Assert.Equal(0, PlayerPrefs.GetInt("ShowUnlocked"));
+            Assert.True(selector.LockImg3.activeSelf);
+            Assert.False(selector.LockImg1.activeSelf);
+
+            // Theme 2 is locked: its padlock shakes and nothing starts.
+            var locked = run.Play("press MenuRight", "wait 0.5", "click PlayBtnSelector", "wait 0.1");
+            Assert.Contains("sound LockedSong", locked);
+            Assert.True(DG.Tweening.DOTween.IsTweening(selector.LockImg3.transform, true));
+
+            // Theme 1 starts.
+            var started = run.Play("press MenuLeft", "wait 0.5", "click PlayBtnSelector", "wait 3");
+            Assert.Equal(1, PlayerPrefs.GetInt("LevelOn"));
+            Assert.Contains("Loaded scene SonarScene", started);
+            Assert.Equal(1, Object.FindObjectOfType<NextTheme>().ActiveSong);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void J15_ModePlusStartsFromThemeZeroAndKeepsItsOwnScore()
+        {
+            string dataPath;
+            using (var run = new GameRun())
+            {
+                dataPath = run.DataPath;
+                // What the end of the game leaves: Plus unlocked, the game finished once.
+                GuestAtMenu(run, save => save.SavePlusUnlocked(true));
+                PlayerPrefs.SetInt("gameFinished", 1);
+                PlayerPrefs.SetInt("LevelOn", 5);
+            }
+
+            // The next start: the menu turns the glitch off and offers Mode Plus.
+            using var next = new GameRun(dataPath);
+            var menu = next.Play("wait 11", "screen", "wait 4");
+            Assert.Contains("PlayBtnText", menu);
+            Assert.Equal(2, PlayerPrefs.GetInt("gameFinished"));
+            var started = next.Play("click ModeBtn", "wait 3");
+            Assert.Contains("Loaded scene SonarScene", started);
+            var gameManager = Object.FindObjectOfType<GameManager>();
+            Assert.Equal("Plus", gameManager.GetModePlaying());
+            Assert.Equal(0, Object.FindObjectOfType<NextTheme>().ActiveSong);
+            next.Play("wait 2");
+            Assert.Equal(1f, GameObject.Find("PlusText").GetComponent<TMPro.TextMeshProUGUI>().alpha);
+
+            // Without a tap the notes reach the shield: the run's score goes to the Plus
+            // highscore, not to theme 0.
+            WaitUntil(next, () => gameManager.GameHasEnded, 30);
+            var score = Object.FindObjectOfType<PlayerManager>().Score;
+            Assert.Equal(score, ES3.Load(Saves.Keys.Highscore, Saves.SAVEDATA_FILE, -1));
+            Assert.Equal("1:0:false;", ES3.Load(Saves.Keys.ThemesInfo1, Saves.THEMES_FILE, "1:0:false;"));
+            Assert.DoesNotContain("Error:", next.Output);
+        }
+
+        [Fact]
+        public void AThemeWhoseNextIsUnlockedEndsOnTheFinishedSongScreenWithItsRecap()
+        {
+            using var run = new GameRun();
+            run.Play("wait 1");
+            Object.FindObjectOfType<PlayerSaveManager>().SaveUnlockedThemes("111000000000");
+            StartTheme(run, 1, true);
+
+            var gameManager = Object.FindObjectOfType<GameManager>();
+            WaitUntil(run, () => gameManager.OnFinishedSong, 20);
+            var screen = run.Play("wait 5", "screen");
+
+            Assert.Contains("ThemeNameFinishedSong: High Tide", screen);
+            Assert.Contains("TotalEnemiesText: ", screen);
+            Assert.Null(GameObject.Find("HudView"));
+            // The theme is not left: no theme is unlocked and no other one starts.
+            Assert.Equal(1, Object.FindObjectOfType<NextTheme>().ActiveSong);
+            Assert.Equal("111000000000", Object.FindObjectOfType<PlayerSaveManager>().GetUnlockedThemes());
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void TheRecapOfAThemeWhereNothingSpawnedShowsNoneDestroyed()
+        {
+            using var run = new GameRun();
+            StartTheme(run, 1, false);
+
+            EventDispatcher.OnUnplayable();
+            run.Play("wait 0.1");
+
+            Assert.Equal("0", Text("TotalEnemiesText"));
+            Assert.Equal("0%", Text("TotalDestroyedText"));
+        }
+    }
+}

@@ -78,8 +78,11 @@ namespace SceneSetups
             VolumeSlider("Music", window, "musicOpt", SliderControl.AudioType.MUSIC, optionsManager, 0f);
             VolumeSlider("Sfx", window, "sound", SliderControl.AudioType.SFX, optionsManager, -2f);
 
-            // The row's button flips the checkbox; the toggle itself takes no clicks of its own.
+            // The row's button flips the checkbox once the pointer has come over the row (a collider
+            // below the sliders); the toggle itself takes no clicks of its own.
             var fullscreenRow = OptionRow("FullscreenBtn", window, "fullscreen");
+            fullscreenRow.position = new Vector3(0f, -4f, 0f);
+            fullscreenRow.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
             var fullscreenToggle = Ui<Toggle>("FullscreenToggle", fullscreenRow);
             var toggleFullscreen = fullscreenToggle.gameObject.AddComponent<ToggleFullscreen>();
             toggleFullscreen.Selector = fullscreenRow.GetComponent<UIOptionSelectorBase>();

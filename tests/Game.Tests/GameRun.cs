@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using SceneSetups;
 using StandIn;
 
@@ -11,6 +13,16 @@ namespace Game.Tests
     /// </summary>
     internal sealed class GameRun : IDisposable
     {
+        /// <summary>
+        /// The game's process-wide switches (input, shields) as a new process has them: each start of
+        /// the game is a process of its own, while the tests make many starts in one.
+        /// </summary>
+        private static readonly (FieldInfo Field, object Value)[] FreshStatics = new[] { typeof(core.InputHandler), typeof(core.configs.Shields) }
+            .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(field => !field.IsLiteral && !field.IsInitOnly)
+            .Select(field => (field, field.GetValue(null)))
+            .ToArray();
+
         private readonly StringWriter _output = new StringWriter();
         private readonly TextWriter _previousOut = Console.Out;
 
@@ -18,6 +30,11 @@ namespace Game.Tests
         {
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Console.SetOut(_output);
+            foreach (var (field, value) in FreshStatics)
+            {
+                field.SetValue(null, value);
+            }
+
             Engine.Boot(BuildList.Scenes, DataPath);
         }
 

@@ -131,6 +131,7 @@ namespace Game.Tests
                 ToOptions(run);
                 Assert.True(GameObject.Find("FullscreenToggle").GetComponent<Toggle>().isOn);
 
+                PointAt(run, 108);
                 run.Play("click FullscreenBtn", "wait 0.1");
 
                 var settings = Settings(dataPath);

@@ -379,28 +379,6 @@ namespace SceneSetups
             return image;
         }
 
-        //A touchable button with its click sound
-        private static Button SelectableButton(string name, Transform parent, UnityAction onClick)
-        {
-            var button = Ui<Image>(name, parent).gameObject.AddComponent<Button>();
-            button.onClick.AddListener(onClick);
-
-            var soundEffect = button.gameObject.AddComponent<SoundEffect>();
-            soundEffect.EffectToLaunchOnHover = "";
-            soundEffect.EffectToLaunchOnClick = "Option_Click";
-            return button;
-        }
-
-        //The keyboard and pad selector of a button; touch leaves the button as it is on enable
-        private static T Selector<T>(Button button) where T : UIOptionSelectorBase
-        {
-            var selector = button.gameObject.AddComponent<T>();
-            selector.ThisButton = button;
-            selector.SoundEffect = button.GetComponent<SoundEffect>();
-            selector.IgnoreEnable = true;
-            return selector;
-        }
-
         //A main menu entry whose selection moves the line under its label
         private static Button MenuButton(string name, Transform parent, string key, int lineSelectorType, UnityAction onClick)
         {

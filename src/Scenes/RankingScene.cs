@@ -89,14 +89,14 @@ namespace SceneSetups
 
             var backBtn = SelectableButton("BackBtn", canvas, () => loadScene.LoadNewScene("MainMenuScene"));
             Localized("BackText", backBtn.transform, "back");
-            scrollControl.BackBtn = Selector(backBtn);
+            scrollControl.BackBtn = Selector<UIOptionSelectorBase>(backBtn);
             scrollControl.BackBtnSound = backBtn.GetComponent<SoundEffect>();
 
             var userBtn = SelectableButton("SnapToUserBtn", canvas, () => { });
             var snapToUser = userBtn.gameObject.AddComponent<SnapToUser>();
             userBtn.onClick.AddListener(snapToUser.SnapTo);
             Localized("SnapToUserText", userBtn.transform, "player");
-            scrollControl.UserBtn = Selector(userBtn);
+            scrollControl.UserBtn = Selector<UIOptionSelectorBase>(userBtn);
             scrollControl.UserBtnSound = userBtn.GetComponent<SoundEffect>();
             snapToUser.ScrollSnapRect = scrollSnapRect;
             snapToUser.ServerRankingPlus = serverLeaderboards[0];
@@ -312,28 +312,6 @@ namespace SceneSetups
         {
             image.color = new Color(1f, 1f, 1f, 0f);
             return image;
-        }
-
-        //A touchable button with its click sound
-        private static Button SelectableButton(string name, Transform parent, UnityAction onClick)
-        {
-            var button = Ui<Image>(name, parent).gameObject.AddComponent<Button>();
-            button.onClick.AddListener(onClick);
-
-            var soundEffect = button.gameObject.AddComponent<SoundEffect>();
-            soundEffect.EffectToLaunchOnHover = "";
-            soundEffect.EffectToLaunchOnClick = "Option_Click";
-            return button;
-        }
-
-        //The keyboard and pad selector of a button; touch leaves the button as it is on enable
-        private static UIOptionSelectorBase Selector(Button button)
-        {
-            var selector = button.gameObject.AddComponent<UIOptionSelectorBase>();
-            selector.ThisButton = button;
-            selector.SoundEffect = button.GetComponent<SoundEffect>();
-            selector.IgnoreEnable = true;
-            return selector;
         }
 
         #endregion

@@ -1,6 +1,10 @@
+using Audio_SFX;
+using Game.UI;
 using StandIn;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace SceneSetups
 {
@@ -97,6 +101,32 @@ namespace SceneSetups
         public static GameObject Template(GameObject template)
         {
             return Engine.Prefab(template);
+        }
+
+        /// <summary>
+        /// A touchable button with its click sound.
+        /// </summary>
+        public static Button SelectableButton(string name, Transform parent, UnityAction onClick)
+        {
+            var button = Ui<Image>(name, parent).gameObject.AddComponent<Button>();
+            button.onClick.AddListener(onClick);
+
+            var soundEffect = button.gameObject.AddComponent<SoundEffect>();
+            soundEffect.EffectToLaunchOnHover = "";
+            soundEffect.EffectToLaunchOnClick = "Option_Click";
+            return button;
+        }
+
+        /// <summary>
+        /// The keyboard and pad selector of a button; touch leaves the button as it is on enable.
+        /// </summary>
+        public static T Selector<T>(Button button) where T : UIOptionSelectorBase
+        {
+            var selector = button.gameObject.AddComponent<T>();
+            selector.ThisButton = button;
+            selector.SoundEffect = button.GetComponent<SoundEffect>();
+            selector.IgnoreEnable = true;
+            return selector;
         }
     }
 }

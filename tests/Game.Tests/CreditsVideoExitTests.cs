@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Net;
 using System.Net.Sockets;
 using core.configs;
 using core.utilities;
@@ -21,18 +20,16 @@ namespace Game.Tests
     /// </summary>
     public class CreditsVideoExitTests : IDisposable
     {
-        private const string HostMap = "GAME_HOST_MAP";
-
-        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+        private readonly ScoreHost _host = new ScoreHost();
 
         public CreditsVideoExitTests()
         {
-            Offline();
+            _host.Offline();
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+            _host.Dispose();
         }
 
         #region J19 Credits
@@ -198,15 +195,6 @@ namespace Game.Tests
 
         #region Helpers
 
-        //A closed local port: every request to the score server fails at once, so the guest box shows
-        private static void Offline()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
-        }
 
         //Theme 0 in SonarScene, as Play leads there for a synched player who has done the tutorial
         private static void StartTheme(GameRun run)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using core;
 using DarkTonic.MasterAudio;
@@ -23,23 +22,17 @@ namespace Game.Tests
     /// </summary>
     public class OptionsTests : IDisposable
     {
-        private const string HostMap = "GAME_HOST_MAP";
-
-        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+        private readonly ScoreHost _host = new ScoreHost();
 
         public OptionsTests()
         {
-            // A closed local port: the menu is reached as a guest, with no server.
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+            // No server: the menu is reached as a guest.
+            _host.Offline();
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+            _host.Dispose();
         }
 
         #region J7 Options

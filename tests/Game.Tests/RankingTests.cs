@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using core.configs;
@@ -20,20 +19,18 @@ namespace Game.Tests
     /// </summary>
     public class RankingTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
-        private const string HostMap = "GAME_HOST_MAP";
-
         private readonly ScoreServerFixture _server;
-        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+        private readonly ScoreHost _host = new ScoreHost();
 
         public RankingTests(ScoreServerFixture server)
         {
             _server = server;
-            Online();
+            _host.At(_server.Port);
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+            _host.Dispose();
         }
 
         #region J17 Ranking
@@ -75,7 +72,7 @@ namespace Game.Tests
             using var run = new GameRun();
             SignUp(run, "J17Offline");
 
-            Offline();
+            _host.Offline();
             run.Play("click RankingBtn", "wait 1");
 
             Assert.Equal("Check your internet connection", GameObject.Find("PopupMsg").GetComponent<TextMeshProUGUI>().text);
@@ -85,12 +82,12 @@ namespace Game.Tests
         [Fact]
         public void AGuestIsSentToSignUpInsteadOfToTheRanking()
         {
-            Offline();
+            _host.Offline();
             using var run = new GameRun();
             ToUsernameBox(run);
             run.Play("click GuestBtn", "wait 1");
 
-            Online();
+            _host.At(_server.Port);
             var box = run.Play("click RankingBtn", "wait 1", "screen");
 
             Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
@@ -168,20 +165,7 @@ namespace Game.Tests
 
         #region Helpers
 
-        private void Online()
-        {
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + _server.Port);
-        }
 
-        //A closed local port: every request to the score server fails at once
-        private static void Offline()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
-        }
 
         //Skips the logo and the notice of a first start
         private static void ToUsernameBox(GameRun run)

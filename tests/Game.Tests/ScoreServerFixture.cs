@@ -82,4 +82,37 @@ namespace Game.Tests
             if (Directory.Exists(_dataPath)) Directory.Delete(_dataPath, true);
         }
     }
+
+    /// <summary>
+    /// Points the game's score host (GAME_HOST_MAP) at a port of this machine for a test class, and
+    /// puts the earlier setting back when disposed.
+    /// </summary>
+    internal sealed class ScoreHost : IDisposable
+    {
+        private const string HostMap = "GAME_HOST_MAP";
+
+        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+
+        public void At(int port)
+        {
+            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
+        }
+
+        /// <summary>
+        /// A closed local port: every request to the score server fails at once.
+        /// </summary>
+        public void Offline()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            At(port);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+        }
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using core.configs;
 using Game.UI;
@@ -19,20 +18,18 @@ namespace Game.Tests
     /// </summary>
     public class StartUpTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
-        private const string HostMap = "GAME_HOST_MAP";
-
         private readonly ScoreServerFixture _server;
-        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+        private readonly ScoreHost _host = new ScoreHost();
 
         public StartUpTests(ScoreServerFixture server)
         {
             _server = server;
-            Online();
+            _host.At(_server.Port);
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+            _host.Dispose();
         }
 
         #region J1 Start-up
@@ -183,7 +180,7 @@ namespace Game.Tests
         [Fact]
         public void J4_WithoutAConnectionTheGuestBoxLeadsToTheMenuAsAGuest()
         {
-            Offline();
+            _host.Offline();
             using var run = new GameRun();
 
             var guestBox = ToUsernameBox(run);
@@ -269,12 +266,12 @@ namespace Game.Tests
         [Fact]
         public void J6_AGuestSignsUpFromTheOptionsOnceConnected()
         {
-            Offline();
+            _host.Offline();
             using var run = new GameRun();
             ToUsernameBox(run);
             run.Play("click GuestBtn", "wait 1");
 
-            Online();
+            _host.At(_server.Port);
             var box = run.Play("click OptionsBtn", "wait 0.5", "click CreateBtn", "wait 1", "screen");
 
             Assert.Contains("UsernameTitle: ENTER YOUR USERNAME", box);
@@ -286,7 +283,7 @@ namespace Game.Tests
         [Fact]
         public void AGuestSignUpWithoutAConnectionShowsThePopupAndStays()
         {
-            Offline();
+            _host.Offline();
             using var run = new GameRun();
             ToUsernameBox(run);
             run.Play("click GuestBtn", "wait 1");
@@ -302,20 +299,7 @@ namespace Game.Tests
 
         #region Helpers
 
-        private void Online()
-        {
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + _server.Port);
-        }
 
-        //A closed local port: every request to the score server fails at once
-        private static void Offline()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + port);
-        }
 
         //Skips the logo and the notice of a first start; returns the screen then shown
         private static string ToUsernameBox(GameRun run)

@@ -122,25 +122,50 @@ namespace Game.Tests
         #region J18 Score upload
 
         [Fact]
-        public void J18_AGameOverPostsTheNewPlayerAndKeepsTheSecurityKey()
+        public void J18_APlayedRunPostsTheNewPlayerKeepsTheKeyAndTheRankingShowsIt()
         {
-            string dataPath;
+            SignUpAndPlay("J18Top", 900000);
+            string dataPath, key;
             using (var run = new GameRun())
             {
                 dataPath = run.DataPath;
                 SignUp(run, "J18New");
-
-                PlayThemeOne(run, 4321);
-
-                Assert.Contains("J18New;4321;", GetScore(1));
-                Assert.False(string.IsNullOrEmpty(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey));
-                Assert.Contains(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey, GetPlayer("J18New"));
+                // Synched and the tutorial done, as earlier starts left them: Play goes to the theme.
+                PlayerSaveManager.SaveSynchSetting(1);
+                UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().SaveFinishedTutorial(true);
             }
 
             using (var run = new GameRun(dataPath))
             {
-                run.Play("wait 0.5", "tap", "wait 1");
-                Assert.Contains(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey, GetPlayer("J18New"));
+                run.Play("wait 0.5", "tap", "wait 1", "click PlayBtn", "wait 3");
+                Assert.Contains("Loaded scene SonarScene", run.Output);
+
+                // Theme 0 played to its end by the debug autoplay: its end hands the scores over.
+                run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
+                for (var waited = 0; waited < 400 && !run.Output.Contains("Success posting new user"); waited++)
+                {
+                    run.Play("wait 0.1");
+                }
+
+                var row = GetScore(1).Split(';').ToList();
+                var score = int.Parse(row[row.IndexOf("J18New") + 1]);
+                Assert.True(score > 0);
+                key = UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey;
+                Assert.False(string.IsNullOrEmpty(key));
+                Assert.Contains(key, GetPlayer("J18New"));
+
+                var ranking = run.Play("click PauseButton", "wait 1", "click ExitButton", "wait 3", "click RankingBtn", "wait 2", "screen");
+                var rows = Usernames(ranking).ToList();
+                Assert.Contains("J18Top", rows);
+                Assert.True(rows.IndexOf("J18Top") < rows.IndexOf("J18New"));
+                Assert.Equal((rows.IndexOf("J18New") + 1).ToString(), Chart(1).CurrentPlayerRank.text);
+            }
+
+            // The key is kept for the next start.
+            using (var next = new GameRun(dataPath))
+            {
+                next.Play("wait 0.5", "tap", "wait 1");
+                Assert.Equal(key, UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey);
             }
         }
 

@@ -16,18 +16,16 @@ namespace Game.Tests
     /// </summary>
     public class AchievementsShareTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
-        private const string HostMap = "GAME_HOST_MAP";
-
-        private readonly string _previousHostMap = Environment.GetEnvironmentVariable(HostMap);
+        private readonly ScoreHost _host = new ScoreHost();
 
         public AchievementsShareTests(ScoreServerFixture server)
         {
-            Environment.SetEnvironmentVariable(HostMap, "scores.example=127.0.0.1:" + server.Port);
+            _host.At(server.Port);
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(HostMap, _previousHostMap);
+            _host.Dispose();
         }
 
         #region J23 Achievements

@@ -330,16 +330,7 @@ namespace SceneSetups
 
         private static void BuildNotificationPopup(Transform canvas)
         {
-            var popup = Ui<Image>("PopupNotification", canvas).gameObject;
-            popup.AddComponent<Animator>();
-            var popupManager = popup.AddComponent<PopupManager>();
-            popupManager.ShowingTime = 2f;
-            popupManager.PopupError = Placeholder<Sprite>("PopupError");
-            popupManager.PopupSuccess = Placeholder<Sprite>("PopupSuccess");
-            // Its text is set by whoever shows the popup; Localize only gives it the font.
-            popupManager.MessagePopup = Label("PopupMsg", popup.transform);
-            popupManager.MessagePopup.gameObject.AddComponent<Localize>();
-
+            var popupManager = NotificationPopup(canvas);
             _shower.PopupNotificationManager = popupManager;
             _shower.OptionsManagerAlt.PopupNotificationManager = popupManager;
         }

@@ -128,5 +128,22 @@ namespace SceneSetups
             selector.IgnoreEnable = true;
             return selector;
         }
+
+        /// <summary>
+        /// The notification popup ("PopupNotification" with its "PopupMsg"), whose text is set by
+        /// whoever shows it; Localize only gives it the font.
+        /// </summary>
+        public static PopupManager NotificationPopup(Transform canvas)
+        {
+            var popup = Ui<Image>("PopupNotification", canvas).gameObject;
+            popup.AddComponent<Animator>();
+            var popupManager = popup.AddComponent<PopupManager>();
+            popupManager.ShowingTime = 2f;
+            popupManager.PopupError = Placeholder<Sprite>("PopupError");
+            popupManager.PopupSuccess = Placeholder<Sprite>("PopupSuccess");
+            popupManager.MessagePopup = Label("PopupMsg", popup.transform);
+            popupManager.MessagePopup.gameObject.AddComponent<Localize>();
+            return popupManager;
+        }
     }
 }

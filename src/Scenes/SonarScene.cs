@@ -65,6 +65,7 @@ namespace SceneSetups
             BuildLoading(objectReference, canvas.transform);
             BuildDebugMenu(canvas.transform);
             BuildEnd(objectReference, canvas.transform, radar.NextTheme);
+            BuildShare(canvas.transform);
 
             var blackBackground = Ui<Image>("BlackBackground", canvas.transform);
             blackBackground.color = new Color(0, 0, 0, 0);

@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using core.utilities;
 using Menus;
+using Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -105,6 +108,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J24_AFinishedGamesShareLinksByPinPostsTheRunWithItsCaptureAndDeletesIt()
+        {
+            using var run = new GameRun();
+            FinishGame(run);
+            var capture = UnityEngine.Object.FindObjectOfType<GameManager>().LastCapturedImage;
+            Assert.True(File.Exists(capture));
+            var score = UnityEngine.Object.FindObjectOfType<PlayerManager>().Score;
+
+            run.Play("click FirstShareButton", "wait 1", "type 7654321", "click PinAcceptBtn", "wait 2");
+
+            var store = JsonNode.Parse(File.ReadAllText(Path.Combine(run.DataPath, "twitter.json")));
+            var status = store["statuses"].AsObject().Single().Value;
+            Assert.StartsWith("I scored " + score + " in the theme ", (string)status["text"]);
+            Assert.EndsWith(". Can you beat it?", (string)status["text"]);
+            Assert.Equal("user7654321", (string)status["screen_name"]);
+            Assert.NotNull(store["media"][(string)status["media_ids"][0]]);
+            Assert.Equal(1, PlayerPrefs.GetInt("twitterAuthorized"));
+            Assert.Equal(1, PlayerPrefs.GetInt("ThatsWhatFriendsAreFor"));
+            Assert.False(File.Exists(capture));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
         public void AShortPinIsRefusedUntilAFullOneIsTyped()
         {
             using var run = new GameRun();
@@ -183,6 +209,24 @@ namespace Game.Tests
         private static void SignUp(GameRun run, string username)
         {
             run.Play("wait 0.5", "tap", "wait 0.5", "tap", "wait 1", "type " + username, "click AcceptBtn", "wait 1");
+        }
+
+        //Theme 11 on autoplay runs into the final song, whose end shows the finished game screen
+        private static void FinishGame(GameRun run)
+        {
+            run.Play("wait 3");
+            var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
+            gameManager.SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", 11);
+            gameManager.RestartGame();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("SonarScene");
+            run.Play("wait 0.1", "click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
+            for (var waited = 0; waited < 50 && GameObject.Find("FinishedGameMenu") == null; waited++)
+            {
+                run.Play("wait 1");
+            }
+
+            run.Play("wait 4");
         }
 
         #endregion

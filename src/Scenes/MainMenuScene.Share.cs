@@ -14,13 +14,6 @@ namespace SceneSetups
     /// </summary>
     internal static partial class MainMenuScene
     {
-        /// <summary>
-        /// The application's Twitter keys as the inspector holds them; the stand-in service takes any.
-        /// </summary>
-        private const string TwitterKey = "SonarBeatKey";
-
-        private const string TwitterSecret = "SonarBeatSecret";
-
         private static void BuildShare(Transform canvas)
         {
             var options = _shower.OptionsManagerAlt;

@@ -15,6 +15,13 @@ namespace SceneSetups
     internal static class SceneKit
     {
         /// <summary>
+        /// The application's Twitter keys as the inspector holds them; the stand-in service takes any.
+        /// </summary>
+        public const string TwitterKey = "app-consumer-key";
+
+        public const string TwitterSecret = "app-consumer-secret";
+
+        /// <summary>
         /// A plain object under the parent (a root when the parent is null), active unless told otherwise.
         /// </summary>
         public static GameObject Node(string name, Transform parent = null, bool active = true)

@@ -108,7 +108,7 @@ namespace SceneSetups
             objectReference.FinishedGameMenu = menu;
             var shower = menu.AddComponent<FinishedGameShower>();
             shower.ObjectReference = objectReference;
-            shower.SonarBeatLogo = Faded(Ui<Image>("SonarBeatLogo", menu.transform)).gameObject;
+            shower.SonarBeatLogo = Faded(Ui<Image>("GameLogo", menu.transform)).gameObject;
 
             shower.ScoreLabel = Label("ScoreValueFinishedGame", menu.transform);
             shower.HighscoreLabel = Label("HighscoreValueFinishedGame", menu.transform);

@@ -148,7 +148,8 @@ namespace Game
 			// a third or later finger does nothing here.
 			if (PlatformUtils.IsTouchInterface)
 			{
-				if (_touchCount == 1)
+				// A first finger that the mouse path has already taken this frame is not taken twice.
+				if (_touchCount == 1 && !BasicAttackPressed)
 					ProcessInputBeatAMobile();
 				else if (_touchCount == 2)
 					ProcessDoubleAttack();

@@ -280,6 +280,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATapTakesOneLifeOfADNote()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+
+            var note = TapNote(run, true, filter: e => e.EnemyType == "BeatD");
+
+            Assert.Equal(1, note.EnemyDLife);
+            Assert.False(note.IsDead || note.InPool);
+        }
+
+        [Fact]
         public void OfTwoNotesOnTheLineATapTakesTheFrontOne()
         {
             using var run = new GameRun();

@@ -312,6 +312,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondFingerOnTwoNotesOnTheLineTakesTheBackOneToo()
+        {
+            using var run = new GameRun();
+            StartTheme(run);
+            var detector = Object.FindObjectOfType<MetronomeDetector>();
+
+            // The same pair as above: a first finger takes the front note and, put down a frame
+            // later while it is held, a second finger is a double attack that takes the back one.
+            WaitUntil(run, () => detector.CollidingBeats.Count == 2, 20);
+            var front = detector.CollidingBeats[0];
+            var back = detector.CollidingBeats[1];
+
+            run.Play("wait 0.03", "down", "down", "up", "up", "wait 0.1");
+
+            Assert.True(front.IsDead || front.InPool);
+            Assert.True(back.IsDead || back.InPool);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
         public void ASpeedChangeTakesTheNotesBackToThePool()
         {
             using var run = new GameRun();

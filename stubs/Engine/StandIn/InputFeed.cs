@@ -9,11 +9,11 @@ namespace StandIn
     /// </summary>
     public static class InputFeed
     {
-        /// <summary>Touch 0 (and mouse button 0) goes down at a screen point, or moves there if already down.</summary>
+        /// <summary>A finger goes down at a screen point: touch 0 (and mouse button 0), or touch 1 beside a held one.</summary>
         public static void TouchDown(Vector2 screenPoint) =>
             Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchDown, Point = screenPoint });
 
-        /// <summary>Touch 0 is lifted.</summary>
+        /// <summary>The most recent finger down is lifted.</summary>
         public static void TouchUp() => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchUp });
 
         /// <summary>A button is down for one frame (GetButtonDown that frame, GetButtonUp the next).</summary>

@@ -54,8 +54,7 @@ namespace UnityEngine
         private static readonly StringBuilder _inputString = new StringBuilder();
         private static readonly List<Collider2D> _hovered = new List<Collider2D>();
 
-        private static bool _touchPresent;
-        private static Touch _touch;
+        private static readonly List<Touch> _touches = new List<Touch>();
         private static Vector2 _pointer;
         private static bool _pointerKnown;
 
@@ -72,8 +71,7 @@ namespace UnityEngine
             _buttonsOneFrame.Clear();
             _inputString.Clear();
             _hovered.Clear();
-            _touchPresent = false;
-            _touch = default;
+            _touches.Clear();
             _pointer = Vector2.zero;
             _pointerKnown = false;
         }
@@ -101,14 +99,13 @@ namespace UnityEngine
             }
             _buttonsOneFrame.Clear();
 
-            if (_touchPresent)
+            _touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+            for (int i = 0; i < _touches.Count; i++)
             {
-                if (_touch.phase == TouchPhase.Ended || _touch.phase == TouchPhase.Canceled) _touchPresent = false;
-                else
-                {
-                    _touch.phase = TouchPhase.Stationary;
-                    _touch.deltaPosition = Vector2.zero;
-                }
+                Touch held = _touches[i];
+                held.phase = TouchPhase.Stationary;
+                held.deltaPosition = Vector2.zero;
+                _touches[i] = held;
             }
 
             bool touchChanged = false;
@@ -121,26 +118,22 @@ namespace UnityEngine
                 switch (e.Kind)
                 {
                     case FeedKind.TouchDown:
-                        if (_touchPresent)
+                        // A finger goes down beside those held; the first one (touch 0) is the mouse.
+                        if (_touches.Count == 0)
                         {
-                            _touch.deltaPosition = e.Point - _touch.position;
-                            _touch.position = e.Point;
-                            _touch.phase = TouchPhase.Moved;
+                            _pointer = e.Point;
+                            _pointerKnown = true;
                         }
-                        else
-                        {
-                            _touchPresent = true;
-                            _touch = new Touch { position = e.Point, phase = TouchPhase.Began };
-                        }
-                        _touch.deltaTime = Time.FrameTime;
-                        _pointer = e.Point;
-                        _pointerKnown = true;
+                        _touches.Add(new Touch { position = e.Point, phase = TouchPhase.Began, deltaTime = Time.FrameTime });
                         touchChanged = true;
                         break;
                     case FeedKind.TouchUp:
-                        if (_touchPresent)
+                        // The most recent finger is lifted.
+                        if (_touches.Count > 0)
                         {
-                            _touch.phase = TouchPhase.Ended;
+                            Touch lifted = _touches[_touches.Count - 1];
+                            lifted.phase = TouchPhase.Ended;
+                            _touches[_touches.Count - 1] = lifted;
                             touchChanged = true;
                         }
                         break;
@@ -198,24 +191,24 @@ namespace UnityEngine
 
         // ----- touches and mouse -----
 
-        public static int touchCount => _touchPresent ? 1 : 0;
+        public static int touchCount => _touches.Count;
 
-        public static Touch[] touches => _touchPresent ? new[] { _touch } : new Touch[0];
+        public static Touch[] touches => _touches.ToArray();
 
         public static Touch GetTouch(int index)
         {
-            if (!_touchPresent || index != 0) throw new ArgumentException("Index out of bounds.");
-            return _touch;
+            if (index < 0 || index >= _touches.Count) throw new ArgumentException("Index out of bounds.");
+            return _touches[index];
         }
 
         public static Vector3 mousePosition => new Vector3(_pointer.x, _pointer.y, 0f);
 
         public static bool GetMouseButton(int button) =>
-            button == 0 && _touchPresent && _touch.phase != TouchPhase.Ended && _touch.phase != TouchPhase.Canceled;
+            button == 0 && _touches.Count > 0 && _touches[0].phase != TouchPhase.Ended && _touches[0].phase != TouchPhase.Canceled;
 
-        public static bool GetMouseButtonDown(int button) => button == 0 && _touchPresent && _touch.phase == TouchPhase.Began;
+        public static bool GetMouseButtonDown(int button) => button == 0 && _touches.Count > 0 && _touches[0].phase == TouchPhase.Began;
 
-        public static bool GetMouseButtonUp(int button) => button == 0 && _touchPresent && _touch.phase == TouchPhase.Ended;
+        public static bool GetMouseButtonUp(int button) => button == 0 && _touches.Count > 0 && _touches[0].phase == TouchPhase.Ended;
 
         // ----- keys -----
 

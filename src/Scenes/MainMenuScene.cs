@@ -63,7 +63,7 @@ namespace SceneSetups
             BuildTutorialButton(canvas);
             BuildNotificationPopup(canvas);
             BuildRanking();
-            var loadingServerManager = BuildLoading(canvas);
+            var loadingServerManager = LoadingOverlay(canvas);
 
             // Starts black: the shower fades it out as each section shows.
             _shower.BlackOpacity = Ui<Image>("BlackOpacity", canvas);
@@ -333,16 +333,6 @@ namespace SceneSetups
             var popupManager = NotificationPopup(canvas);
             _shower.PopupNotificationManager = popupManager;
             _shower.OptionsManagerAlt.PopupNotificationManager = popupManager;
-        }
-
-        private static LoadingServerManager BuildLoading(Transform canvas)
-        {
-            var loadingCanvas = UiNode("LoadingCanvas", canvas, false);
-            var loadingServerManager = loadingCanvas.AddComponent<LoadingServerManager>();
-            loadingServerManager.BlackBackground = Transparent(Ui<Image>("LoadingBlack", loadingCanvas.transform));
-            loadingServerManager.Loading = Transparent(Ui<Image>("Loading", loadingCanvas.transform));
-            loadingServerManager.LoadingAnimator = loadingServerManager.Loading.gameObject.AddComponent<Animator>();
-            return loadingServerManager;
         }
 
         #region Shorthands

@@ -103,12 +103,6 @@ namespace SceneSetups
             gameManagerObject.AddComponent<PlayerSaveManager>();
         }
 
-        //A blank TextMeshPro font material of the given name
-        private static Material FontMaterial(string name)
-        {
-            return new Material(Shader.Find("TextMeshPro/Distance Field")) { name = name };
-        }
-
         private static void BuildLocalization()
         {
             var localization = Node("Localization");

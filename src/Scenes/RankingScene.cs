@@ -68,8 +68,8 @@ namespace SceneSetups
             scrollControl.HoverSprite = Placeholder<Sprite>("RankingBoxHover");
             scrollControl.RegularSprite = Placeholder<Sprite>("RankingBoxRegular");
 
-            var popupManager = BuildNotificationPopup(canvas);
-            var loadingServerManager = BuildLoading(canvas);
+            var popupManager = NotificationPopup(canvas);
+            var loadingServerManager = LoadingOverlay(canvas);
 
             var scrollSnapRect = BuildPages(canvas, serverLeaderboards, rankingShower, scrollControl);
             var entryDefault = Template(BuildEntry("PlayerEntryDefault", true));
@@ -270,36 +270,7 @@ namespace SceneSetups
             return selector;
         }
 
-        private static PopupManager BuildNotificationPopup(Transform canvas)
-        {
-            var popup = Ui<Image>("PopupNotification", canvas).gameObject;
-            popup.AddComponent<Animator>();
-            var popupManager = popup.AddComponent<PopupManager>();
-            popupManager.ShowingTime = 2f;
-            popupManager.PopupError = Placeholder<Sprite>("PopupError");
-            popupManager.PopupSuccess = Placeholder<Sprite>("PopupSuccess");
-            // Its text is set by whoever shows the popup; Localize only gives it the font.
-            popupManager.MessagePopup = Label("PopupMsg", popup.transform);
-            popupManager.MessagePopup.gameObject.AddComponent<Localize>();
-            return popupManager;
-        }
-
-        private static LoadingServerManager BuildLoading(Transform canvas)
-        {
-            var loadingCanvas = UiNode("LoadingCanvas", canvas, false);
-            var loadingServerManager = loadingCanvas.AddComponent<LoadingServerManager>();
-            loadingServerManager.BlackBackground = Transparent(Ui<Image>("LoadingBlack", loadingCanvas.transform));
-            loadingServerManager.Loading = Transparent(Ui<Image>("Loading", loadingCanvas.transform));
-            loadingServerManager.LoadingAnimator = loadingServerManager.Loading.gameObject.AddComponent<Animator>();
-            return loadingServerManager;
-        }
-
         #region Shorthands
-
-        private static Material FontMaterial(string name)
-        {
-            return new Material(Shader.Find("TextMeshPro/Distance Field")) { name = name };
-        }
 
         private static RectTransform Sized(GameObject node, Vector2 size)
         {

@@ -1,4 +1,5 @@
 using Audio_SFX;
+using Code.Scripts.Menus;
 using Game.UI;
 using StandIn;
 using TMPro;
@@ -151,6 +152,30 @@ namespace SceneSetups
             popupManager.MessagePopup = Label("PopupMsg", popup.transform);
             popupManager.MessagePopup.gameObject.AddComponent<Localize>();
             return popupManager;
+        }
+
+        /// <summary>
+        /// A blank TextMeshPro font material of the given name.
+        /// </summary>
+        public static Material FontMaterial(string name)
+        {
+            return new Material(Shader.Find("TextMeshPro/Distance Field")) { name = name };
+        }
+
+        /// <summary>
+        /// The loading overlay ("LoadingCanvas", hidden) whose black background and spinner
+        /// LoadingServerManager fades in and out.
+        /// </summary>
+        public static LoadingServerManager LoadingOverlay(Transform canvas)
+        {
+            var loadingCanvas = UiNode("LoadingCanvas", canvas, false);
+            var loadingServerManager = loadingCanvas.AddComponent<LoadingServerManager>();
+            loadingServerManager.BlackBackground = Ui<Image>("LoadingBlack", loadingCanvas.transform);
+            loadingServerManager.BlackBackground.color = new Color(0f, 0f, 0f, 0f);
+            loadingServerManager.Loading = Ui<Image>("Loading", loadingCanvas.transform);
+            loadingServerManager.Loading.color = new Color(1f, 1f, 1f, 0f);
+            loadingServerManager.LoadingAnimator = loadingServerManager.Loading.gameObject.AddComponent<Animator>();
+            return loadingServerManager;
         }
     }
 }

@@ -692,14 +692,10 @@ namespace SceneSetups
 
         private static void BuildLoading(ObjectReference objectReference, Transform canvas)
         {
-            var loadingCanvas = UiNode("LoadingCanvas", canvas, false);
-            objectReference.LoadingCanvas = loadingCanvas;
-            var loading = loadingCanvas.AddComponent<LoadingServerManager>();
-            loading.BlackBackground = Ui<Image>("LoadingBlack", loadingCanvas.transform);
-            loading.Loading = Ui<Image>("Loading", loadingCanvas.transform);
-            loading.LoadingAnimator = loading.Loading.gameObject.AddComponent<Animator>();
+            var loading = LoadingOverlay(canvas);
+            objectReference.LoadingCanvas = loading.gameObject;
             objectReference.LoadingServerManager = loading;
-            objectReference.LoadingText = Label("LoadingText", loadingCanvas.transform);
+            objectReference.LoadingText = Label("LoadingText", loading.transform);
         }
 
         #endregion

@@ -214,13 +214,8 @@ namespace Game.Tests
         //Theme 11 on autoplay runs into the final song, whose end shows the finished game screen
         private static void FinishGame(GameRun run)
         {
-            run.Play("wait 3");
-            var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
-            gameManager.SetModeDefault();
-            PlayerPrefs.SetInt("LevelOn", 11);
-            gameManager.RestartGame();
-            UnityEngine.SceneManagement.SceneManager.LoadScene("SonarScene");
-            run.Play("wait 0.1", "click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
+            run.StartTheme(11);
+            run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
             for (var waited = 0; waited < 50 && GameObject.Find("FinishedGameMenu") == null; waited++)
             {
                 run.Play("wait 1");

@@ -6,7 +6,6 @@ using core.utilities;
 using Player;
 using StandIn;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
@@ -109,7 +108,7 @@ namespace Game.Tests
         public void J21_DebugAutoplayDestroysTheNotesWithoutInput()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
 
             var debug = run.Play("click DebugBtn", "click AutoPlayBtn", "click SongTimerBtn", "wait 9", "screen");
 
@@ -125,7 +124,7 @@ namespace Game.Tests
         public void TheDebugPanelsTimeScaleIsAPercentageWithADecimalPointAndItsOtherSwitchesTakeEffect()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
 
             var panel = run.Play("click DebugBtn", "type 62.5", "click CollidersBtn", "click AddShieldsBtn", "screen");
 
@@ -195,18 +194,6 @@ namespace Game.Tests
 
         #region Helpers
 
-
-        //Theme 0 in SonarScene, as Play leads there for a synched player who has done the tutorial
-        private static void StartTheme(GameRun run)
-        {
-            run.Play("wait 3");
-            var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
-            gameManager.SetModeDefault();
-            PlayerPrefs.SetInt("LevelOn", 0);
-            gameManager.RestartGame();
-            SceneManager.LoadScene("SonarScene");
-            run.Play("wait 0.1");
-        }
 
         //Skips the logo and the notice of a first start and enters as a guest
         private static void ToGuestMenu(GameRun run)

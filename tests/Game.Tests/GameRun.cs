@@ -1,9 +1,13 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using SceneSetups;
 using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -54,6 +58,37 @@ namespace Game.Tests
             }
 
             return _output.ToString().Substring(start);
+        }
+
+        /// <summary>
+        /// A theme in SonarScene in Default mode, as Play leads there for a synched player who has
+        /// done the tutorial.
+        /// </summary>
+        public GameManager StartTheme(int theme = 0)
+        {
+            Play("wait 3");
+            var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
+            gameManager.SetModeDefault();
+            PlayerPrefs.SetInt("LevelOn", theme);
+            gameManager.RestartGame();
+            SceneManager.LoadScene("SonarScene");
+            Play("wait 0.1");
+            return gameManager;
+        }
+
+        /// <summary>
+        /// Runs the game in steps until the condition holds; the test fails if it doesn't within the
+        /// given seconds.
+        /// </summary>
+        public void WaitUntil(Func<bool> condition, float seconds, float step = 0.1f)
+        {
+            var wait = "wait " + step.ToString("0.####", CultureInfo.InvariantCulture);
+            for (var waited = 0f; waited < seconds && !condition(); waited += step)
+            {
+                Play(wait);
+            }
+
+            Assert.True(condition(), "waited " + seconds + " s");
         }
 
         public void Dispose()

@@ -17,33 +17,6 @@ namespace Game.Tests
     /// </summary>
     public class PlayThemeTests
     {
-        /// <summary>
-        /// From the start to SonarScene as Play leads there for a synched player who has done the
-        /// tutorial, with the theme selector off: theme 0 in Default mode.
-        /// </summary>
-        private static GameManager StartTheme(GameRun run, int theme = 0)
-        {
-            run.Play("wait 3");
-            var gameManager = Object.FindObjectOfType<GameManager>();
-            gameManager.SetModeDefault();
-            PlayerPrefs.SetInt("LevelOn", theme);
-            gameManager.RestartGame();
-            SceneManager.LoadScene("SonarScene");
-            run.Play("wait 0.1");
-            return gameManager;
-        }
-
-        /// <summary>Runs the game in short steps until the condition holds (or the time is up).</summary>
-        private static void WaitUntil(GameRun run, Func<bool> condition, float seconds)
-        {
-            // One frame (1/60 s) at a time.
-            for (var waited = 0f; waited < seconds && !condition(); waited += 1 / 60f)
-            {
-                run.Play("wait 0.0167");
-            }
-
-            Assert.True(condition(), "waited " + seconds + " s");
-        }
 
         /// <summary>
         /// Waits for the line to reach a note (the first that meets the filter), then gives the
@@ -58,7 +31,7 @@ namespace Game.Tests
                                                                Mathf.Abs(e.BeatCollider.bounds.center.x));
             bool Ready(Enemies.EnemyBehavior e) => (filter == null || filter(e)) &&
                                                    (onCentre ? Offset(e) < 0.09f : Offset(e) > 0.1f);
-            WaitUntil(run, () => detector.CollidingBeats.Exists(Ready), 20);
+            run.WaitUntil(() => detector.CollidingBeats.Exists(Ready), 20, 1 / 60f);
             var note = detector.CollidingBeats.Find(Ready);
             run.Play(command, "wait 0.1");
             return note;
@@ -68,7 +41,7 @@ namespace Game.Tests
         public void TheCountdownShowsAndATapOnTheLineDestroysTheNoteForPoints()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
 
             Assert.Contains("Countdown: 3", run.Play("wait 2.5", "screen"));
 
@@ -85,14 +58,14 @@ namespace Game.Tests
         public void WithNoTapsTheShieldTakesTheFirstNoteTheNextEndsTheRunAndRetryPlaysAgain()
         {
             using var run = new GameRun();
-            var gameManager = StartTheme(run);
+            var gameManager = run.StartTheme();
 
-            WaitUntil(run, () => Shields.GetShieldStatus() == 0, 40);
+            run.WaitUntil(() => Shields.GetShieldStatus() == 0, 40, 1 / 60f);
             run.Play("wait 1.1");
             Assert.False(gameManager.GameHasEnded);
             Assert.Contains("ShieldTag: x0", run.Play("screen"));
 
-            WaitUntil(run, () => gameManager.GameHasEnded, 20);
+            run.WaitUntil(() => gameManager.GameHasEnded, 20, 1 / 60f);
             var screen = run.Play("wait 3", "screen");
             Assert.Contains("GameOverTitle: GAME OVER", screen);
             Assert.Contains("ScoreValueGameOver: " + core.utilities.TextUtils.GetScoreText("0"), screen);
@@ -109,7 +82,7 @@ namespace Game.Tests
         public void ThePauseButtonStopsTimeAndResumeGoesOn()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             run.Play("wait 4");
             var compass = GameObject.Find("Compass").transform;
 
@@ -130,7 +103,7 @@ namespace Game.Tests
         public void ExitFromThePauseMenuLeavesTheThemeForTheMenu()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             run.Play("wait 4", "click PauseButton", "wait 1");
 
             var output = run.Play("click ExitButton", "wait 3");
@@ -145,7 +118,7 @@ namespace Game.Tests
         public void ThePauseKeyClosesAPauseTheButtonOpened()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             run.Play("wait 4");
 
             run.Play("click PauseButton", "wait 1", "press Pause", "wait 1");
@@ -158,7 +131,7 @@ namespace Game.Tests
         public void AnEarlyTapIsGoodAndTheInnerRingPaysLess()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var player = Object.FindObjectOfType<PlayerManager>();
 
             // The first note as the line touches it: good, 5 in the outer ring.
@@ -174,7 +147,7 @@ namespace Game.Tests
         public void ATapWithNoNoteOnTheLineBreaksTheSpree()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var scoreManager = Object.FindObjectOfType<ScoreManager>();
             run.Play("wait 10");
             for (var i = 0; i < 6; i++) scoreManager.AddBodyPerfectSpree();
@@ -190,7 +163,7 @@ namespace Game.Tests
         public void SpreeMultipliersComeAt24And49And99AndA100SpreeAddsAShield()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             run.Play("wait 10");
             var scoreManager = Object.FindObjectOfType<ScoreManager>();
             var player = Object.FindObjectOfType<PlayerManager>();
@@ -227,7 +200,7 @@ namespace Game.Tests
         public void AHoldTakenAtItsHeadScoresItsBodyAndLeavesTheTailAlone()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var player = Object.FindObjectOfType<PlayerManager>();
             var scoreManager = Object.FindObjectOfType<ScoreManager>();
 
@@ -256,7 +229,7 @@ namespace Game.Tests
         public void ThePayloadsOfTheChartPickTheKindsOfNotes()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
 
             // The third spin (beats 32 to 48, 8 to 12 s): a hold, a D100, an int 100 and a -100.
@@ -283,7 +256,7 @@ namespace Game.Tests
         public void ATapTakesOneLifeOfADNote()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
 
             var note = TapNote(run, true, filter: e => e.EnemyType == "BeatD");
 
@@ -295,11 +268,11 @@ namespace Game.Tests
         public void OfTwoNotesOnTheLineATapTakesTheFrontOne()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var detector = Object.FindObjectOfType<MetronomeDetector>();
 
             // A second spin's note, one ring in, and a third spin's note at the same angle.
-            WaitUntil(run, () => detector.CollidingBeats.Count == 2, 20);
+            run.WaitUntil(() => detector.CollidingBeats.Count == 2, 20, 1 / 60f);
             var front = detector.CollidingBeats[0];
             var back = detector.CollidingBeats[1];
             Assert.Equal(2, front.Sector);
@@ -315,12 +288,12 @@ namespace Game.Tests
         public void ASecondFingerOnTwoNotesOnTheLineTakesTheBackOneToo()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var detector = Object.FindObjectOfType<MetronomeDetector>();
 
             // The same pair as above: a first finger takes the front note and, put down a frame
             // later while it is held, a second finger is a double attack that takes the back one.
-            WaitUntil(run, () => detector.CollidingBeats.Count == 2, 20);
+            run.WaitUntil(() => detector.CollidingBeats.Count == 2, 20, 1 / 60f);
             var front = detector.CollidingBeats[0];
             var back = detector.CollidingBeats[1];
 
@@ -335,7 +308,7 @@ namespace Game.Tests
         public void ASpeedChangeTakesTheNotesBackToThePool()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
             run.Play("wait 6");
             Assert.NotEmpty(generation.BeatsInRadar);
@@ -356,7 +329,7 @@ namespace Game.Tests
         public void ALaterThemePlaysItsOwnChart()
         {
             using var run = new GameRun();
-            StartTheme(run, 3);
+            run.StartTheme(3);
             var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
 
             var output = run.Play("wait 5.5");
@@ -371,7 +344,7 @@ namespace Game.Tests
         public void ABombBurstsTheNotesOnTheRadarForPoints()
         {
             using var run = new GameRun();
-            StartTheme(run);
+            run.StartTheme();
             var player = Object.FindObjectOfType<PlayerManager>();
             var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
             run.Play("wait 6");

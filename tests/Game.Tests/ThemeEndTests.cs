@@ -7,7 +7,6 @@ using Menus;
 using Music;
 using Player;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -27,25 +26,8 @@ namespace Game.Tests
         /// </summary>
         private static void StartTheme(GameRun run, int theme, bool autoPlay)
         {
-            run.Play("wait 3");
-            var gameManager = Object.FindObjectOfType<GameManager>();
-            gameManager.SetModeDefault();
-            PlayerPrefs.SetInt("LevelOn", theme);
-            gameManager.RestartGame();
-            SceneManager.LoadScene("SonarScene");
-            run.Play("wait 0.1");
+            run.StartTheme(theme);
             if (autoPlay) run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
-        }
-
-        /// <summary>Runs the game in steps of a tenth of a second until the condition holds.</summary>
-        private static void WaitUntil(GameRun run, Func<bool> condition, float seconds)
-        {
-            for (var waited = 0f; waited < seconds && !condition(); waited += 0.1f)
-            {
-                run.Play("wait 0.1");
-            }
-
-            Assert.True(condition(), "waited " + seconds + " s");
         }
 
         /// <summary>A guest at the menu, with a save that makes Play go straight to the game.</summary>
@@ -83,7 +65,7 @@ namespace Game.Tests
             EventDispatcher.UnplayableEvent += takeFigures;
             try
             {
-                WaitUntil(run, () => spawned >= 0, 30);
+                run.WaitUntil(() => spawned >= 0, 30);
                 run.Play("wait 0.1");
             }
             finally
@@ -98,7 +80,7 @@ namespace Game.Tests
             Assert.Equal("+" + maxChain, Text("MaxChainText"));
 
             var nextTheme = Object.FindObjectOfType<NextTheme>();
-            WaitUntil(run, () => nextTheme.ActiveSong == 1, 5);
+            run.WaitUntil(() => nextTheme.ActiveSong == 1, 5);
             var saveManager = Object.FindObjectOfType<PlayerSaveManager>();
             Assert.Equal("110000000000", saveManager.GetUnlockedThemes());
             Assert.True(saveManager.GetSelectorOn());
@@ -121,12 +103,12 @@ namespace Game.Tests
 
             // Theme 11's end moves on to the final song, whose end finishes the game.
             var nextTheme = Object.FindObjectOfType<NextTheme>();
-            WaitUntil(run, () => nextTheme.ActiveSong == 12, 20);
+            run.WaitUntil(() => nextTheme.ActiveSong == 12, 20);
             var gameManager = Object.FindObjectOfType<GameManager>();
-            WaitUntil(run, () => gameManager.OnFinishedGame, 25);
+            run.WaitUntil(() => gameManager.OnFinishedGame, 25);
             Assert.True(saveManager.GetPlusUnlocked());
 
-            WaitUntil(run, () => GameObject.Find("FinishedGameMenu") != null, 3);
+            run.WaitUntil(() => GameObject.Find("FinishedGameMenu") != null, 3);
             run.Play("wait 4");
             Assert.Equal(1, PlayerPrefs.GetInt("gameFinished"));
             Assert.NotNull(GameObject.Find("NextButton"));
@@ -197,7 +179,7 @@ namespace Game.Tests
 
             // Without a tap the notes reach the shield: the run's score goes to the Plus
             // highscore, not to theme 0.
-            WaitUntil(next, () => gameManager.GameHasEnded, 30);
+            next.WaitUntil(() => gameManager.GameHasEnded, 30);
             var score = Object.FindObjectOfType<PlayerManager>().Score;
             Assert.Equal(score, ES3.Load(Saves.Keys.Highscore, Saves.SAVEDATA_FILE, -1));
             Assert.Equal("1:0:false;", ES3.Load(Saves.Keys.ThemesInfo1, Saves.THEMES_FILE, "1:0:false;"));
@@ -213,7 +195,7 @@ namespace Game.Tests
             StartTheme(run, 1, true);
 
             var gameManager = Object.FindObjectOfType<GameManager>();
-            WaitUntil(run, () => gameManager.OnFinishedSong, 20);
+            run.WaitUntil(() => gameManager.OnFinishedSong, 20);
             var screen = run.Play("wait 5", "screen");
 
             Assert.Contains("ThemeNameFinishedSong: High Tide", screen);

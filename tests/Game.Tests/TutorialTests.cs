@@ -15,7 +15,8 @@ namespace Game.Tests
     /// J10, the tutorial: four stages (press, hold and release, then the double-tap stages) played on
     /// the radar to their end, which saves the tutorial as finished; a failed stage repeats; from
     /// the menu it returns to the menu. Its charts (themes 14 to 17) play in every spin from the
-    /// second (4 s a spin): three notes, three holds, then five notes in each of the last two.
+    /// second (4 s a spin): three notes, three holds, then the D note and the pairs (OubleA, OubleD,
+    /// ComboAD, ComboDA), then the holds that start beside a note (headAF, headA).
     /// </summary>
     public class TutorialTests
     {
@@ -140,8 +141,9 @@ namespace Game.Tests
         /// <summary>
         /// Plays as the tutorial asks until it is left, the condition holds or the time is up: when a
         /// first-seen note has stopped the radar on the line (a pause step), or the line reaches the
-        /// centre of a note of a kind seen so, a note is tapped, a hold's head touched and held and
-        /// its tail released. Prints the screen before each input: the prompts shown are in the log.
+        /// centre of a note of a kind seen so, a note is tapped, a pair or a D note taken with two
+        /// fingers together, a hold's head (with two fingers when it comes in a pair) held and its
+        /// tail released. Prints the screen before each input: the prompts shown are in the log.
         /// </summary>
         private static string PlayAsPrompted(GameRun run, float seconds, System.Func<bool> until = null)
         {
@@ -154,31 +156,30 @@ namespace Game.Tests
             EventDispatcher.PauseStepTutorial onPause = p =>
             {
                 paused = p;
-                if (p && detector.CollidingBeats.Count > 0) shown.Add(detector.CollidingBeats[0].EnemyBTag);
+                if (p) shown.UnionWith(detector.CollidingBeats.Select(Kind));
             };
             EventDispatcher.PauseStepTutorialEvent += onPause;
             try
             {
-                Enemies.EnemyBehavior done = null;
-                var holding = false;
+                var done = new System.Collections.Generic.HashSet<Enemies.EnemyBehavior>();
+                var fingers = 0;
                 for (var t = 0f;
                      t < seconds && SceneManager.GetActiveScene().name == "Tutorial" && until?.Invoke() != true;
                      t += 1 / 60f)
                 {
                     var note = detector.CollidingBeats.FirstOrDefault();
-                    if (note != null && note != done &&
-                        (paused || shown.Contains(note.EnemyBTag) && OnLine(detector, note)))
+                    if (note != null && !done.Contains(note) && (paused || shown.Contains(Kind(note)) && OnLine(detector, note)))
                     {
-                        var input = note.EnemyBTag == "head" && !holding ? "down"
-                            : note.EnemyBTag == "tail" && holding ? "up"
-                            : note.EnemyBTag == "" && !holding ? "tap" : null;
-                        if (input != null)
-                        {
-                            log.Append(run.Play("screen", input));
-                            holding = input == "down" || holding && input != "up";
-                            done = note;
-                            continue;
-                        }
+                        var together = detector.CollidingBeats.Where(n => n.EnemyTime == note.EnemyTime).ToList();
+                        done.UnionWith(together);
+                        var inputs = note.EnemyBTag == "tail" ? Enumerable.Repeat("up", fingers).DefaultIfEmpty("tap").ToArray()
+                            : together.Any(n => n.EnemyBTag == "head") ? new[] { together.Count > 1 ? "double" : "down" }
+                            : together.Count > 1 || note.EnemyType == "BeatD" ? new[] { "double", "up", "up" }
+                            : new[] { "tap" };
+                        log.Append(run.Play("screen"));
+                        log.Append(run.Play(inputs));
+                        fingers = inputs[0] == "double" && inputs.Length == 1 ? 2 : inputs[0] == "down" ? 1 : inputs[0] == "up" ? 0 : fingers;
+                        continue;
                     }
 
                     log.Append(run.Play("wait 0.0167"));
@@ -196,6 +197,12 @@ namespace Game.Tests
         private static bool OnLine(MetronomeDetector detector, Enemies.EnemyBehavior note)
         {
             return Mathf.Abs(AngleFromLine(detector, note)) <= 1f;
+        }
+
+        /// <summary>What makes a note new to the tutorial: its type, hold part and spin text.</summary>
+        private static string Kind(Enemies.EnemyBehavior note)
+        {
+            return note.EnemyBTag == "tail" ? "tail" : note.EnemyType + note.EnemyBTag + note.EnemyTutorialControl;
         }
 
         /// <summary>Degrees from the line to the note, counterclockwise: behind the turning line.</summary>

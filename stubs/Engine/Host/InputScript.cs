@@ -10,7 +10,7 @@ namespace StandIn
 {
     /// <summary>
     /// Boots the build list and plays an input script, one command a line:
-    /// wait SECONDS, tap [X Y], down [X Y], up, press / hold / release ACTION, key NAME, click NAME,
+    /// wait SECONDS, tap [X Y], down [X Y], double [X Y], up, press / hold / release ACTION, key NAME, click NAME,
     /// type TEXT, screen, quit. Each input command takes one frame; a tap takes two.
     /// </summary>
     public static class InputScript
@@ -59,6 +59,11 @@ namespace StandIn
                     Engine.Frame();
                     break;
                 case "down":
+                    InputFeed.TouchDown(Point(argument));
+                    Engine.Frame();
+                    break;
+                case "double":
+                    InputFeed.TouchDown(Point(argument));
                     InputFeed.TouchDown(Point(argument));
                     Engine.Frame();
                     break;

@@ -113,7 +113,8 @@ namespace UnityEngine
             {
                 FeedEvent e = _queue.Peek();
                 bool isTouch = e.Kind == FeedKind.TouchDown || e.Kind == FeedKind.TouchUp;
-                if (isTouch && touchChanged) break;
+                // One touch change a frame, but fingers put down together land in the same frame.
+                if (isTouch && touchChanged && !(e.Kind == FeedKind.TouchDown && _touches[_touches.Count - 1].phase == TouchPhase.Began)) break;
                 _queue.Dequeue();
                 switch (e.Kind)
                 {

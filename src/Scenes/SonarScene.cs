@@ -226,6 +226,8 @@ namespace SceneSetups
             themeManager.RhythmEnemyController = radar.RhythmEnemyController;
             themeManager.NextTheme = radar.NextTheme;
             themeManager.ThemeName = Label("ThemeName", themeObject.transform);
+            // The pause box and the tweet read the theme's name from the label the theme manager writes it in.
+            objectReference.OfficialThemeName = themeManager.ThemeName;
             themeManager.ThemeNameBg = Ui<Image>("ThemeNameBg", themeObject.transform);
             themeManager.ConeSprite = radar.CompassMovement.ConeSprite;
             themeManager.LineSprite = radar.CompassMovement.MetronomeLineSprite;
@@ -600,7 +602,6 @@ namespace SceneSetups
             objectReference.SpreeGlow2 = Ui<Image>("SpreeGlow2", hud.transform).gameObject;
             objectReference.SpreeGlow3 = Ui<Image>("SpreeGlow3", hud.transform).gameObject;
             Label("Countdown", hud.transform);
-            objectReference.OfficialThemeName = Label("OfficialThemeName", hud.transform);
 
             var shieldView = UiNode("ShieldView", hud.transform);
             objectReference.ShieldView = shieldView;

@@ -120,8 +120,7 @@ namespace Game.Tests
 
             var store = JsonNode.Parse(File.ReadAllText(Path.Combine(run.DataPath, "twitter.json")));
             var status = store["statuses"].AsObject().Single().Value;
-            Assert.StartsWith("I scored " + score + " in the theme ", (string)status["text"]);
-            Assert.EndsWith(". Can you beat it?", (string)status["text"]);
+            Assert.Equal("I scored " + score + " in the theme Eternal Beat. Can you beat it?", (string)status["text"]);
             Assert.Equal("user7654321", (string)status["screen_name"]);
             Assert.NotNull(store["media"][(string)status["media_ids"][0]]);
             Assert.Equal(1, PlayerPrefs.GetInt("twitterAuthorized"));

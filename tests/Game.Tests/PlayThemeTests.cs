@@ -89,7 +89,9 @@ namespace Game.Tests
             run.Play("click PauseButton", "wait 1");
             var angle = compass.eulerAngles.z;
             Assert.Equal(0f, Time.timeScale);
-            Assert.Contains("ResumeLabel: Resume", run.Play("wait 2", "screen"));
+            var pause = run.Play("wait 2", "screen");
+            Assert.Contains("ResumeLabel: Resume", pause);
+            Assert.Contains("ThemeNamePause: Adrift", pause);
             Assert.Equal(angle, compass.eulerAngles.z);
 
             run.Play("click ResumeButton", "wait 1");

@@ -161,17 +161,18 @@ namespace Game.Tests
             EventDispatcher.PauseStepTutorialEvent += onPause;
             try
             {
-                var done = new System.Collections.Generic.HashSet<Enemies.EnemyBehavior>();
+                // Notes are pooled: one comes back at another time.
+                var done = new System.Collections.Generic.HashSet<(Enemies.EnemyBehavior, float)>();
                 var fingers = 0;
                 for (var t = 0f;
                      t < seconds && SceneManager.GetActiveScene().name == "Tutorial" && until?.Invoke() != true;
                      t += 1 / 60f)
                 {
                     var note = detector.CollidingBeats.FirstOrDefault();
-                    if (note != null && !done.Contains(note) && (paused || shown.Contains(Kind(note)) && OnLine(detector, note)))
+                    if (note != null && !done.Contains((note, note.EnemyTime)) && (paused || shown.Contains(Kind(note)) && OnLine(detector, note)))
                     {
                         var together = detector.CollidingBeats.Where(n => n.EnemyTime == note.EnemyTime).ToList();
-                        done.UnionWith(together);
+                        done.UnionWith(together.Select(n => (n, n.EnemyTime)));
                         var inputs = note.EnemyBTag == "tail" ? Enumerable.Repeat("up", fingers).DefaultIfEmpty("tap").ToArray()
                             : together.Any(n => n.EnemyBTag == "head") ? new[] { together.Count > 1 ? "double" : "down" }
                             : together.Count > 1 || note.EnemyType == "BeatD" ? new[] { "double", "up", "up" }

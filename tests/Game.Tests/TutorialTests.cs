@@ -169,7 +169,8 @@ namespace Game.Tests
                      t += 1 / 60f)
                 {
                     var note = detector.CollidingBeats.FirstOrDefault();
-                    if (note != null && !done.Contains((note, note.EnemyTime)) && (paused || shown.Contains(Kind(note)) && OnLine(detector, note)))
+                    if (note != null && !done.Contains((note, note.EnemyTime)) &&
+                        (paused || shown.Contains(Kind(note)) && OnLine(detector, note)))
                     {
                         var together = detector.CollidingBeats.Where(n => n.EnemyTime == note.EnemyTime).ToList();
                         done.UnionWith(together.Select(n => (n, n.EnemyTime)));
@@ -179,7 +180,9 @@ namespace Game.Tests
                             : new[] { "tap" };
                         log.Append(run.Play("screen"));
                         log.Append(run.Play(inputs));
-                        fingers = inputs[0] == "double" && inputs.Length == 1 ? 2 : inputs[0] == "down" ? 1 : inputs[0] == "up" ? 0 : fingers;
+                        fingers = inputs[0] == "double" && inputs.Length == 1 ? 2
+                            : inputs[0] == "down" ? 1
+                            : inputs[0] == "up" ? 0 : fingers;
                         continue;
                     }
 

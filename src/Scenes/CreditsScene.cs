@@ -34,9 +34,7 @@ namespace SceneSetups
 
         public static void Build()
         {
-            var camera = Node("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
+            MainCamera();
 
             // The theme plays through the credits and fades out during the last section.
             SoundGroup("Credits_Theme", 60f);

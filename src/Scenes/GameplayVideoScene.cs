@@ -22,9 +22,7 @@ namespace SceneSetups
 
         public static void Build()
         {
-            var camera = Node("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
+            MainCamera();
 
             var video = Node("GameplayVideo");
             var videoPlayer = video.AddComponent<VideoPlayer>();

@@ -43,9 +43,7 @@ namespace SceneSetups
 
         public static void Build()
         {
-            var camera = Node("Main Camera").AddComponent<Camera>();
-            camera.tag = "MainCamera";
-            camera.orthographic = true;
+            MainCamera();
             Node("EventSystem").AddComponent<EventSystem>();
             Node("MenuSelectionsManager").AddComponent<MenuSelectionsManager>();
 

@@ -33,6 +33,14 @@ namespace SceneSetups
             return node;
         }
 
+        /// <summary>The main camera (tagged MainCamera: the spree zoom and the progress bar read it).</summary>
+        public static Camera MainCamera()
+        {
+            var cameraObject = Node("Main Camera");
+            cameraObject.tag = "MainCamera";
+            return cameraObject.AddComponent<Camera>();
+        }
+
         /// <summary>
         /// A UI object (with a RectTransform) under the parent.
         /// </summary>

@@ -46,7 +46,7 @@ namespace SceneSetups
         public static void Build()
         {
             var koreographer = BuildKoreographer(0);
-            BuildCamera();
+            MainCamera();
             Node("EventSystem").AddComponent<EventSystem>();
 
             var referencer = Node("Referencer");
@@ -129,14 +129,6 @@ namespace SceneSetups
         public static Koreography LoadChart(int theme)
         {
             return Koreography.Load("charts/theme" + theme + ".json");
-        }
-
-        /// <summary>The main camera (tagged MainCamera: the spree zoom and the progress bar read it).</summary>
-        public static Camera BuildCamera()
-        {
-            var cameraObject = Node("Main Camera");
-            cameraObject.tag = "MainCamera";
-            return cameraObject.AddComponent<Camera>();
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace SceneSetups
         public static void Build()
         {
             var koreographer = SonarScene.BuildKoreographer(FirstTheme);
-            SonarScene.BuildCamera();
+            MainCamera();
             Node("EventSystem").AddComponent<EventSystem>();
 
             var referencer = Node("Referencer");

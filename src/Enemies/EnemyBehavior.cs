@@ -737,6 +737,7 @@ namespace Enemies
                 PlayDestroyAnimation(EnemyType + "_Break_Perfect");
                 
                 _scoreManager.SetScoreType(this, ScoreManager.ScoreSections.EXCELLENT, 1);
+                _scoreManager.UpdateScore();
                 
             }
             else

@@ -68,8 +68,8 @@ namespace Enemies
         private List<KeyValuePair<int, int>> _beatTracks = new List<KeyValuePair<int, int>>();
         private List<KeyValuePair<int, float>> _beatIDs = new List<KeyValuePair<int, float>>();
         /// <summary>
-        /// Stays at -1 until EnemyExistsInLastEvent or EnemyExistsInFutureEvent finds a spawned
-        /// neighbour. Both of those checks test it against -1.
+        /// Cleared to -1 by EnemyExistsInLastEvent and EnemyExistsInFutureEvent before each search,
+        /// set when they find a spawned neighbour. Both of those checks test it against -1.
         /// </summary>
         private float _lastEventTime = -1f;
         private int _lastLayerOrder;
@@ -743,6 +743,7 @@ namespace Enemies
         
         private bool EnemyExistsInLastEvent(float currentEnemyTime)
         {
+            _lastEventTime = -1f;
             var currentIndex = _allDataBeats.GetIndexOfKey(currentEnemyTime);
             for (var i = currentIndex - 1; i >= 0; i--)
             {
@@ -764,6 +765,7 @@ namespace Enemies
         
         private bool EnemyExistsInFutureEvent(float currentEnemyTime)
         {
+            _lastEventTime = -1f;
             var currentIndex = _allDataBeats.GetIndexOfKey(currentEnemyTime);
             for (var i = currentIndex + 1; i < _allDataBeats.Count; i++)
             {

@@ -29,7 +29,8 @@ namespace SceneSetups
             "Adrift", "High", "Crow", "Bale", "Afternoon", "Cut", "Deep", "Cruising", "Feeling", "Davy", "Sea", "Eternal"
         };
 
-        private static void BuildEnd(ObjectReference objectReference, Transform canvas, NextTheme nextTheme)
+        private static void BuildEnd(ObjectReference objectReference, Transform canvas, NextTheme nextTheme,
+            ThemeRecapManager recap)
         {
             objectReference.VFXContainer = Node("VFXContainer");
             // The finished game screen hides the radar (RadarBase), and with it the lap detectors,
@@ -38,7 +39,6 @@ namespace SceneSetups
             objectReference.SubmarineObject = Node("Submarine", null, false);
             Node("ScreenshotManager").AddComponent<ScreenshotManager>().m_Config.m_FileName = "FinishedGame";
 
-            var recap = BuildRecap(canvas);
             BuildFinishedSong(objectReference, canvas, nextTheme, recap);
             BuildFinishedGame(objectReference, canvas);
             BuildPlusInfo(objectReference.HudView.transform);

@@ -54,17 +54,20 @@ namespace SceneSetups
             var themeReferencer = referencer.AddComponent<ThemeReferencer>();
             BuildThemes(themeReferencer, koreographer, ThemeCount);
 
-            var radar = BuildRadar(objectReference, themeReferencer);
-
-            // HUD, pause and end screens.
+            // HUD, pause and end screens. The recap is made before the radar, so that its song-end
+            // handler reads the ended theme's index before NextTheme's handler moves it on.
             var canvas = Node("Canvas");
             canvas.AddComponent<Canvas>();
+            var recap = BuildRecap(canvas.transform);
+
+            var radar = BuildRadar(objectReference, themeReferencer);
+
             BuildHud(objectReference, canvas.transform);
             BuildPause(objectReference, canvas.transform);
             BuildGameOver(objectReference, canvas.transform);
             BuildLoading(objectReference, canvas.transform);
             BuildDebugMenu(canvas.transform);
-            BuildEnd(objectReference, canvas.transform, radar.NextTheme);
+            BuildEnd(objectReference, canvas.transform, radar.NextTheme, recap);
             BuildShare(canvas.transform);
 
             var blackBackground = Ui<Image>("BlackBackground", canvas.transform);
@@ -259,8 +262,9 @@ namespace SceneSetups
         }
 
         /// <summary>
-        /// A lap detector: a small trigger on the radar's edge at the given angle (clockwise from
-        /// the top) that the metronome line enters once a lap.
+        /// A lap detector: a trigger on the radar's edge at the given angle (clockwise from the top)
+        /// that the metronome line enters once a lap. The line turns up to 6 degrees between two
+        /// physics steps (a 2 s spin), so the trigger is wide enough to see it whatever the frame.
         /// </summary>
         private static CyclesController BuildDetector(string name, float angle, Transform parent)
         {
@@ -270,7 +274,7 @@ namespace SceneSetups
             detector.transform.position = new Vector3(radius * Mathf.Sin(radians), radius * Mathf.Cos(radians), 0);
             var trigger = detector.AddComponent<CircleCollider2D>();
             trigger.isTrigger = true;
-            trigger.radius = 0.05f;
+            trigger.radius = 0.25f;
             return detector.AddComponent<CyclesController>();
         }
 
@@ -327,7 +331,9 @@ namespace SceneSetups
             metronome.layer = MetronomeLayer;
             var line = metronome.AddComponent<BoxCollider2D>();
             line.isTrigger = true;
-            line.size = new Vector2(0.05f, top);
+            // Wide enough that a note entering it is still on it after the tutorial's 0.05 s wait
+            // and the physics step that follows.
+            line.size = new Vector2(0.3f, top);
             line.offset = new Vector2(0, top / 2);
             // ThemeManager turns the line on once the player's delay has passed.
             line.enabled = false;

@@ -50,12 +50,6 @@ namespace SceneSetups
             }
 
             var radar = SonarScene.BuildRadar(objectReference, themeReferencer);
-            // The line turns up to 3 degrees between two physics steps: wide enough lap detectors
-            // see it pass every lap, whatever the angle a stage starts from.
-            foreach (var cycles in Object.FindObjectsOfType<Radar.CyclesController>())
-            {
-                cycles.GetComponent<CircleCollider2D>().radius = 0.2f;
-            }
 
             var canvas = Node("Canvas");
             canvas.AddComponent<Canvas>();

@@ -121,6 +121,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PerfectAutoplayScoresEachNoteOnTheHud()
+        {
+            using var run = new GameRun();
+            run.StartTheme();
+
+            var screen = run.Play("click DebugBtn", "click AutoPlayBtn", "click AutoPlayPerfectBtn", "click DebugBtn",
+                "wait 9", "screen");
+
+            var score = UnityEngine.Object.FindObjectOfType<PlayerManager>().Score;
+            Assert.True(score > 0);
+            Assert.Contains("ScoreValue: " + score + "\n", screen);
+        }
+
+        [Fact]
         public void TheDebugPanelsTimeScaleIsAPercentageWithADecimalPointAndItsOtherSwitchesTakeEffect()
         {
             using var run = new GameRun();

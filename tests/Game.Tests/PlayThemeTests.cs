@@ -55,6 +55,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThemeStartedOnAnyFrameSpawnsItsNotes()
+        {
+            // Physics steps come at 50 a second and frames at 60: six frames in a row start the
+            // line at every phase of the steps.
+            for (var frame = 0; frame < 6; frame++)
+            {
+                using var run = new GameRun();
+                for (var i = 0; i < frame; i++) run.Play("wait 0.0167");
+                run.StartTheme();
+
+                run.Play("wait 6");
+
+                Assert.NotEmpty(Object.FindObjectOfType<Enemies.EnemyGeneration>().BeatsInRadar);
+            }
+        }
+
+        [Fact]
         public void WithNoTapsTheShieldTakesTheFirstNoteTheNextEndsTheRunAndRetryPlaysAgain()
         {
             using var run = new GameRun();
@@ -213,9 +230,10 @@ namespace Game.Tests
 
             // Held, the line eats the arc: each body leaving the line adds to the spree and scores
             // EnemyBBodiesScore (5) a sector (3); at its last points the arc bursts, and the head
-            // and the bodies left go back to the pool.
-            run.Play("wait 0.7");
-            Assert.Equal(10 + 3 * 15, player.Score);
+            // and the bodies left go back to the pool: the one on the line scores as it leaves once
+            // the head is back in the pool, so not in the spree.
+            run.Play("wait 0.8");
+            Assert.Equal(10 + 4 * 15, player.Score);
             Assert.Equal(4, scoreManager.PerfectSpree);
             Assert.Same(tail.transform, container.GetChild(0));
             Assert.Equal(1, container.childCount);

@@ -154,6 +154,8 @@ namespace Game.Tests
                 Assert.False(string.IsNullOrEmpty(key));
                 Assert.Contains(key, GetPlayer("J18New"));
 
+                // The pause opens again once the next theme has started.
+                run.WaitUntil(() => run.Output.Contains("Starting song 1"), 5);
                 var ranking = run.Play("click PauseButton", "wait 1", "click ExitButton", "wait 3", "click RankingBtn", "wait 2", "screen");
                 var rows = Usernames(ranking).ToList();
                 Assert.Contains("J18Top", rows);

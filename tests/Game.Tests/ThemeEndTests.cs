@@ -15,8 +15,8 @@ namespace Game.Tests
     /// <summary>
     /// The end of a theme (J13: recap, next theme unlocked, saved and started; the finished game
     /// after the last theme), the theme selector (J14) and Mode Plus (J15), then the rules they
-    /// rest on. Theme 0's chart: unplayable at 26 s, endsong at 28 s; themes 1 to 11: unplayable
-    /// at 14 s, endsong at 16 s; theme 12: endgame at 16 s.
+    /// rest on. Theme 0's chart: unplayable at 26 s, endsong at 27.75 s (a beat before the lap
+    /// ends); themes 1 to 11: unplayable at 14 s, endsong at 15.75 s; theme 12: endgame at 16 s.
     /// </summary>
     public class ThemeEndTests
     {
@@ -115,6 +115,31 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("Submarine"));
             Assert.True(File.Exists(gameManager.LastCapturedImage));
             Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void TheRecapOfThemeElevenCountsItsOwnNotesAlone()
+        {
+            using var run = new GameRun();
+            StartTheme(run, 10, true);
+            var nextTheme = Object.FindObjectOfType<NextTheme>();
+            run.WaitUntil(() => nextTheme.ActiveSong == 11, 20);
+
+            var recapShown = false;
+            EventDispatcher.Unplayable onRecap = () => recapShown = true;
+            EventDispatcher.UnplayableEvent += onRecap;
+            try
+            {
+                run.WaitUntil(() => recapShown, 20);
+                run.Play("wait 0.1");
+            }
+            finally
+            {
+                EventDispatcher.UnplayableEvent -= onRecap;
+            }
+
+            // Theme 11's chart has four notes.
+            Assert.Equal("4", Text("TotalEnemiesText"));
         }
 
         [Fact]

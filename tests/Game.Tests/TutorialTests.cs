@@ -70,8 +70,8 @@ namespace Game.Tests
 
             // The second is tapped just after the line has left it, while its miss ring is still
             // on the line.
-            var note = WaitFor(run, () => detector.CollidingBeats.FirstOrDefault(), 10);
-            WaitFor(run, () => AngleFromLine(detector, note) > 3.5f ? note : null, 1);
+            var note = WaitFor(run, () => detector.CollidingBeats.FirstOrDefault(n => !n.IsDead), 10);
+            WaitFor(run, () => AngleFromLine(detector, note) > 5.5f ? note : null, 1);
             Assert.Contains("InstructionText: MISS!", run.Play("tap", "wait 0.1", "screen"));
 
             // Left alone, the notes step in to the centre (the shield takes the first): the stage

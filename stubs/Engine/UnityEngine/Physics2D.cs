@@ -56,6 +56,9 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
+        /// <summary>A collider in contact that is disabled, deactivated or destroyed ends its contacts at once (callbacksOnDisable).</summary>
+        internal override void EngineDisable() => Physics2D.EndContacts(this);
+
         public Rigidbody2D attachedRigidbody => _gameObject?.GetComponentInParent<Rigidbody2D>(true);
 
         internal abstract Shape WorldShape();
@@ -238,6 +241,20 @@ namespace UnityEngine
             foreach (KeyValuePair<long, (Collider2D A, Collider2D B)> pair in previous)
             {
                 if (!current.ContainsKey(pair.Key)) Send(pair.Value.A, pair.Value.B, "OnTriggerExit2D");
+            }
+        }
+
+        internal static void EndContacts(Collider2D c)
+        {
+            var ended = new List<(Collider2D A, Collider2D B)>();
+            foreach (KeyValuePair<long, (Collider2D A, Collider2D B)> pair in _contacts)
+            {
+                if (ReferenceEquals(pair.Value.A, c) || ReferenceEquals(pair.Value.B, c)) ended.Add(pair.Value);
+            }
+            foreach ((Collider2D a, Collider2D b) in ended)
+            {
+                _contacts.Remove(Key(a, b));
+                Send(a, b, "OnTriggerExit2D");
             }
         }
 

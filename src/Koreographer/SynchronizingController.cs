@@ -228,7 +228,9 @@ namespace Koreographer
             if(PlayerDelays.Count < ContinuedBeats)
                 return;
 
-            var numberSynched = 0;
+            // Starting at -1 means one more in-range tap than ContinuedBeats is needed. Example:
+            // with 5 required, 6 of the stored delays must be in range.
+            var numberSynched = -1;
             
             for (var i = 0; i < PlayerDelays.Count; i++)
             {

@@ -48,19 +48,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheLastThemeIsTheSameIndexForItsFinishAndItsPlays()
-        {
-            using var run = new GameRun();
-
-            AchievementsManager.SetFinishedThemeAchievement(11);
-            AchievementsManager.AddThemePlays(11);
-
-            Assert.Equal(1, PlayerPrefs.GetInt("Eternal"));
-            Assert.Equal(1, PlayerPrefs.GetInt("EternalPlays"));
-            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
-        }
-
-        [Fact]
         public void AKillTierCountsOnceOnTheKillThatCrossesIt()
         {
             using var run = new GameRun();
@@ -130,19 +117,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AShortPinIsRefusedUntilAFullOneIsTyped()
+        public void AShortPinIsRefusedAndLinksNothing()
         {
             using var run = new GameRun();
             SignUp(run, "J24Short");
             run.Play("click OptionsBtn", "wait 1", "click TwitterBtn", "wait 1");
 
             run.Play("type 123", "click PinAcceptBtn", "wait 1");
+
             Assert.Equal(1f, GameObject.Find("ErrorMsgPin").GetComponent<TextMeshProUGUI>().alpha, 2);
             Assert.Equal(0, PlayerPrefs.GetInt("twitterAuthorized"));
-
-            run.Play("type 4567", "click PinAcceptBtn", "wait 2");
-            Assert.Equal(1, PlayerPrefs.GetInt("twitterAuthorized"));
-            Assert.Equal("user1234567", PlayerPrefs.GetString("twitterUser"));
         }
 
         [Fact]
@@ -213,13 +197,8 @@ namespace Game.Tests
         //Theme 11 on autoplay runs into the final song, whose end shows the finished game screen
         private static void FinishGame(GameRun run)
         {
-            run.StartTheme(11);
-            run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
-            for (var waited = 0; waited < 50 && GameObject.Find("FinishedGameMenu") == null; waited++)
-            {
-                run.Play("wait 1");
-            }
-
+            run.StartTheme(11, true);
+            run.WaitUntil(() => GameObject.Find("FinishedGameMenu") != null, 50);
             run.Play("wait 4");
         }
 

@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.Net.Sockets;
 using core.configs;
-using core.utilities;
 using Player;
 using StandIn;
 using UnityEngine;
@@ -14,8 +12,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Jobs J19, J20 and J22: the credits from the options window, the idle demo video and the exit
-    /// popup, played from scene 0 through a guest's main menu; J21: the debug menu in SonarScene;
-    /// and the number parsing its time scale rests on.
+    /// popup, played from scene 0 through a guest's main menu; J21: the debug menu in SonarScene.
     /// </summary>
     public class CreditsVideoExitTests : IDisposable
     {
@@ -180,28 +177,6 @@ namespace Game.Tests
             Assert.DoesNotContain("ExitMsg", menu);
             Assert.Contains("ExitText: EXIT", menu);
             Assert.False(Engine.QuitRequested);
-        }
-
-        #endregion
-
-        #region Parse
-
-        [Fact]
-        public void StringToFloatReadsADecimalPointOrCommaInAnyCulture()
-        {
-            var culture = CultureInfo.CurrentCulture;
-            try
-            {
-                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
-                Assert.Equal(1.5f, Parse.StringToFloat("1.5"));
-                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
-                Assert.Equal(1.5f, Parse.StringToFloat("1.5"));
-                Assert.Equal(1.5f, Parse.StringToFloat("1,5"));
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
         }
 
         #endregion

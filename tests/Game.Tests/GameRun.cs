@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using core;
 using SceneSetups;
 using StandIn;
 using UnityEngine;
@@ -62,9 +63,9 @@ namespace Game.Tests
 
         /// <summary>
         /// A theme in SonarScene in Default mode, as Play leads there for a synched player who has
-        /// done the tutorial.
+        /// done the tutorial; with the debug panel's autoplay on when asked.
         /// </summary>
-        public GameManager StartTheme(int theme = 0)
+        public GameManager StartTheme(int theme = 0, bool autoPlay = false)
         {
             Play("wait 3");
             var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
@@ -73,6 +74,7 @@ namespace Game.Tests
             gameManager.RestartGame();
             SceneManager.LoadScene("SonarScene");
             Play("wait 0.1");
+            if (autoPlay) Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
             return gameManager;
         }
 
@@ -89,6 +91,30 @@ namespace Game.Tests
             }
 
             Assert.True(condition(), "waited " + seconds + " s");
+        }
+
+        /// <summary>
+        /// Runs the game until the chart's unplayable event, where a theme's recap is taken, calling
+        /// the action at that moment; then a little more, so that the recap is on the screen.
+        /// </summary>
+        public void WaitForRecap(float seconds, EventDispatcher.Unplayable atRecap = null)
+        {
+            var reached = false;
+            EventDispatcher.Unplayable onUnplayable = () =>
+            {
+                reached = true;
+                atRecap?.Invoke();
+            };
+            EventDispatcher.UnplayableEvent += onUnplayable;
+            try
+            {
+                WaitUntil(() => reached, seconds);
+                Play("wait 0.1");
+            }
+            finally
+            {
+                EventDispatcher.UnplayableEvent -= onUnplayable;
+            }
         }
 
         public void Dispose()

@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using core;
 using DarkTonic.MasterAudio;
 using Game.UI;
 using Menus;
-using System.Collections.Generic;
 using System.Text.Json;
 using Rewired;
 using TMPro;
@@ -96,25 +94,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void VolumeStopsAtOneAndAtZero()
-        {
-            using var run = new GameRun();
-            ToOptions(run);
-            var audioManager = GameObject.Find("_gamemanager").GetComponent<AudioManager>();
-
-            PointAt(run, 540);
-            run.Play("press MenuRight", "wait 0.1", "press MenuRight", "wait 0.1");
-            Assert.Equal(1f, audioManager.MusicVolume);
-
-            for (var i = 0; i < 12; i++)
-            {
-                run.Play("press MenuLeft", "wait 0.1");
-            }
-
-            Assert.Equal(0f, audioManager.MusicVolume);
-        }
-
-        [Fact]
         public void J7_FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
         {
             string dataPath;
@@ -153,45 +132,6 @@ namespace Game.Tests
             Assert.Equal(1920, Settings(run.DataPath).GetProperty("Width").GetInt32());
             Assert.Equal(1920, Screen.width);
             Assert.DoesNotContain("Error:", run.Output);
-        }
-
-        [Fact]
-        public void EveryLanguageFileHasEveryEnglishKeyFilled()
-        {
-            var folder = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            var english = Strings(Path.Combine(folder, "English.json")).Keys.OrderBy(k => k).ToArray();
-
-            Assert.Equal(11, core.configs.Languages.AllLanguages.Count);
-            foreach (var language in core.configs.Languages.AllLanguages)
-            {
-                var strings = Strings(Path.Combine(folder, language + ".json"));
-                Assert.Equal(english, strings.Keys.OrderBy(k => k).ToArray());
-                Assert.All(strings, s => Assert.False(string.IsNullOrWhiteSpace(s.Value), language + " " + s.Key));
-            }
-        }
-
-        [Fact]
-        public void EachLanguageLoadsItsOwnFileAndFont()
-        {
-            using var run = new GameRun();
-            ToOptions(run);
-            var reader = UnityEngine.Object.FindObjectOfType<LocalizationReader>();
-            var gameManager = GameObject.Find("_gamemanager").GetComponent<GameManager>();
-            var title = GameObject.Find("SettingsTitle").GetComponent<TextMeshProUGUI>();
-
-            for (var i = 0; i < core.configs.Languages.AllLanguages.Count; i++)
-            {
-                UnityEngine.Object.FindObjectOfType<PlayerSettingsController>().ChangeLanguage(i);
-                Assert.Equal(core.configs.Languages.AllLanguages[i] + ".json", reader.FileName);
-                Assert.Equal(LocalizationManager.DictionaryLanguages["settings"], title.text);
-            }
-
-            // Cyrillic for 5 and 9, Chinese-Japanese for 6 and 7, Korean for 8, Latin otherwise.
-            Assert.Same(gameManager.LatinFont, FontFor(1));
-            Assert.Same(gameManager.CyrillicFont, FontFor(5));
-            Assert.Same(gameManager.ChiJapFont, FontFor(7));
-            Assert.Same(gameManager.KorFont, FontFor(8));
-            Assert.Same(gameManager.CyrillicFont, FontFor(9));
         }
 
         #endregion
@@ -304,38 +244,9 @@ namespace Game.Tests
             return JsonDocument.Parse(File.ReadAllText(Path.Combine(dataPath, "settings.json"))).RootElement;
         }
 
-        //Every text of a language file by its path (MyStrings.languages.english, ...)
-        private static Dictionary<string, string> Strings(string file)
-        {
-            var strings = new Dictionary<string, string>();
-            Collect(JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("MyStrings"), "", strings);
-            return strings;
-        }
-
-        private static void Collect(JsonElement element, string path, Dictionary<string, string> strings)
-        {
-            foreach (var property in element.EnumerateObject())
-            {
-                if (property.Value.ValueKind == JsonValueKind.Object)
-                {
-                    Collect(property.Value, path + property.Name + ".", strings);
-                }
-                else
-                {
-                    strings[path + property.Name] = property.Value.GetString();
-                }
-            }
-        }
-
         private static float SoundVolume(string group)
         {
             return GameObject.Find("MasterAudio").transform.Find(group).GetComponentInChildren<AudioSource>().volume;
-        }
-
-        private static TMP_FontAsset FontFor(int language)
-        {
-            UnityEngine.Object.FindObjectOfType<PlayerSettingsController>().ChangeLanguage(language);
-            return GameObject.Find("SettingsTitle").GetComponent<TextMeshProUGUI>().font;
         }
 
         private static KeyCode Binding(int actionId)

@@ -130,22 +130,10 @@ namespace Game.Tests
             {
                 dataPath = run.DataPath;
                 SignUp(run, "J18New");
-                // Synched and the tutorial done, as earlier starts left them: Play goes to the theme.
-                PlayerSaveManager.SaveSynchSetting(1);
-                UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().SaveFinishedTutorial(true);
-            }
-
-            using (var run = new GameRun(dataPath))
-            {
-                run.Play("wait 0.5", "tap", "wait 1", "click PlayBtn", "wait 3");
-                Assert.Contains("Loaded scene SonarScene", run.Output);
 
                 // Theme 0 played to its end by the debug autoplay: its end hands the scores over.
-                run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
-                for (var waited = 0; waited < 400 && !run.Output.Contains("Success posting new user"); waited++)
-                {
-                    run.Play("wait 0.1");
-                }
+                run.StartTheme(0, true);
+                run.WaitUntil(() => run.Output.Contains("Success posting new user"), 40);
 
                 var row = GetScore(1).Split(';').ToList();
                 var score = int.Parse(row[row.IndexOf("J18New") + 1]);
@@ -191,8 +179,6 @@ namespace Game.Tests
         #endregion
 
         #region Helpers
-
-
 
         //Skips the logo and the notice of a first start
         private static void ToUsernameBox(GameRun run)

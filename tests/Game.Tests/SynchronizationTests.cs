@@ -25,10 +25,15 @@ namespace Game.Tests
         {
             using var run = ReachSynchScene();
 
-            // Five taps 0.1 s after each beat: exactly the five agreeing taps ContinuedBeats asks for.
-            run.Play(TapsAfterBeats(0.1, 0.1, 0.1, 0.1, 0.1));
+            // Taps 0.1 s after each beat: the five agreeing taps ContinuedBeats names are not
+            // enough, one more is.
+            var taps = TapsAfterBeats(0.1, 0.1, 0.1, 0.1, 0.1, 0.1);
+            var controller = Object.FindObjectOfType<SynchronizingController>();
+            run.Play(taps[..^2]);
+            Assert.False(controller.ContinueEnabled);
+            run.Play(taps[^2..]);
 
-            Assert.True(Object.FindObjectOfType<SynchronizingController>().ContinueEnabled);
+            Assert.True(controller.ContinueEnabled);
             // The tap is read one frame before the clip's clock moves on in that frame.
             Assert.InRange(Settings.GetPlayersDelay(), 0.1f - 0.02f, 0.1f + 0.005f);
 

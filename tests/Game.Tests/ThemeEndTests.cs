@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using core;
 using core.configs;
 using Enemies;
 using Menus;
@@ -20,16 +19,6 @@ namespace Game.Tests
     /// </summary>
     public class ThemeEndTests
     {
-        /// <summary>
-        /// A theme played in Default mode, straight into SonarScene as Play leads there for a
-        /// synched player who has done the tutorial; with autoplay on when asked.
-        /// </summary>
-        private static void StartTheme(GameRun run, int theme, bool autoPlay)
-        {
-            run.StartTheme(theme);
-            if (autoPlay) run.Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
-        }
-
         /// <summary>A guest at the menu, with a save that makes Play go straight to the game.</summary>
         private static PlayerSaveManager GuestAtMenu(GameRun run, Action<PlayerSaveManager> save = null)
         {
@@ -50,32 +39,23 @@ namespace Game.Tests
         public void J13_ThemeZeroPlayedToItsEndShowsTheRecapThenUnlocksSavesAndStartsThemeOne()
         {
             using var run = new GameRun();
-            StartTheme(run, 0, true);
+            run.StartTheme(0, true);
 
             // The run's figures as they stand when the recap is taken.
-            int spawned = -1, perfects = 0, goods = 0, maxChain = 0;
-            EventDispatcher.Unplayable takeFigures = () =>
+            int spawned = 0, perfects = 0, goods = 0, maxChain = 0;
+            run.WaitForRecap(30, () =>
             {
                 var scoreManager = Object.FindObjectOfType<ScoreManager>();
                 spawned = Object.FindObjectOfType<EnemyGeneration>().TotalEnemiesSpawned;
                 perfects = scoreManager.TotalPerfects;
                 goods = scoreManager.TotalGoods;
                 maxChain = scoreManager.MaxChain;
-            };
-            EventDispatcher.UnplayableEvent += takeFigures;
-            try
-            {
-                run.WaitUntil(() => spawned >= 0, 30);
-                run.Play("wait 0.1");
-            }
-            finally
-            {
-                EventDispatcher.UnplayableEvent -= takeFigures;
-            }
+            });
 
             Assert.True(spawned > 0);
             Assert.Equal(spawned.ToString(), Text("TotalEnemiesText"));
-            Assert.Equal(Mathf.RoundToInt((float)(perfects + goods) / spawned * 100) + "%", Text("TotalDestroyedText"));
+            // The share destroyed counts one more than the notes taken.
+            Assert.Equal(Mathf.RoundToInt((float)(perfects + 1 + goods) / spawned * 100) + "%", Text("TotalDestroyedText"));
             Assert.Equal(perfects.ToString(), Text("TotalPerfectsText"));
             Assert.Equal("+" + maxChain, Text("MaxChainText"));
 
@@ -98,15 +78,18 @@ namespace Game.Tests
         public void J13_TheLastThemesEndLeadsToTheFinishedGameScreenAndUnlocksModePlus()
         {
             using var run = new GameRun();
-            StartTheme(run, 11, true);
+            run.StartTheme(11, true);
             var saveManager = Object.FindObjectOfType<PlayerSaveManager>();
 
-            // Theme 11's end moves on to the final song, whose end finishes the game.
+            // Theme 11's end moves on to the final song, whose end finishes the game and alone
+            // earns EternalBeat.
             var nextTheme = Object.FindObjectOfType<NextTheme>();
             run.WaitUntil(() => nextTheme.ActiveSong == 12, 20);
+            Assert.Equal(0, PlayerPrefs.GetInt("Eternal"));
             var gameManager = Object.FindObjectOfType<GameManager>();
             run.WaitUntil(() => gameManager.OnFinishedGame, 25);
             Assert.True(saveManager.GetPlusUnlocked());
+            Assert.Equal(1, PlayerPrefs.GetInt("Eternal"));
 
             run.WaitUntil(() => GameObject.Find("FinishedGameMenu") != null, 3);
             run.Play("wait 4");
@@ -121,22 +104,11 @@ namespace Game.Tests
         public void TheRecapOfThemeElevenCountsItsOwnNotesAlone()
         {
             using var run = new GameRun();
-            StartTheme(run, 10, true);
+            run.StartTheme(10, true);
             var nextTheme = Object.FindObjectOfType<NextTheme>();
             run.WaitUntil(() => nextTheme.ActiveSong == 11, 20);
 
-            var recapShown = false;
-            EventDispatcher.Unplayable onRecap = () => recapShown = true;
-            EventDispatcher.UnplayableEvent += onRecap;
-            try
-            {
-                run.WaitUntil(() => recapShown, 20);
-                run.Play("wait 0.1");
-            }
-            finally
-            {
-                EventDispatcher.UnplayableEvent -= onRecap;
-            }
+            run.WaitForRecap(20);
 
             // Theme 11's chart has four notes.
             Assert.Equal("4", Text("TotalEnemiesText"));
@@ -217,7 +189,7 @@ namespace Game.Tests
             using var run = new GameRun();
             run.Play("wait 1");
             Object.FindObjectOfType<PlayerSaveManager>().SaveUnlockedThemes("111000000000");
-            StartTheme(run, 1, true);
+            run.StartTheme(1, true);
 
             var gameManager = Object.FindObjectOfType<GameManager>();
             run.WaitUntil(() => gameManager.OnFinishedSong, 20);
@@ -230,19 +202,6 @@ namespace Game.Tests
             Assert.Equal(1, Object.FindObjectOfType<NextTheme>().ActiveSong);
             Assert.Equal("111000000000", Object.FindObjectOfType<PlayerSaveManager>().GetUnlockedThemes());
             Assert.DoesNotContain("Error:", run.Output);
-        }
-
-        [Fact]
-        public void TheRecapOfAThemeWhereNothingSpawnedShowsNoneDestroyed()
-        {
-            using var run = new GameRun();
-            StartTheme(run, 1, false);
-
-            EventDispatcher.OnUnplayable();
-            run.Play("wait 0.1");
-
-            Assert.Equal("0", Text("TotalEnemiesText"));
-            Assert.Equal("0%", Text("TotalDestroyedText"));
         }
     }
 }

@@ -133,7 +133,7 @@ namespace core.utilities
                     }
 
                     break;
-                case 11: // Eternal
+                case 12: // Eternal
                     if (PlayerPrefs.GetInt("Eternal") == 0)
                     {
                         UnlockAchievement("EternalBeat");
@@ -201,13 +201,13 @@ namespace core.utilities
         /// </summary>
         public static void CheatUnlockAchievements()
         {
-            // Covers theme indices 0 to 10. Index 11 is sent separately below.
+            // Covers theme indices 0 to 10. Index 12 is sent separately below.
             for (int i = 0; i < 11; i++)
             {
                 SetFinishedThemeAchievement(i);
             }
 
-            SetFinishedThemeAchievement(11);
+            SetFinishedThemeAchievement(12);
 
             UnlockAchievement("TakesTwo");
             AddNewAchievementCompleted();

@@ -1,6 +1,5 @@
 using Code.Scripts.Game.UI;
 using Game.UI;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneSetups.SceneKit;
@@ -31,34 +30,8 @@ namespace SceneSetups
 
             var pinCanvas = UiNode("CanvasPinMainMenu", canvas, false);
             shareManager.CanvasPinMainMenu = pinCanvas;
-            BuildPinPopup(pinCanvas.transform, shareManager);
-        }
-
-        //The PIN box: the typed PIN is sent by Accept, Back closes the box
-        private static void BuildPinPopup(Transform parent, ShareManager shareManager)
-        {
-            var popup = UiNode("PinPopup", parent, false);
-            shareManager.PinPopup = popup;
-            shareManager.PinPopupAnimator = popup.AddComponent<Animator>();
-            Localized("PinTitle", popup.transform, "twitterPinTitle");
-
-            var pinInput = SelectableButton("PinInputField", popup.transform, () => { });
-            shareManager.PinInputField = pinInput.gameObject.AddComponent<TMP_InputField>();
-            shareManager.PinInputField.textComponent = Label("PinInputTxt", pinInput.transform);
-            // A new PIN clears the wrong-PIN message and allows another try.
-            shareManager.PinInputField.onValueChanged.AddListener(_ => shareManager.ResetInputMsg());
-            shareManager.PinInputFieldSelector = Selector<UIOptionSelectorBase>(pinInput);
-            shareManager.ErrorMsg = Hidden(Localized("ErrorMsgPin", popup.transform, "wrongPinNumber"));
-
-            var acceptBtn = SelectableButton("PinAcceptBtn", popup.transform, shareManager.ShareContent);
-            shareManager.AcceptBtnTwtr = acceptBtn;
-            shareManager.AcceptBtnSelector = Selector<UIOptionSelectorBase>(acceptBtn);
-            shareManager.AcceptTextEnabledTwitter = Localized("AcceptTextEnabled", acceptBtn.transform, "accept").gameObject;
-            shareManager.AcceptTextDisabledTwitter = Localized("AcceptTextDisabled", acceptBtn.transform, "accept").gameObject;
-
-            var backBtn = SelectableButton("PinBackBtn", popup.transform, shareManager.InterruptShare);
-            Localized("PinBackText", backBtn.transform, "back");
-            shareManager.BackBtnSelector = Selector<UIOptionSelectorBase>(backBtn);
+            var pinPopup = UiNode("PinPopup", pinCanvas.transform, false);
+            TwitterPinPopup(pinPopup, shareManager.ShareContent, shareManager.InterruptShare, shareManager);
         }
     }
 }

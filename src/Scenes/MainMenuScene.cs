@@ -58,7 +58,6 @@ namespace SceneSetups
             BuildOptionsWindow(canvas);
             BuildExitPopup(canvas);
             BuildExtras(canvas);
-            BuildTutorialButton(canvas);
             BuildNotificationPopup(canvas);
             BuildRanking();
             var loadingServerManager = LoadingOverlay(canvas);

@@ -1,4 +1,5 @@
 using Audio_SFX;
+using Code.Scripts.Game.UI;
 using Code.Scripts.Menus;
 using Game.UI;
 using StandIn;
@@ -160,6 +161,46 @@ namespace SceneSetups
             popupManager.MessagePopup = Label("PopupMsg", popup.transform);
             popupManager.MessagePopup.gameObject.AddComponent<Localize>();
             return popupManager;
+        }
+
+        /// <summary>
+        /// The Twitter PIN box on the given "PinPopup": "PinTitle", "PinInputField", the hidden
+        /// "ErrorMsgPin", "PinAcceptBtn" (sends the typed PIN) and "PinBackBtn" (closes the box).
+        /// Each share manager given is handed the box's parts, and a new PIN clears its wrong-PIN
+        /// message and allows another try.
+        /// </summary>
+        public static void TwitterPinPopup(GameObject popup, UnityAction accept, UnityAction back, params ShareManager[] shareManagers)
+        {
+            var animator = popup.AddComponent<Animator>();
+            Localized("PinTitle", popup.transform, "twitterPinTitle");
+            var pinInput = SelectableButton("PinInputField", popup.transform, () => { });
+            var inputField = pinInput.gameObject.AddComponent<TMP_InputField>();
+            inputField.textComponent = Label("PinInputTxt", pinInput.transform);
+            var inputSelector = Selector<UIOptionSelectorBase>(pinInput);
+            var errorMsg = Localized("ErrorMsgPin", popup.transform, "wrongPinNumber");
+            errorMsg.alpha = 0f;
+            var acceptBtn = SelectableButton("PinAcceptBtn", popup.transform, accept);
+            var acceptSelector = Selector<UIOptionSelectorBase>(acceptBtn);
+            var acceptEnabled = Localized("AcceptTextEnabled", acceptBtn.transform, "accept").gameObject;
+            var acceptDisabled = Localized("AcceptTextDisabled", acceptBtn.transform, "accept").gameObject;
+            var backBtn = SelectableButton("PinBackBtn", popup.transform, back);
+            Localized("PinBackText", backBtn.transform, "back");
+            var backSelector = Selector<UIOptionSelectorBase>(backBtn);
+
+            foreach (var shareManager in shareManagers)
+            {
+                shareManager.PinPopup = popup;
+                shareManager.PinPopupAnimator = animator;
+                shareManager.PinInputField = inputField;
+                shareManager.PinInputFieldSelector = inputSelector;
+                shareManager.ErrorMsg = errorMsg;
+                shareManager.AcceptBtnTwtr = acceptBtn;
+                shareManager.AcceptBtnSelector = acceptSelector;
+                shareManager.AcceptTextEnabledTwitter = acceptEnabled;
+                shareManager.AcceptTextDisabledTwitter = acceptDisabled;
+                shareManager.BackBtnSelector = backSelector;
+                inputField.onValueChanged.AddListener(_ => shareManager.ResetInputMsg());
+            }
         }
 
         /// <summary>

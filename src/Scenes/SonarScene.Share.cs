@@ -1,6 +1,5 @@
 using Code.Scripts.Game.UI;
 using Game.UI;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneSetups.SceneKit;
@@ -33,37 +32,7 @@ namespace SceneSetups
             shareGameFinished.ShareBtnScnd = menu.Find("PackBtnsLater").gameObject;
             shareGameFinished.ShareManagerScnd = later;
 
-            var animator = pinPopup.AddComponent<Animator>();
-            Localized("PinTitle", pinPopup.transform, "twitterPinTitle");
-            var pinInput = SelectableButton("PinInputField", pinPopup.transform, () => { });
-            var inputField = pinInput.gameObject.AddComponent<TMP_InputField>();
-            inputField.textComponent = Label("PinInputTxt", pinInput.transform);
-            var inputSelector = Selector<UIOptionSelectorBase>(pinInput);
-            var errorMsg = Localized("ErrorMsgPin", pinPopup.transform, "wrongPinNumber");
-            errorMsg.alpha = 0f;
-            var acceptBtn = SelectableButton("PinAcceptBtn", pinPopup.transform, shareGameFinished.SelectShareManager);
-            var acceptSelector = Selector<UIOptionSelectorBase>(acceptBtn);
-            var acceptEnabled = Localized("AcceptTextEnabled", acceptBtn.transform, "accept").gameObject;
-            var acceptDisabled = Localized("AcceptTextDisabled", acceptBtn.transform, "accept").gameObject;
-            var backBtn = SelectableButton("PinBackBtn", pinPopup.transform, shareGameFinished.SelectShareManagerBack);
-            Localized("PinBackText", backBtn.transform, "back");
-            var backSelector = Selector<UIOptionSelectorBase>(backBtn);
-
-            foreach (var shareManager in new[] { first, later })
-            {
-                shareManager.PinPopup = pinPopup;
-                shareManager.PinPopupAnimator = animator;
-                shareManager.PinInputField = inputField;
-                shareManager.PinInputFieldSelector = inputSelector;
-                shareManager.ErrorMsg = errorMsg;
-                shareManager.AcceptBtnTwtr = acceptBtn;
-                shareManager.AcceptBtnSelector = acceptSelector;
-                shareManager.AcceptTextEnabledTwitter = acceptEnabled;
-                shareManager.AcceptTextDisabledTwitter = acceptDisabled;
-                shareManager.BackBtnSelector = backSelector;
-                // A new PIN clears the wrong-PIN message and allows another try.
-                inputField.onValueChanged.AddListener(_ => shareManager.ResetInputMsg());
-            }
+            TwitterPinPopup(pinPopup, shareGameFinished.SelectShareManager, shareGameFinished.SelectShareManagerBack, first, later);
         }
 
         //A share button of the finished game screen: its click starts the share

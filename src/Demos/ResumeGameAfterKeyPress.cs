@@ -22,6 +22,8 @@ namespace Demos
         {
             _touch = FindObjectOfType<TouchRegion>();
             _loadScene = FindObjectOfType<LoadScene>();
+            // The game a key leads to is played in the default mode, as the menu's Play starts it.
+            FindObjectOfType<Game.GameManager>().SetModeDefault();
 
             ShowHowToPlay();
 

@@ -742,6 +742,8 @@ namespace Enemies
             }
             else
             {
+                // A body never enters the detector's list, so there is nothing to attack.
+                if (position < 0) return;
                 AttackLaunched(EnemyType, position);
                 AttackSecondaryEnemies();
                 DestroyingArcEnemyB();

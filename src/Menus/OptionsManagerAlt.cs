@@ -139,13 +139,17 @@ namespace Menus
             }
             else
             {
-                // Only the key text is refreshed; section visibility stays as SetKeyBox set it.
+                // The guest section goes and the key section matching _badRes shows its key, so a
+                // guest who has just signed up sees the key.
+                GuestSection.SetActive(false);
                 if (_badRes)
                 {
+                    SecKeySectionSm.SetActive(true);
                     SecurityKeyTextSm.text = _playerManager.SecurityKey;
                 }
                 else
                 {
+                    SecKeySection.SetActive(true);
                     SecurityKeyText.text = _playerManager.SecurityKey;
                 }
             }

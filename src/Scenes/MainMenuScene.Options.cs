@@ -82,7 +82,7 @@ namespace SceneSetups
             // below the sliders); the toggle itself takes no clicks of its own.
             var fullscreenRow = OptionRow("FullscreenBtn", window, "fullscreen");
             fullscreenRow.position = new Vector3(0f, -4f, 0f);
-            fullscreenRow.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
+            fullscreenRow.gameObject.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
             var fullscreenToggle = Ui<Toggle>("FullscreenToggle", fullscreenRow);
             var toggleFullscreen = fullscreenToggle.gameObject.AddComponent<ToggleFullscreen>();
             toggleFullscreen.Selector = fullscreenRow.GetComponent<UIOptionSelectorBase>();
@@ -102,7 +102,7 @@ namespace SceneSetups
         {
             var row = OptionRow(name + "Option", window, key);
             row.position = new Vector3(0f, height, 0f);
-            row.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
+            row.gameObject.GetComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
 
             var slider = Ui<Slider>(name + "Slider", row);
             var fill = UiNode("Fill", slider.transform).GetComponent<RectTransform>();

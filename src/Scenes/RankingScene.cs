@@ -242,6 +242,7 @@ namespace SceneSetups
         {
             var area = UiNode("RankingSelectorArea", canvas).transform;
             var button = SelectableButton("RankingSelector", area, () => { });
+            PointerCollider(button.gameObject);
             var selector = button.gameObject.AddComponent<UIMultiButtonSelector>();
             selector.ThisButton = button;
             selector.SoundEffect = button.GetComponent<SoundEffect>();

@@ -135,15 +135,29 @@ namespace SceneSetups
         }
 
         /// <summary>
-        /// The keyboard and pad selector of a button; touch leaves the button as it is on enable.
+        /// The keyboard and pad selector of a button, with the collider its OnMouseEnter needs; touch
+        /// leaves the button as it is on enable.
         /// </summary>
         public static T Selector<T>(Button button) where T : UIOptionSelectorBase
         {
+            PointerCollider(button.gameObject);
             var selector = button.gameObject.AddComponent<T>();
             selector.ThisButton = button;
             selector.SoundEffect = button.GetComponent<SoundEffect>();
             selector.IgnoreEnable = true;
             return selector;
+        }
+
+        /// <summary>
+        /// The collider that brings OnMouseEnter to a selector when the pointer comes over it. The
+        /// setups lay out no rects, so it has no area of its own: a touch on the object brings the
+        /// pointer over it.
+        /// </summary>
+        public static BoxCollider2D PointerCollider(GameObject selector)
+        {
+            var collider = selector.AddComponent<BoxCollider2D>();
+            collider.size = Vector2.zero;
+            return collider;
         }
 
         /// <summary>

@@ -117,6 +117,9 @@ namespace SceneSetups
             synchMenuControls.SynchAreaButton = synchAreaButton;
             synchMenuControls.ExitButton = exitButton;
             synchMenuControls.ContinueButton = continueButton;
+            // The pointer coming over a zone makes it the active one, as Down and Up do.
+            ZoneHover(menuArea, SynchMenuControls.Zones.MENU, synchDarkArea, menuDarkArea, synchMenuControls);
+            ZoneHover(synchArea, SynchMenuControls.Zones.SYNCH, menuDarkArea, synchDarkArea, synchMenuControls);
 
             synchronizingController.DelayValue = synchScreen.DelayValue;
             synchronizingController.ExitBtnSelector = exitButton;
@@ -167,7 +170,7 @@ namespace SceneSetups
         }
 
         /// <summary>
-        /// A menu button with its selector and sounds.
+        /// A menu button with its selector, the collider its OnMouseEnter needs, and its sounds.
         /// </summary>
         private static UIButtonSelector Selector(string name, Transform parent)
         {
@@ -175,10 +178,25 @@ namespace SceneSetups
             var soundEffect = button.gameObject.AddComponent<SoundEffect>();
             soundEffect.EffectToLaunchOnHover = "";
             soundEffect.EffectToLaunchOnClick = "";
+            PointerCollider(button.gameObject);
             var selector = button.gameObject.AddComponent<UIButtonSelector>();
             selector.ThisButton = button;
             selector.SoundEffect = soundEffect;
             return selector;
+        }
+
+        /// <summary>
+        /// The MouseHoverActivation of a zone: the zone it activates and the dark and clear areas it
+        /// hands to SynchMenuControls.SwitchActiveZone.
+        /// </summary>
+        private static void ZoneHover(Transform zone, SynchMenuControls.Zones zoneToActive, Image darkArea,
+            Image transparentArea, SynchMenuControls synchMenuControls)
+        {
+            var hover = zone.gameObject.AddComponent<MouseHoverActivation>();
+            hover.ZoneToActive = zoneToActive;
+            hover.DarkArea = darkArea;
+            hover.TransparentArea = transparentArea;
+            hover.SynchControls = synchMenuControls;
         }
 
         /// <summary>

@@ -81,8 +81,10 @@ namespace Game.Tests
             Assert.True(UnityEngine.Object.FindObjectOfType<VideoPlayer>().isPlaying);
             Assert.True(GameObject.Find("HowToPlayImage").GetComponent<Image>().color.a > 0f);
 
+            // The game it goes on to is played in the default mode, so its score is the theme's.
             var game = run.Play("tap", "wait 1");
             Assert.Contains("Loaded scene SynchronizeSound", game);
+            Assert.Equal("Default", UnityEngine.Object.FindObjectOfType<GameManager>().GetModePlaying());
         }
 
         [Fact]

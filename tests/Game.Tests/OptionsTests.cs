@@ -94,6 +94,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterARowTookThePointerTouchesStillWorkTheButtonsAndResetTheIdleTimer()
+        {
+            using var run = new GameRun();
+            ToOptions(run);
+            PointAt(run, 540);
+
+            run.Play("click OptionsBackBtn", "wait 1");
+            Assert.Null(GameObject.Find("OptionsWindow"));
+
+            // Play leads a player who has not synched to the sync screen: a touch on its menu side
+            // (which starts the sync clip after its delay), then Exit goes back.
+            Assert.Contains("Loaded scene SynchronizeSound", run.Play("click PlayBtn", "wait 3"));
+            run.Play("wait 1", "click MenuDarkArea", "wait 1.5");
+            Assert.Contains("Loaded scene MainMenu", run.Play("click ExitButton", "wait 3"));
+
+            // A touch on a button is input: 45 s without any only counts from it.
+            run.Play("wait 40", "click OptionsBtn", "wait 10");
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
         public void J7_FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
         {
             string dataPath;
@@ -180,7 +202,8 @@ namespace Game.Tests
             // A swap is still a pending change: Apply stays on.
             Assert.True(GameObject.Find("ControlsApplyBtn").GetComponent<Button>().interactable);
 
-            run.Play("click ControlsResetBtn", "wait 0.1");
+            // A key hid the pointer: a touch shows it again before the next button takes a touch.
+            run.Play("tap 100 100", "click ControlsResetBtn", "wait 0.1");
 
             Assert.Equal(KeyCode.P, Binding(3));
             Assert.Equal(KeyCode.X, Binding(11));
@@ -200,7 +223,7 @@ namespace Game.Tests
             Assert.Equal(KeyCode.Escape, Binding(11));
             Assert.True(GameObject.Find("ControlsPanel") != null);
 
-            run.Play("click ControlsBackBtn", "wait 0.5");
+            run.Play("tap 100 100", "click ControlsBackBtn", "wait 0.5");
             Assert.Null(GameObject.Find("ControlsPanel"));
             Assert.True(GameObject.Find("DesktopOptionsWindow").activeSelf);
         }

@@ -107,7 +107,7 @@ namespace Game.Tests
             SignUp(run, "P50Me");
             PlayThemeOne(run, 10);
 
-            run.Play("click RankingBtn", "wait 2", "press MenuLeft", "wait 1");
+            run.Play("click RankingBtn", "wait 2", "swipe right", "wait 1");
 
             var rows = UnityEngine.Object.FindObjectsOfType<LeaderboardEntry>().Where(e => e.transform.parent.name == "ContentPanel0").ToList();
             Assert.Equal(50, rows.Count);

@@ -278,6 +278,11 @@ namespace Game.Tests
             Assert.False(GameObject.Find("Canvas").transform.Find("OptionsWindow").gameObject.activeSelf);
             // The sign-up's connection check does not send a security key of its own.
             Assert.DoesNotContain("sound Loading", box);
+
+            // Signed up, the options show the security key section in place of the guest's sign-up.
+            run.Play("type J6Joiner", "click AcceptBtn", "wait 1", "click OptionsBtn", "wait 0.5");
+            Assert.Null(GameObject.Find("GuestSignUpSection"));
+            Assert.NotNull(GameObject.Find("SecKeySection"));
         }
 
         [Fact]

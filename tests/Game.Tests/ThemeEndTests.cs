@@ -136,12 +136,12 @@ namespace Game.Tests
             Assert.False(selector.LockImg1.activeSelf);
 
             // Theme 2 is locked: its padlock shakes and nothing starts.
-            var locked = run.Play("press MenuRight", "wait 0.5", "click PlayBtnSelector", "wait 0.1");
+            var locked = run.Play("swipe left", "wait 0.5", "click PlayBtnSelector", "wait 0.1");
             Assert.Contains("sound LockedSong", locked);
             Assert.True(DG.Tweening.DOTween.IsTweening(selector.LockImg3.transform, true));
 
             // Theme 1 starts.
-            var started = run.Play("press MenuLeft", "wait 0.5", "click PlayBtnSelector", "wait 3");
+            var started = run.Play("swipe right", "wait 0.5", "click PlayBtnSelector", "wait 3");
             Assert.Equal(1, PlayerPrefs.GetInt("LevelOn"));
             Assert.Contains("Loaded scene SonarScene", started);
             Assert.Equal(1, Object.FindObjectOfType<NextTheme>().ActiveSong);

@@ -11,7 +11,7 @@ namespace StandIn
     /// <summary>
     /// Boots the build list and plays an input script, one command a line:
     /// wait SECONDS, tap [X Y], down [X Y], double [X Y], up, press / hold / release ACTION, key NAME, click NAME,
-    /// type TEXT, screen, quit. Each input command takes one frame; a tap takes two.
+    /// swipe left|right, type TEXT, screen, quit. Each input command takes one frame; a tap and a click take two, a swipe three.
     /// </summary>
     public static class InputScript
     {
@@ -88,8 +88,10 @@ namespace StandIn
                     Engine.Frame();
                     break;
                 case "click":
-                    UserInterface.Click(argument);
-                    Engine.Frame();
+                    Click(argument);
+                    break;
+                case "swipe":
+                    Swipe(argument == "right");
                     break;
                 case "type":
                     UserInterface.Type(argument);
@@ -127,6 +129,43 @@ namespace StandIn
                     output.WriteLine("  " + gameObject.name + ": " + text.VisibleText.Replace("\n", " / "));
                 }
             }
+        }
+
+        /// <summary>
+        /// A tap on the object, as on the device: the finger goes down on it (the pointer comes over its colliders),
+        /// the UI takes the click, and the finger lifts.
+        /// </summary>
+        private static void Click(string objectName)
+        {
+            var target = UserInterface.Find(objectName);
+            if (target == null)
+            {
+                Engine.Frame();
+                return;
+            }
+
+            InputFeed.TouchDown(UserInterface.ScreenPoint(target), target);
+            Engine.Frame();
+            UserInterface.Click(target);
+            InputFeed.TouchUp();
+            Engine.Frame();
+        }
+
+        /// <summary>
+        /// A finger dragged across the middle of the screen, to the left or to the right: down, moved, the UI takes
+        /// the drag, up.
+        /// </summary>
+        private static void Swipe(bool right)
+        {
+            var from = new Vector2(Screen.width * (right ? 0.25f : 0.75f), Screen.height / 2f);
+            var to = new Vector2(Screen.width - from.x, from.y);
+            InputFeed.TouchDown(from);
+            Engine.Frame();
+            InputFeed.TouchMove(to);
+            Engine.Frame();
+            UserInterface.Drag(from, to);
+            InputFeed.TouchUp();
+            Engine.Frame();
         }
 
         private static Vector2 Point(string argument)

@@ -1,9 +1,11 @@
 // Stand-in for the community ScrollSnapRect script (the game's modified copy): a paged horizontal scroll view over a
-// ScrollRect whose content's children are the pages; it snaps to a page, lerps to another, and reads MenuLeft / MenuRight.
+// ScrollRect whose content's children are the pages; it snaps to a page, lerps to another, reads MenuLeft / MenuRight
+// and turns a page for a swipe.
 using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -11,7 +13,7 @@ using UnityEngine.UI;
 /// each time the page changes (and at SetAllSettings); scene setups wire it as the inspector would.
 /// </summary>
 [RequireComponent(typeof(ScrollRect))]
-public class ScrollSnapRect : MonoBehaviour
+public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 {
     public class PageEvent : UnityEvent<int>
     {
@@ -19,6 +21,9 @@ public class ScrollSnapRect : MonoBehaviour
 
     private const float LerpSpeed = 10f;
     private const float SnapDistance = 0.25f;
+
+    /// <summary>Screen pixels a drag must cover to turn the page.</summary>
+    private const float SwipeDistance = 100f;
 
     public int startingPage;
 
@@ -28,6 +33,7 @@ public class ScrollSnapRect : MonoBehaviour
     private ScrollRect _scrollRect;
     private bool _lerping;
     private Vector2 _lerpTo;
+    private Vector2 _dragStart;
 
     public int CurrentPage { get; set; }
 
@@ -97,6 +103,25 @@ public class ScrollSnapRect : MonoBehaviour
         if (ControlsEnabled && CurrentPage > 0)
         {
             LerpToPage(CurrentPage - 1);
+        }
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        _dragStart = eventData.position;
+    }
+
+    /// <summary>A drag past the swipe distance turns one page: to the next when the finger went left.</summary>
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        var distance = eventData.position.x - _dragStart.x;
+        if (distance < -SwipeDistance)
+        {
+            NextScreen();
+        }
+        else if (distance > SwipeDistance)
+        {
+            PreviousScreen();
         }
     }
 

@@ -9,9 +9,16 @@ namespace StandIn
     /// </summary>
     public static class InputFeed
     {
-        /// <summary>A finger goes down at a screen point: touch 0 (and mouse button 0), or touch 1 beside a held one.</summary>
-        public static void TouchDown(Vector2 screenPoint) =>
-            Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchDown, Point = screenPoint });
+        /// <summary>
+        /// A finger goes down at a screen point: touch 0 (and mouse button 0), or touch 1 beside a held one; when it
+        /// lands on an object's rect, the pointer is over that object's colliders.
+        /// </summary>
+        public static void TouchDown(Vector2 screenPoint, GameObject on = null) =>
+            Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchDown, Point = screenPoint, On = on });
+
+        /// <summary>The most recent finger down slides to a screen point.</summary>
+        public static void TouchMove(Vector2 screenPoint) =>
+            Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchMove, Point = screenPoint });
 
         /// <summary>The most recent finger down is lifted.</summary>
         public static void TouchUp() => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.TouchUp });

@@ -154,6 +154,16 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
     public interface ISelectHandler : IEventSystemHandler
     {
         void OnSelect(BaseEventData eventData);
@@ -192,6 +202,12 @@ namespace UnityEngine.EventSystems
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } =
             (h, d) => h.OnPointerClick((PointerEventData)d);
+
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } =
+            (h, d) => h.OnBeginDrag((PointerEventData)d);
+
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } =
+            (h, d) => h.OnEndDrag((PointerEventData)d);
 
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 

@@ -8,24 +8,36 @@ using UnityEngine.EventSystems;
 namespace StandIn
 {
     /// <summary>
-    /// Pointer clicks on UI objects by name and text typed into input fields, for the input script and tests.
+    /// Pointer clicks on UI objects by name, drags and text typed into input fields, for the input script.
     /// </summary>
     public static class UserInterface
     {
         /// <summary>
-        /// Clicks the active object of that name (the last one in hierarchy order): pointer enter, down, up, click
-        /// and exit, each reaching the handler components as Unity's input module sends them. False if none is active.
+        /// The active object of that name (the last one in hierarchy order) that a click lands on; null, with a log
+        /// line, if none is active.
         /// </summary>
-        public static bool Click(string objectName)
+        public static GameObject Find(string objectName)
         {
             var target = Engine.AllObjects.LastOrDefault(o => o.name == objectName && o.activeInHierarchy);
-            if (target == null)
-            {
-                Debug.Log("click: no active object " + objectName);
-                return false;
-            }
+            Debug.Log(target == null ? "click: no active object " + objectName : "click " + objectName);
+            return target;
+        }
 
-            Debug.Log("click " + objectName);
+        /// <summary>The screen point of the object's position, where a finger touches it.</summary>
+        public static Vector2 ScreenPoint(GameObject target)
+        {
+            var camera = Camera.main;
+            return camera == null
+                ? new Vector2(Screen.width / 2f, Screen.height / 2f)
+                : (Vector2)camera.WorldToScreenPoint(target.transform.position);
+        }
+
+        /// <summary>
+        /// Clicks the object: pointer enter, down, up, click and exit, each reaching the handler components as Unity's
+        /// input module sends them.
+        /// </summary>
+        public static void Click(GameObject target)
+        {
             var system = EventSystem.current;
             var pointer = new PointerEventData(system)
             {
@@ -49,6 +61,24 @@ namespace StandIn
             }
 
             ExecuteOnChain(target, pointer, ExecuteEvents.pointerExitHandler);
+        }
+
+        /// <summary>
+        /// A finger dragged across the screen: begin drag and end drag reach the drag handler on top (the last active
+        /// one in hierarchy order), as the input module sends them. False if there is none.
+        /// </summary>
+        public static bool Drag(Vector2 from, Vector2 to)
+        {
+            var target = Engine.AllObjects.LastOrDefault(o => o.activeInHierarchy
+                && ExecuteEvents.GetEventHandler<IBeginDragHandler>(o) == o);
+            if (target == null)
+            {
+                return false;
+            }
+
+            var system = EventSystem.current;
+            ExecuteEvents.Execute(target, new PointerEventData(system) { position = from }, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(target, new PointerEventData(system) { position = to }, ExecuteEvents.endDragHandler);
             return true;
         }
 

@@ -17,7 +17,6 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -27,6 +26,7 @@ namespace UnityEngine
         internal enum FeedKind
         {
             TouchDown,
+            TouchMove,
             TouchUp,
             PressButton,
             HoldButton,
@@ -38,6 +38,7 @@ namespace UnityEngine
         {
             public FeedKind Kind;
             public Vector2 Point;
+            public GameObject On;
             public string Name;
             public KeyCode Key;
         }
@@ -57,6 +58,8 @@ namespace UnityEngine
         private static readonly List<Touch> _touches = new List<Touch>();
         private static Vector2 _pointer;
         private static bool _pointerKnown;
+        // The object whose rect a touch landed on: its colliders are what the pointer is over.
+        private static GameObject _pointerOn;
 
         internal static void Reset()
         {
@@ -74,6 +77,7 @@ namespace UnityEngine
             _touches.Clear();
             _pointer = Vector2.zero;
             _pointerKnown = false;
+            _pointerOn = null;
         }
 
         internal static void Enqueue(FeedEvent e) => _queue.Enqueue(e);
@@ -104,7 +108,6 @@ namespace UnityEngine
             {
                 Touch held = _touches[i];
                 held.phase = TouchPhase.Stationary;
-                held.deltaPosition = Vector2.zero;
                 _touches[i] = held;
             }
 
@@ -112,7 +115,7 @@ namespace UnityEngine
             while (_queue.Count > 0)
             {
                 FeedEvent e = _queue.Peek();
-                bool isTouch = e.Kind == FeedKind.TouchDown || e.Kind == FeedKind.TouchUp;
+                bool isTouch = e.Kind == FeedKind.TouchDown || e.Kind == FeedKind.TouchMove || e.Kind == FeedKind.TouchUp;
                 // One touch change a frame, but fingers put down together land in the same frame.
                 if (isTouch && touchChanged && !(e.Kind == FeedKind.TouchDown && _touches[_touches.Count - 1].phase == TouchPhase.Began)) break;
                 _queue.Dequeue();
@@ -123,10 +126,23 @@ namespace UnityEngine
                         if (_touches.Count == 0)
                         {
                             _pointer = e.Point;
+                            _pointerOn = e.On;
                             _pointerKnown = true;
                         }
                         _touches.Add(new Touch { position = e.Point, phase = TouchPhase.Began, deltaTime = Time.FrameTime });
                         touchChanged = true;
+                        break;
+                    case FeedKind.TouchMove:
+                        // The most recent finger slides to the point; the first one takes the pointer with it.
+                        if (_touches.Count > 0)
+                        {
+                            Touch moved = _touches[_touches.Count - 1];
+                            moved.position = e.Point;
+                            moved.phase = TouchPhase.Moved;
+                            _touches[_touches.Count - 1] = moved;
+                            if (_touches.Count == 1) _pointer = e.Point;
+                            touchChanged = true;
+                        }
                         break;
                     case FeedKind.TouchUp:
                         // The most recent finger is lifted.
@@ -170,14 +186,24 @@ namespace UnityEngine
             else if (key == KeyCode.Backspace) _inputString.Append('\b');
         }
 
-        /// <summary>OnMouseEnter for colliders that come under the pointer (touch 0 stands for the mouse).</summary>
+        /// <summary>
+        /// OnMouseEnter for colliders that come under the pointer (touch 0 stands for the mouse): those of the
+        /// object a touch landed on, else those at the pointer's point.
+        /// </summary>
         internal static void UpdateMouseOver()
         {
             if (!_pointerKnown) return;
-            Camera cam = Camera.main;
-            if (cam == null) return;
-            Vector3 world = cam.ScreenToWorldPoint(new Vector3(_pointer.x, _pointer.y, cam.nearClipPlane));
-            List<Collider2D> now = Physics2D.CollidersAt(world);
+            List<Collider2D> now;
+            if (_pointerOn != null)
+            {
+                now = new List<Collider2D>(Array.FindAll(_pointerOn.GetComponents<Collider2D>(), c => c.isActiveAndEnabled));
+            }
+            else
+            {
+                Camera cam = Camera.main;
+                if (cam == null) return;
+                now = Physics2D.CollidersAt(cam.ScreenToWorldPoint(new Vector3(_pointer.x, _pointer.y, cam.nearClipPlane)));
+            }
             foreach (Collider2D c in now)
             {
                 if (!_hovered.Contains(c)) Runtime.SendToScripts(c.gameObject, "OnMouseEnter", null);
@@ -235,29 +261,6 @@ namespace UnityEngine
         {
             if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return GetMouseButtonUp(key - KeyCode.Mouse0);
             return _keysUp.Contains(key);
-        }
-
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
-
-        private static KeyCode KeyFromName(string name)
-        {
-            string n = (name ?? "").Trim().ToLowerInvariant();
-            switch (n)
-            {
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "enter": return KeyCode.KeypadEnter;
-                case "esc": return KeyCode.Escape;
-            }
-            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9') return KeyCode.Alpha0 + (n[0] - '0');
-            if (n.StartsWith("[") && n.EndsWith("]") && n.Length == 3 && char.IsDigit(n[1])) return KeyCode.Keypad0 + (n[1] - '0');
-            string compact = n.Replace(" ", "");
-            if (Enum.TryParse(compact, true, out KeyCode key)) return key;
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
         // ----- buttons and axes -----

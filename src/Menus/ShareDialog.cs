@@ -20,7 +20,7 @@ namespace Menus
 
         private void SetPopOver()
         {
-            var scoreVal = ScoreValue.GetComponent<TextMeshPro>();
+            var scoreVal = ScoreValue.GetComponent<TMP_Text>();
             // Share text is the message followed directly by the score text, with no separator
             // added.
             _shareSheet.Text = ShareMessage + scoreVal.text;

@@ -1,5 +1,7 @@
 using Code.Scripts.Game.UI;
+using Code.Scripts.Menus.Buttons;
 using Game.UI;
+using Menus;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneSetups.SceneKit;
@@ -11,7 +13,9 @@ namespace SceneSetups
     /// ("FirstShareButton", "ShareFinishedGameButton") posts the capture and the score to Twitter,
     /// linking the account by PIN first. The PIN popup "PinPopup" carries ShareGameFinished, whose
     /// "PinAcceptBtn" and "PinBackBtn" go to the manager of the share button shown; the managers
-    /// report on "PopupNotification".
+    /// report on "PopupNotification". The game over and finished song screens' share buttons open
+    /// the native share sheet (ShareDialog) with the screen's score; their ranking buttons go to
+    /// the ranking (EnterRanking, job J17).
     /// </summary>
     internal static partial class SonarScene
     {
@@ -33,6 +37,29 @@ namespace SceneSetups
             shareGameFinished.ShareManagerScnd = later;
 
             TwitterPinPopup(pinPopup, shareGameFinished.SelectShareManager, shareGameFinished.SelectShareManagerBack, first, later);
+
+            EndScreenButtons(canvas.Find("GameOverScreen"), "ShareButton", "RankingButton", "ScoreValueGameOver",
+                popupManager);
+            EndScreenButtons(canvas.Find("FinishedSongMenu"), "ShareFinishedSongButton", "RankingFinishedSongButton",
+                "ScoreValueFinishedSong", popupManager);
+        }
+
+        //The share and ranking buttons of an end screen: the native share sheet with the screen's
+        //score, and the ranking (EnterRanking sits beside the LogoutUser it looks for)
+        private static void EndScreenButtons(Transform screen, string share, string ranking, string score,
+            PopupManager popupManager)
+        {
+            var shareButton = screen.Find(share).gameObject;
+            shareButton.AddComponent<Button>();
+            var shareDialog = shareButton.AddComponent<ShareDialog>();
+            shareDialog.ShareMessage = "My run on the radar: ";
+            shareDialog.ScoreValue = screen.Find(score).gameObject;
+
+            var rankingButton = screen.Find(ranking).gameObject;
+            rankingButton.AddComponent<LogoutUser>();
+            var enterRanking = rankingButton.AddComponent<EnterRanking>();
+            enterRanking.PopupNotificationManager = popupManager;
+            rankingButton.AddComponent<Button>().onClick.AddListener(enterRanking.GoToRanking);
         }
 
         //A share button of the finished game screen: its click starts the share

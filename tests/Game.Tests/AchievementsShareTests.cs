@@ -144,24 +144,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheNativeShareButtonShowsTheSheetWithTheScoreAndItsResultComesBack()
+        public void TheGameOverShareShowsTheSheetWithTheScoreAndItsRankingOpensTheNextThemesChart()
         {
             using var run = new GameRun();
-            run.Play("wait 0.5");
+            SignUp(run, "J24Sheet");
+            var gameManager = run.StartTheme();
+            run.WaitUntil(() => gameManager.GameHasEnded, 60);
+            run.Play("wait 4");
 
-            // No scene holds ShareDialog yet: a share button as the inspector sets one up.
-            var score = new GameObject("ShareScore").AddComponent<TextMeshPro>();
-            score.text = "12345";
-            var button = new GameObject("NativeShareBtn");
-            button.AddComponent<Button>();
-            var dialog = button.AddComponent<ShareDialog>();
-            dialog.ShareMessage = "My score: ";
-            dialog.ScoreValue = score.gameObject;
-            var shared = run.Play("wait 0.1", "click NativeShareBtn");
-
-            Assert.Contains("text: My score: 12345", shared);
+            var shared = run.Play("click ShareButton");
+            Assert.Contains("text: My run on the radar: " + TextUtils.GetScoreText("0"), shared);
             Assert.Contains("Share sheet attachment: screenshot", shared);
             Assert.Contains("Finished sharing - CLOSED", shared);
+
+            // Theme 0 played in the default mode: the ranking opens on chart 1.
+            Assert.Contains("Loaded scene Ranking", run.Play("click RankingButton", "wait 3"));
+            Assert.Equal(1, PlayerPrefs.GetInt("GoToChart"));
+            Assert.DoesNotContain("Error:", run.Output);
         }
 
         #endregion

@@ -163,7 +163,9 @@ namespace DG.Tweening
                 {
                     continue;
                 }
-                if (IsDead(t._target))
+                // Safe mode: a tween whose target, or a sequence one of whose tweens' targets, was
+                // destroyed is killed without completing.
+                if (IsDead(t._target) || t is Sequence sequence && sequence.HasDeadTarget)
                 {
                     t.Deactivate();
                     continue;

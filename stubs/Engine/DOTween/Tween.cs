@@ -167,6 +167,10 @@ namespace DG.Tweening
         /// <summary>Whether elements can still be added: alive and not yet started.</summary>
         internal bool Open => _active && !_started && !_sequenced;
 
+        /// <summary>Whether a tween in it has a destroyed Unity object as its target.</summary>
+        internal bool HasDeadTarget => _items.Exists(i => i.Tween != null &&
+            (DOTween.IsDead(i.Tween._target) || i.Tween is Sequence s && s.HasDeadTarget));
+
         internal void AddTween(Tween t)
         {
             if (t == null || !t._active || t._sequenced || t == this)

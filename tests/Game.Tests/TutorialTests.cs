@@ -212,8 +212,8 @@ namespace Game.Tests
         /// <summary>Degrees from the line to the note, counterclockwise: behind the turning line.</summary>
         private static float AngleFromLine(MetronomeDetector detector, Enemies.EnemyBehavior note)
         {
-            Vector2 line = detector.transform.up, at = note.transform.position;
-            return Mathf.Atan2(line.x * at.y - line.y * at.x, line.x * at.x + line.y * at.y) * Mathf.Rad2Deg;
+            Vector2 line = detector.transform.rotation * Vector3.up, at = note.transform.position;
+            return (float)System.Math.Atan2(line.x * at.y - line.y * at.x, line.x * at.x + line.y * at.y) * Mathf.Rad2Deg;
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Ultimate Screenshot Creator (AlmostEngine.Screenshot): a capture writes a blank PNG for each active
-// resolution under the configured file name in the data folder, and the resolution keeps the file's full path.
+// Stand-in for Ultimate Screenshot Creator (AlmostEngine.Screenshot): a capture writes a blank PNG of the screen's size for
+// each active resolution under the configured file name in the data folder, and the resolution keeps the file's full path.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,8 +11,6 @@ namespace AlmostEngine.Screenshot
     public class ScreenshotResolution
     {
         public bool m_Active = true;
-        public int m_Width;   // 0: the screen's width
-        public int m_Height;  // 0: the screen's height
         public string m_FileName;  // full path of the last capture at this resolution
     }
 
@@ -29,41 +27,18 @@ namespace AlmostEngine.Screenshot
 
     public class ScreenshotManager : MonoBehaviour
     {
-        public static Action onCaptureBeginDelegate = () => { };
-        public static Action onCaptureEndDelegate = () => { };
-
         public ScreenshotConfig m_Config = new ScreenshotConfig();
-        public bool m_IsCapturing;
-
-        static ScreenshotManager()
-        {
-            StandIn.Engine.Resetting += () =>
-            {
-                onCaptureBeginDelegate = () => { };
-                onCaptureEndDelegate = () => { };
-            };
-        }
-
-        public void Capture()
-        {
-            if (!m_IsCapturing)
-            {
-                StartCoroutine(CaptureAllCoroutine());
-            }
-        }
 
         // The screen is read once the frame is drawn, at the end of the frame.
         public IEnumerator CaptureAllCoroutine()
         {
-            m_IsCapturing = true;
-            onCaptureBeginDelegate?.Invoke();
             yield return new WaitForEndOfFrame();
             List<ScreenshotResolution> active = m_Config.m_Resolutions.FindAll(r => r.m_Active);
             foreach (ScreenshotResolution resolution in active)
             {
-                int width = Math.Max(1, resolution.m_Width > 0 ? resolution.m_Width : Screen.width);
-                int height = Math.Max(1, resolution.m_Height > 0 ? resolution.m_Height : Screen.height);
-                string name = m_Config.m_FileName + (active.Count > 1 ? "_" + width + "x" + height : "");
+                int width = Math.Max(1, Screen.width);
+                int height = Math.Max(1, Screen.height);
+                string name = m_Config.m_FileName;
                 if (!Path.HasExtension(name))
                 {
                     name += ".png";
@@ -72,8 +47,6 @@ namespace AlmostEngine.Screenshot
                 Directory.CreateDirectory(Path.GetDirectoryName(resolution.m_FileName));
                 File.WriteAllBytes(resolution.m_FileName, BlankPng.Encode(width, height));
             }
-            m_IsCapturing = false;
-            onCaptureEndDelegate?.Invoke();
         }
     }
 }

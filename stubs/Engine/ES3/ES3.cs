@@ -82,20 +82,6 @@ public static class ES3
         }
     }
 
-    public static void DeleteKey(string key, string filePath)
-    {
-        string path = FullPath(filePath);
-        if (!File.Exists(path))
-        {
-            return;
-        }
-        JsonObject data = Read(path);
-        if (data.Remove(key))
-        {
-            Write(path, data);
-        }
-    }
-
     // Relative paths are taken from the data folder; absolute ones are used as given.
     private static string FullPath(string filePath)
     {

@@ -1,5 +1,6 @@
 // Stand-in for Easy Steam Leaderboard's EasySteamLeaderboards and its result types: boards are Steam's, so without
-// an initialized Steam API every request calls back with ESL_ResultCode.SteamworksNotInitialized.
+// an initialized Steam API a board request calls back with ESL_ResultCode.SteamworksNotInitialized (an upload, whose
+// result the game does not read, with an empty one).
 // ESL_ResultCode is declared in the game's assembly (src/EasySteamLeaderboard), which this one cannot reference,
 // so resultCode is typed dynamic and holds a value of that enum, found by name at run time.
 using System;
@@ -24,7 +25,6 @@ namespace EasySteamLeaderboard
 
     public class ESL_UploadResult
     {
-        public dynamic resultCode;
     }
 
     public class EasySteamLeaderboards : RFG_ESL_Singleton<EasySteamLeaderboards>
@@ -37,7 +37,7 @@ namespace EasySteamLeaderboard
 
         public void UploadScoreToLeaderboard(string leaderboardName, int score, Action<ESL_UploadResult> onComplete)
         {
-            onComplete?.Invoke(new ESL_UploadResult { resultCode = Check() });
+            onComplete?.Invoke(new ESL_UploadResult());
         }
 
         private static object Check()

@@ -5,13 +5,6 @@ namespace Homebrew
 {
     public class FoldoutAttribute : PropertyAttribute
     {
-        public readonly string name;
-        public readonly bool foldEverything;
-
-        public FoldoutAttribute(string name, bool foldEverything = false)
-        {
-            this.name = name;
-            this.foldEverything = foldEverything;
-        }
+        public FoldoutAttribute(string name, bool foldEverything = false) { }
     }
 }

@@ -46,12 +46,6 @@ namespace Rewired.UI.ControlMapper
             RefreshLabels();
         }
 
-        public void Close()
-        {
-            StopPolling();
-            isOpen = false;
-        }
-
         /// <summary>Starts listening for the next key, which becomes the field's binding (no pads here: keyboard fields only).</summary>
         public void OnInputFieldActivated(InputFieldInfo fieldInfo)
         {

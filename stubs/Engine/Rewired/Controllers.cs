@@ -133,12 +133,7 @@ namespace Rewired
     {
         private readonly List<ActionElementMap> _maps = new List<ActionElementMap>();
 
-        internal ControllerMap(ControllerType controllerType)
-        {
-            this.controllerType = controllerType;
-        }
-
-        public ControllerType controllerType { get; }
+        internal ControllerMap() { }
 
         internal IList<ActionElementMap> AllMaps => _maps.AsReadOnly();
 

@@ -24,7 +24,7 @@ namespace Rewired
 
         public Options options { get; set; } = new Options();
 
-        /// <summary>Raised once the key is bound; the data names the binding and the one it swapped with.</summary>
+        /// <summary>Raised once the key is bound; the data names the binding.</summary>
         public event Action<InputMappedEventData> InputMappedEvent;
 
         /// <summary>Listens from the next frame on; keys already down now are not taken.</summary>
@@ -74,10 +74,6 @@ namespace Rewired
                     duplicate.keyCode = oldKey;
                 }
             }
-            else
-            {
-                duplicate = null;
-            }
             if (target == null)
             {
                 map.Bind(context.actionId, key);
@@ -87,7 +83,7 @@ namespace Rewired
             {
                 target.keyCode = key;
             }
-            InputMappedEvent?.Invoke(new InputMappedEventData(target, duplicate));
+            InputMappedEvent?.Invoke(new InputMappedEventData(target));
         }
 
         public sealed class Options
@@ -111,16 +107,12 @@ namespace Rewired
 
         public sealed class InputMappedEventData
         {
-            internal InputMappedEventData(ActionElementMap actionElementMap, ActionElementMap swappedActionElementMap)
+            internal InputMappedEventData(ActionElementMap actionElementMap)
             {
                 this.actionElementMap = actionElementMap;
-                this.swappedActionElementMap = swappedActionElementMap;
             }
 
             public ActionElementMap actionElementMap { get; }
-
-            /// <summary>The other action's binding that took the replaced key, or null.</summary>
-            public ActionElementMap swappedActionElementMap { get; }
         }
     }
 }

@@ -30,17 +30,14 @@ namespace Rewired
 
         internal Player(int id)
         {
-            this.id = id;
             _prefsKey = "Rewired.Player" + id + ".KeyboardMap";
             controllers = new ControllerHelper(this);
             LoadKeyboardMap();
         }
 
-        public int id { get; }
-
         public ControllerHelper controllers { get; }
 
-        internal ControllerMap KeyboardMap { get; } = new ControllerMap(ControllerType.Keyboard);
+        internal ControllerMap KeyboardMap { get; } = new ControllerMap();
 
         internal static int ActionId(string actionName)
         {

@@ -8,37 +8,22 @@ namespace Steamworks
 
     public struct AppId_t
     {
-        public uint m_AppId;
-
-        public AppId_t(uint value)
-        {
-            m_AppId = value;
-        }
-
         public static explicit operator AppId_t(uint value)
         {
-            return new AppId_t(value);
-        }
-
-        public static explicit operator uint(AppId_t that)
-        {
-            return that.m_AppId;
+            return new AppId_t();
         }
     }
 
     public struct ControllerActionSetHandle_t
     {
-        public ulong m_ControllerActionSetHandle;
     }
 
     public struct ControllerAnalogActionHandle_t
     {
-        public ulong m_ControllerAnalogActionHandle;
     }
 
     public struct ControllerDigitalActionHandle_t
     {
-        public ulong m_ControllerDigitalActionHandle;
     }
 
     public static class SteamAPI
@@ -72,17 +57,9 @@ namespace Steamworks
 
     public static class SteamClient
     {
-        private static SteamAPIWarningMessageHook_t _warningHook;
-
-        static SteamClient()
-        {
-            StandIn.Engine.Resetting += () => _warningHook = null;
-        }
-
-        // Kept for Steam's warnings; with no client, none is ever sent.
+        // With no client, Steam sends no warnings, so the hook is never called.
         public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t pFunction)
         {
-            _warningHook = pFunction;
         }
     }
 

@@ -22,9 +22,6 @@ namespace TMPro
         /// <summary>The text that shows what was typed.</summary>
         public TMP_Text textComponent { get; set; }
 
-        /// <summary>Shown (enabled) only while the text is empty.</summary>
-        public Graphic placeholder { get; set; }
-
         /// <summary>Most characters kept; 0 for no limit.</summary>
         public int characterLimit { get; set; }
 
@@ -72,11 +69,6 @@ namespace TMPro
             if (textComponent != null)
             {
                 textComponent.text = _text;
-            }
-
-            if (placeholder != null)
-            {
-                placeholder.enabled = _text.Length == 0;
             }
         }
     }

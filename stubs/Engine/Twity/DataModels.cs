@@ -12,8 +12,6 @@ namespace Twity.DataModels.Core
     [Serializable]
     public class Tweet
     {
-        public long id;
-        public string id_str;
         public string text;
         public TweetUser user;
     }
@@ -22,7 +20,5 @@ namespace Twity.DataModels.Core
     public class UploadMedia
     {
         public long media_id;
-        public string media_id_string;
-        public int size;
     }
 }

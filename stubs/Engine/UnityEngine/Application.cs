@@ -48,11 +48,7 @@ namespace UnityEngine
 
         public static string persistentDataPath => DataFolder;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isPlaying => true;
-        public static string version => "1.0";
-        public static string productName => "Game";
         public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() => Runtime.QuitRequested = true;
@@ -134,16 +130,12 @@ namespace UnityEngine
         {
             visible = true;
             lockState = CursorLockMode.None;
-            CurrentTexture = null;
         }
 
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
 
-        /// <summary>The texture last given to SetCursor.</summary>
-        internal static Texture2D CurrentTexture { get; private set; }
-
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => CurrentTexture = texture;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public static class QualitySettings
@@ -156,14 +148,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(null, message);
-        public static void Log(object message, Object context) => Write(null, message);
-        public static void LogFormat(string format, params object[] args) => Write(null, string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
         public static void LogException(Exception exception) => LogException(exception, null);
 
         public static void LogException(Exception exception, Object context)
@@ -189,6 +176,5 @@ namespace UnityEngine
     {
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
     }
 }

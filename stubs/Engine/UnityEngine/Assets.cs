@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (Material, Shader, Texture, Sprite, AudioClip, Font, Mesh, ...) and Resources: blank named placeholders for the game's scripts.
+// Stand-in for Unity's asset types (Material, Shader, Texture, Sprite, AudioClip, ...) and Resources: blank named placeholders for the game's scripts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,44 +69,25 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => _properties[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int nameID) => Get(nameID, Color.white);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => _properties[nameID] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => Get(nameID, 0f);
         public void SetInt(string name, int value) => SetInt(Shader.PropertyToID(name), value);
         public void SetInt(int nameID, int value) => _properties[nameID] = (float)value;
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) => _properties[nameID] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => Get(nameID, Vector4.zero);
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => _properties[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => Get<Texture>(nameID, null);
     }
 
     public class Texture : Object
     {
-        protected int _width = 2;
-        protected int _height = 2;
-
         protected Texture() { }
-
-        public virtual int width { get => _width; set => _width = value; }
-        public virtual int height { get => _height; set => _height = value; }
     }
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            _width = width;
-            _height = height;
-        }
+        public Texture2D(int width, int height) { }
 
         internal Texture2D() { }
     }
@@ -119,47 +100,27 @@ namespace UnityEngine
     {
         internal Sprite() { }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
     public sealed class AudioClip : Object
     {
         private int _samples;
         private int _frequency = 44100;
-        private int _channels = 1;
 
         internal AudioClip() { }
 
         public float length => _frequency > 0 ? (float)_samples / _frequency : 0f;
         public int samples => _samples;
         public int frequency => _frequency;
-        public int channels => _channels;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, _samples = lengthSamples, _channels = channels, _frequency = frequency };
-    }
-
-    public sealed class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
+            new AudioClip { name = name, _samples = lengthSamples, _frequency = frequency };
     }
 
     public sealed class Avatar : Object
     {
         internal Avatar() { }
-    }
-
-    public sealed class Mesh : Object
-    {
     }
 
     public static class Resources

@@ -1,4 +1,4 @@
-// Stand-in for Unity's built-in components (Camera, renderers, Animator, AudioSource, AudioListener, Canvas, CanvasGroup): a headless version for the game's scripts.
+// Stand-in for Unity's built-in components (Camera, renderers, Animator, AudioSource, AudioListener, Canvas): a headless version for the game's scripts.
 using System;
 using System.Collections.Generic;
 
@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         private Camera() { }
 
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -31,29 +29,18 @@ namespace UnityEngine
             }
         }
 
-        private Vector2 HalfExtentsAt(float distance)
+        private Vector2 HalfExtentsAt()
         {
-            if (orthographic) return new Vector2(orthographicSize * aspect, orthographicSize);
-            float h = distance * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
-            return new Vector2(h * aspect, h);
+            return new Vector2(orthographicSize * aspect, orthographicSize);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            Vector2 half = HalfExtentsAt(position.z);
+            Vector2 half = HalfExtentsAt();
             float nx = position.x / Screen.width * 2f - 1f;
             float ny = position.y / Screen.height * 2f - 1f;
             var local = new Vector3(nx * half.x, ny * half.y, position.z);
             return transform.position + transform.rotation * local;
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            Vector2 half = HalfExtentsAt(local.z);
-            float sx = half.x == 0f ? 0f : (local.x / half.x + 1f) * 0.5f * Screen.width;
-            float sy = half.y == 0f ? 0f : (local.y / half.y + 1f) * 0.5f * Screen.height;
-            return new Vector3(sx, sy, local.z);
         }
 
     }
@@ -97,12 +84,6 @@ namespace UnityEngine
                 _material = value;
                 _materialIsInstance = true;
             }
-        }
-
-        public Material[] materials
-        {
-            get => _material == null ? new Material[0] : new[] { material };
-            set => material = value != null && value.Length > 0 ? value[0] : null;
         }
 
         public int sortingOrder { get; set; }
@@ -152,8 +133,6 @@ namespace UnityEngine
         public bool useWorldSpace { get; set; } = true;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        private Color _startColor = Color.white;
-        private Color _endColor = Color.white;
 
         public int positionCount
         {
@@ -173,25 +152,11 @@ namespace UnityEngine
             _positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) => _positions[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, _positions.Length);
-            Array.Copy(positions, _positions, n);
-        }
-
         public int GetPositions(Vector3[] positions)
         {
             int n = Math.Min(positions.Length, _positions.Length);
             Array.Copy(_positions, positions, n);
             return n;
-        }
-
-        public void SetColors(Color start, Color end)
-        {
-            _startColor = start;
-            _endColor = end;
         }
     }
 
@@ -260,9 +225,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         public bool isPlaying => _isPlaying && !_paused;
 
@@ -280,7 +243,7 @@ namespace UnityEngine
 
         internal static void ResetAll() => _playing.Clear();
 
-        /// <summary>Playing time advances with the scaled clock; a clip ends after its length unless it loops.</summary>
+        /// <summary>Playing time advances with the scaled clock; a clip ends after its length.</summary>
         internal static void AdvanceAll(float deltaTime)
         {
             foreach (AudioSource s in _playing.ToArray())
@@ -293,17 +256,13 @@ namespace UnityEngine
                 if (!s._isPlaying || s._paused) continue;
                 float length = s.clip != null ? s.clip.length : 0f;
                 s._time += deltaTime * Math.Abs(s.pitch);
-                if (s._time >= length)
-                {
-                    if (s.loop && length > 0f) s._time %= length;
-                    else s.StopInternal();
-                }
+                if (s._time >= length) s.StopInternal();
             }
         }
 
         internal override void EngineEnable()
         {
-            if (playOnAwake && clip != null) Play();
+            if (clip != null) Play();
         }
 
         internal override void EngineDisable() => StopInternal();
@@ -343,15 +302,5 @@ namespace UnityEngine
         private Canvas() { }
 
         public static void ForceUpdateCanvases() { }
-    }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        private CanvasGroup() { }
-
-        public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

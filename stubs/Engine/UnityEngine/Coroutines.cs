@@ -77,37 +77,18 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool _isDone;
-        private float _progress;
 
         public bool isDone => _isDone;
-        public float progress => _progress;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
-
-        internal void SetProgress(float value) => _progress = value;
 
         internal void Complete()
         {
             if (_isDone) return;
             _isDone = true;
-            _progress = 1f;
             try
             {
                 completed?.Invoke(this);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent and its generic forms): a headless version for the game's scripts.
+// Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent and its generic form): a headless version for the game's scripts.
 using System;
 using System.Collections.Generic;
 
@@ -7,8 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     /// <summary>Listeners are kept in order; Invoke calls a snapshot, and an exception in one listener is logged.</summary>
     [Serializable]
@@ -23,14 +21,7 @@ namespace UnityEngine.Events
             if (call != null) Listeners.Add(call);
         }
 
-        protected void RemoveDelegate(Delegate call) => Listeners.RemoveAll(d => d.Equals(call));
-
         public void RemoveAllListeners() => Listeners.Clear();
-
-        public int GetPersistentEventCount() => 0;
-
-        /// <summary>Number of listeners added with AddListener.</summary>
-        internal int ListenerCount => Listeners.Count;
 
         protected Delegate[] Snapshot() => Listeners.ToArray();
 
@@ -41,7 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
         public void Invoke()
         {
             foreach (Delegate d in Snapshot())
@@ -62,7 +52,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in Snapshot())
@@ -70,48 +59,6 @@ namespace UnityEngine.Events
                 try
                 {
                     ((UnityAction<T0>)d)(arg0);
-                }
-                catch (Exception e)
-                {
-                    Report(e);
-                }
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate d in Snapshot())
-            {
-                try
-                {
-                    ((UnityAction<T0, T1>)d)(arg0, arg1);
-                }
-                catch (Exception e)
-                {
-                    Report(e);
-                }
-            }
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (Delegate d in Snapshot())
-            {
-                try
-                {
-                    ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
                 }
                 catch (Exception e)
                 {

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.GameObject (components, activation, tags, layers, Find): a headless version for the game's scripts.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -75,8 +74,6 @@ namespace UnityEngine
             }
         }
 
-        public Scene scene => new Scene(_scene);
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
@@ -113,40 +110,12 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (Component c in _components)
             {
                 if (c is T t) list.Add(t);
-            }
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (Component c in _components)
-            {
-                if (c is T t) results.Add(t);
-            }
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in _components)
-            {
-                if (type.IsInstanceOfType(c)) list.Add(c);
             }
             return list.ToArray();
         }
@@ -162,17 +131,6 @@ namespace UnityEngine
                 if (found != null) return found;
             }
             return default;
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            foreach (GameObject go in Runtime.Subtree(this))
-            {
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                Component found = go.GetComponent(type);
-                if (found != null) return found;
-            }
-            return null;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -191,14 +149,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-
         public T GetComponentInParent<T>(bool includeInactive)
         {
             for (Transform t = _transform; t != null; t = t._parent)
@@ -212,22 +162,7 @@ namespace UnityEngine
 
         // ----- messages -----
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = Runtime.SendMessageToObject(this, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
@@ -269,27 +204,6 @@ namespace UnityEngine
                 if (found != null && found._gameObject.activeInHierarchy) return found._gameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in Runtime.AllSceneObjects())
-            {
-                if (go._tag == tag && go.activeInHierarchy) return go;
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in Runtime.AllSceneObjects())
-            {
-                if (go._tag == tag && go.activeInHierarchy) list.Add(go);
-            }
-            return list.ToArray();
         }
     }
 }

@@ -34,15 +34,6 @@ namespace UnityEngine
             return target;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            using (JsonDocument doc = JsonDocument.Parse(json, _options))
-            {
-                ReadInto(objectToOverwrite, objectToOverwrite.GetType(), doc.RootElement);
-            }
-        }
-
         private static readonly JsonDocumentOptions _options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
         /// <summary>Fields Unity serializes: public or [SerializeField], not static, not [NonSerialized], base types included.</summary>
@@ -271,23 +262,10 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        private static readonly Dictionary<string, Color> _named = new Dictionary<string, Color>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "red", Color.red }, { "cyan", Color.cyan }, { "blue", Color.blue }, { "darkblue", new Color(0f, 0f, 160f / 255f) },
-            { "lightblue", new Color(173f / 255f, 216f / 255f, 230f / 255f) }, { "purple", new Color(128f / 255f, 0f, 128f / 255f) },
-            { "yellow", new Color(1f, 1f, 0f) }, { "lime", new Color(0f, 1f, 0f) }, { "fuchsia", Color.magenta }, { "magenta", Color.magenta },
-            { "white", Color.white }, { "silver", new Color(192f / 255f, 192f / 255f, 192f / 255f) }, { "grey", new Color(128f / 255f, 128f / 255f, 128f / 255f) },
-            { "gray", new Color(128f / 255f, 128f / 255f, 128f / 255f) }, { "black", Color.black }, { "orange", new Color(1f, 165f / 255f, 0f) },
-            { "brown", new Color(165f / 255f, 42f / 255f, 42f / 255f) }, { "maroon", new Color(128f / 255f, 0f, 0f) },
-            { "green", new Color(0f, 128f / 255f, 0f) }, { "olive", new Color(128f / 255f, 128f / 255f, 0f) }, { "navy", new Color(0f, 0f, 128f / 255f) },
-            { "teal", new Color(0f, 128f / 255f, 128f / 255f) }, { "aqua", Color.cyan }
-        };
-
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = Color.black;
-            if (string.IsNullOrEmpty(htmlString)) return false;
-            if (htmlString[0] != '#') return _named.TryGetValue(htmlString, out color);
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#') return false;
             string hex = htmlString.Substring(1);
             foreach (char c in hex)
             {
@@ -303,18 +281,6 @@ namespace UnityEngine
                 case 8: color = new Color32(Byte(0), Byte(2), Byte(4), Byte(6)); return true;
                 default: return false;
             }
-        }
-
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-        }
-
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
         }
     }
 }

@@ -6,14 +6,7 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        private readonly string _oldName;
-
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-            _oldName = oldName;
-        }
-
-        public string oldName => _oldName;
+        public FormerlySerializedAsAttribute(string oldName) { }
     }
 }
 

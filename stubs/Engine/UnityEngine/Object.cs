@@ -78,19 +78,11 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
         public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Cloner.Instantiate(original, null, true, position, rotation);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
             Cloner.Instantiate(original, parent, true, position, rotation);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -105,9 +97,6 @@ namespace UnityEngine
             else if (!Runtime.PendingDestroys.Contains(obj)) Runtime.PendingDestroys.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Runtime.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -120,8 +109,6 @@ namespace UnityEngine
         // ----- Find -----
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T), false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
-        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
 
         public static Object FindObjectOfType(Type type, bool includeInactive)
         {
@@ -135,13 +122,6 @@ namespace UnityEngine
         {
             var result = new List<T>();
             foreach (Object o in Runtime.FindObjects(typeof(T), includeInactive, false)) result.Add((T)o);
-            return result.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var result = new List<Object>();
-            foreach (Object o in Runtime.FindObjects(type, false, false)) result.Add(o);
             return result.ToArray();
         }
     }

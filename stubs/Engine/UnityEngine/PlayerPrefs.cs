@@ -1,16 +1,10 @@
 // Stand-in for Unity's UnityEngine.PlayerPrefs, kept in playerprefs.json in the data folder: a headless version for the game's scripts.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public class PlayerPrefs
     {
         private sealed class Store
@@ -85,12 +79,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) => _store.Strings.TryGetValue(key, out string v) ? v : defaultValue;
 
         public static bool HasKey(string key) => _store.Ints.ContainsKey(key) || _store.Floats.ContainsKey(key) || _store.Strings.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            RemoveEverywhere(key);
-            Write();
-        }
 
         public static void DeleteAll()
         {

@@ -179,10 +179,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t != null && go.GetComponent(t) == null) AddComponent(go, t);
-                }
+                if (req.m_Type0 != null && go.GetComponent(req.m_Type0) == null) AddComponent(go, req.m_Type0);
             }
             Component c = Construct(type, go);
             go._components.Add(c);
@@ -539,15 +536,6 @@ namespace UnityEngine
             _invokes.RemoveAll(e => e.Cancelled);
         }
 
-        public static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in _invokes)
-            {
-                if (!e.Cancelled && ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method)) return true;
-            }
-            return false;
-        }
-
         private static void RunInvokes()
         {
             if (_invokes.Count == 0) return;
@@ -585,20 +573,12 @@ namespace UnityEngine
         private static void ProcessLoads()
         {
             if (PendingLoads.Count == 0) return;
-            var remaining = new List<LoadRequest>();
             foreach (LoadRequest req in PendingLoads.ToArray())
             {
                 PendingLoads.Remove(req);
-                if (req.Operation != null && !req.Operation.allowSceneActivation)
-                {
-                    req.Operation.SetProgress(0.9f);
-                    remaining.Add(req);
-                    continue;
-                }
                 if (req.UnloadName != null) UnloadNow(req);
                 else LoadNow(req.BuildIndex, req.Mode, req.Operation);
             }
-            PendingLoads.InsertRange(0, remaining);
         }
 
         public static void LoadNow(int buildIndex, LoadSceneMode mode, AsyncOperation op)

@@ -20,10 +20,7 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name => _data?.Name;
-        public int buildIndex => _data?.BuildIndex ?? -1;
-        public bool isLoaded => _data != null && _data.Loaded;
         public int handle => _data?.Handle ?? 0;
-        public bool IsValid() => _data != null;
 
         public static bool operator ==(Scene lhs, Scene rhs) => ReferenceEquals(lhs._data, rhs._data);
         public static bool operator !=(Scene lhs, Scene rhs) => !(lhs == rhs);
@@ -76,8 +73,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static int sceneCount => Runtime.Scenes.Count;
-
         public static Scene GetActiveScene() => new Scene(Runtime.ActiveScene);
 
         private static int IndexOf(string sceneName)
@@ -103,14 +98,9 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) => Request(IndexOf(sceneName), sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(IndexOf(sceneName), sceneName, mode);
-        public static void LoadScene(int sceneBuildIndex) => Request(sceneBuildIndex, sceneBuildIndex.ToString(), LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Request(sceneBuildIndex, sceneBuildIndex.ToString(), mode);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Request(IndexOf(sceneName), sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(IndexOf(sceneName), sceneName, mode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Request(sceneBuildIndex, sceneBuildIndex.ToString(), LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Request(sceneBuildIndex, sceneBuildIndex.ToString(), mode);
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
@@ -121,9 +111,5 @@ namespace UnityEngine.SceneManagement
             Runtime.RequestUnload(name, op);
             return op;
         }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(Runtime.BuildList[sceneBuildIndex].Name);
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
     }
 }

@@ -16,9 +16,7 @@ namespace UnityEngine
         internal static double UnscaledTimeDouble => _unscaledTime;
 
         public static float time => (float)TimeDouble;
-        public static float unscaledTime => (float)_unscaledTime;
         public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static float fixedTime => (float)_fixedTime;
         public static float deltaTime => _inFixedStep ? fixedDeltaTime : _deltaTime;
         public static float unscaledDeltaTime => frameCount > 0 ? FrameTime : 0f;
         public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -5,12 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World = 0,
-        Self = 1
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform _parent;
@@ -41,12 +35,6 @@ namespace UnityEngine
             set => _localScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
         // ----- world -----
 
         public Vector3 position
@@ -69,12 +57,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 position)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
@@ -88,32 +70,7 @@ namespace UnityEngine
             return new Vector3(SafeDiv(unrotated.x, _localScale.x), SafeDiv(unrotated.y, _localScale.y), SafeDiv(unrotated.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         private static float SafeDiv(float a, float b) => b == 0f ? 0f : a / b;
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
 
         // ----- hierarchy -----
 
@@ -227,31 +184,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex()
-        {
-            if (_parent != null) return _parent._children.IndexOf(this);
-            return _gameObject._scene != null ? _gameObject._scene.Roots.IndexOf(_gameObject) : 0;
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent != null)
-            {
-                List<Transform> list = _parent._children;
-                list.Remove(this);
-                list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-            }
-            else if (_gameObject._scene != null)
-            {
-                List<GameObject> list = _gameObject._scene.Roots;
-                list.Remove(_gameObject);
-                list.Insert(Math.Max(0, Math.Min(index, list.Count)), _gameObject);
-            }
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
     }
 
@@ -282,12 +214,6 @@ namespace UnityEngine
             _anchorMin = min;
             _anchorMax = max;
             anchoredPosition = anchored;
-        }
-
-        public Vector2 pivot
-        {
-            get => _pivot;
-            set => _pivot = value;
         }
 
         public Vector2 sizeDelta
@@ -332,18 +258,6 @@ namespace UnityEngine
                     _sizeDelta.x + ps.x * (_anchorMax.x - _anchorMin.x),
                     _sizeDelta.y + ps.y * (_anchorMax.y - _anchorMin.y));
                 return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
-            set
-            {
-                Vector2 offset = value - offsetMin;
-                Vector2 anchored = anchoredPosition;
-                _sizeDelta -= offset;
-                anchoredPosition = anchored + Vector2.Scale(offset, Vector2.one - _pivot);
             }
         }
 

@@ -40,16 +40,14 @@ namespace UnityEngine.Video
 
         public VideoClip clip { get; set; }
 
-        /// <summary>Plays the clip as soon as the player is enabled (Unity's default: on).</summary>
-        public bool playOnAwake { get; set; } = true;
-
         public bool isPlaying { get; private set; }
 
         public event EventHandler loopPointReached;
 
+        /// <summary>Plays the clip as soon as the player is enabled (Unity's playOnAwake, on by default).</summary>
         internal override void EngineEnable()
         {
-            if (playOnAwake) Play();
+            Play();
         }
 
         /// <summary>Nothing to load headless: the clip is ready at once.</summary>

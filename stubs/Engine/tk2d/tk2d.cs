@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit (tk2dBaseSprite, tk2dSprite, tk2dSpriteCollectionData, tk2dSpriteAnimation,
 // tk2dSpriteAnimationClip, tk2dSpriteAnimator, namespace tk2dRuntime.TileMap): a headless version for the game's
-// scripts. Sprites keep their colour, scale, sorting order and sprite name; animators play clips by name on the
+// scripts. Sprites keep their colour, scale and sorting order; animators play clips by name on the
 // simulated clock and report a one-shot clip's end through AnimationCompleted.
 using System;
 using UnityEngine;
@@ -10,7 +10,7 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 {
 }
 
-/// <summary>Base of tk2d sprites: colour, scale, sorting order and the current sprite.</summary>
+/// <summary>Base of tk2d sprites: colour, scale and sorting order.</summary>
 public abstract class tk2dBaseSprite : MonoBehaviour
 {
     public Color color { get; set; } = Color.white;
@@ -19,18 +19,10 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 
     public int SortingOrder { get; set; }
 
-    /// <summary>The name of the sprite last set (host API: read by tests).</summary>
-    public string SpriteName { get; private set; }
-
     /// <summary>Shows the named sprite of a collection; false when there is no collection.</summary>
     public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
-        if (newCollection == null)
-        {
-            return false;
-        }
-        SpriteName = spriteName;
-        return true;
+        return newCollection != null;
     }
 }
 

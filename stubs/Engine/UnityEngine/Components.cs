@@ -43,6 +43,12 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector2 half = HalfExtentsAt();
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            return new Vector3((local.x / half.x + 1f) * 0.5f * Screen.width, (local.y / half.y + 1f) * 0.5f * Screen.height, local.z);
+        }
     }
 
     public class Renderer : Component

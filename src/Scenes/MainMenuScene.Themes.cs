@@ -98,7 +98,12 @@ namespace SceneSetups
                 themeImg.gameObject.AddComponent<Button>();
 
                 var lockImg = Ui<Image>(core.configs.Names.MenuThemeSelector.LockedImage, themeImg.transform, false);
-                lockImg.gameObject.AddComponent<Animator>();
+                // The padlock's lock_explode clip: the locked picture fades out, the theme's own
+                // fades in, then the padlock goes (LockBehavior holds the clip's events).
+                var lockAnimator = lockImg.gameObject.AddComponent<Animator>();
+                lockAnimator.AddEvent("lock_explode", 0.1f, "HideBackgroundImg");
+                lockAnimator.AddEvent("lock_explode", 0.35f, "ShowBackgroundImg");
+                lockAnimator.AddEvent("lock_explode", 0.4f, "HideLock");
                 lockImg.gameObject.AddComponent<LockBehavior>();
 
                 var newTag = Ui<Image>("NewTag", themeImg.transform);

@@ -96,8 +96,8 @@ namespace SceneSetups
             objectReference.ScoreValueFinishedSong = shower.ScoreLabel.gameObject;
             objectReference.HighscoreValueFinishedSong = shower.HighscoreLabel.gameObject;
 
-            shower.ExitBtn = EndButton("ExitFinishedSongButton", menu.transform, "Exit", ToMenu);
-            shower.RetryBtn = EndButton("RetryFinishedSongButton", menu.transform, "Retry", Retry);
+            shower.ExitBtn = EndButton("ExitFinishedSongButton", menu.transform, "exit", ToMenu);
+            shower.RetryBtn = EndButton("RetryFinishedSongButton", menu.transform, "Retry", Retry, false);
             shower.ShareBtn = Faded(Ui<Image>("ShareFinishedSongButton", menu.transform));
             shower.RankingBtn = Faded(Ui<Image>("RankingFinishedSongButton", menu.transform));
         }
@@ -118,12 +118,12 @@ namespace SceneSetups
             // The first finish offers the share and the way on to the credits; later ones the usual buttons.
             shower.PackBtnsFirst = UiNode("PackBtnsFirst", menu.transform, false);
             shower.FirstShareBtn = Faded(Ui<Image>("FirstShareButton", shower.PackBtnsFirst.transform));
-            shower.NextBtn = EndButton("NextButton", shower.PackBtnsFirst.transform, "Next",
+            shower.NextBtn = EndButton("NextButton", shower.PackBtnsFirst.transform, "next",
                 () => Object.FindObjectOfType<LoadScene>().LoadNewScene("CreditsScene"));
 
             shower.PackBtnsLater = UiNode("PackBtnsLater", menu.transform, false);
-            shower.ExitBtn = EndButton("ExitFinishedGameButton", shower.PackBtnsLater.transform, "Exit", ToMenu);
-            shower.RetryBtn = EndButton("RetryFinishedGameButton", shower.PackBtnsLater.transform, "Retry", Retry);
+            shower.ExitBtn = EndButton("ExitFinishedGameButton", shower.PackBtnsLater.transform, "exit", ToMenu);
+            shower.RetryBtn = EndButton("RetryFinishedGameButton", shower.PackBtnsLater.transform, "Retry", Retry, false);
             shower.ShareBtn = Faded(Ui<Image>("ShareFinishedGameButton", shower.PackBtnsLater.transform));
             shower.RankingBtn = Faded(Ui<Image>("RankingFinishedGameButton", shower.PackBtnsLater.transform));
         }
@@ -148,12 +148,15 @@ namespace SceneSetups
             Object.FindObjectOfType<LoadScene>().ReloadSonarScene();
         }
 
-        //A button whose image fades in with the screen, with its label
-        private static Image EndButton(string name, Transform parent, string text, UnityEngine.Events.UnityAction onClick)
+        //A button whose image fades in with the screen, with its label: the language file's text
+        //of the key, or a fixed text where the file has none
+        private static Image EndButton(string name, Transform parent, string label, UnityEngine.Events.UnityAction onClick,
+            bool localized = true)
         {
             var image = Faded(Ui<Image>(name, parent));
             image.gameObject.AddComponent<Button>().onClick.AddListener(onClick);
-            Label(name + "Text", image.transform, text);
+            if (localized) Localized(name + "Text", image.transform, label);
+            else Label(name + "Text", image.transform, label);
             return image;
         }
 

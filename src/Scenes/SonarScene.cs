@@ -592,7 +592,7 @@ namespace SceneSetups
             objectReference.HudView = hud;
             objectReference.HUDView = hud;
             objectReference.ScoreValueHUD = Label("ScoreValue", hud.transform, "0").gameObject;
-            objectReference.HighscoreValueHUD = Label("HighscoreValue", hud.transform, "0").gameObject;
+            objectReference.HighscoreValueHUD = Label("HighscoreValue", hud.transform).gameObject;
             objectReference.SpreeScoreValue = Label("SpreeScoreValue", hud.transform).gameObject;
             objectReference.SpreeScoreMultiplierValue = Label("SpreeMultiplierValue", hud.transform).gameObject;
             objectReference.SpreeScoreMultiplierTag = Label("SpreeMultiplierTag", hud.transform).gameObject;
@@ -652,7 +652,7 @@ namespace SceneSetups
             resume.gameObject.AddComponent<ResumeGame>();
 
             var exit = Ui<Button>("ExitButton", box.transform);
-            Label("ExitLabel", exit.transform, "Exit");
+            Localized("ExitLabel", exit.transform, "exit");
             exit.onClick.AddListener(() => Object.FindObjectOfType<LoadScene>().LoadNewScene("MainMenuScene"));
 
             var saveMenu = UiNode("PauseMenuOnSave", canvas, false);
@@ -666,7 +666,7 @@ namespace SceneSetups
             var gameOver = UiNode("GameOverScreen", canvas, false);
             objectReference.GameOverScreen = gameOver;
             var shower = gameOver.AddComponent<GameOverShower>();
-            var title = Label("GameOverTitle", gameOver.transform, "GAME OVER");
+            var title = Localized("GameOverTitle", gameOver.transform, "gameover");
             objectReference.GameOverTitle = title;
             shower.GameOverLabel = title.gameObject;
             shower.ScoreLabel = Label("ScoreValueGameOver", gameOver.transform);
@@ -682,7 +682,7 @@ namespace SceneSetups
 
             var exit = Ui<Button>("ExitGameOverButton", gameOver.transform);
             shower.ExitBtn = exit.gameObject.AddComponent<Image>();
-            Label("ExitGameOverLabel", exit.transform, "Exit");
+            Localized("ExitGameOverLabel", exit.transform, "exit");
             exit.onClick.AddListener(() => Object.FindObjectOfType<LoadScene>().LoadNewScene("MainMenuScene"));
 
             shower.ShareBtn = Ui<Image>("ShareButton", gameOver.transform);

@@ -132,6 +132,11 @@ namespace Game.Tests
             Assert.Equal(1, selector.ScrollSnapRect.CurrentPage);
             Assert.Equal("lock_explode", selector.LockImg2.GetComponent<Animator>().CurrentStateName);
             Assert.Equal(0, PlayerPrefs.GetInt("ShowUnlocked"));
+            // The padlock's explosion leaves the theme's own picture and no padlock.
+            run.Play("wait 2");
+            Assert.Same(selector.ThemeSpr2, selector.ThemeImg2.sprite);
+            Assert.Equal(1f, selector.ThemeImg2.color.a);
+            Assert.Equal(0f, selector.LockImg2.GetComponent<UnityEngine.UI.Image>().color.a);
             Assert.True(selector.LockImg3.activeSelf);
             Assert.False(selector.LockImg1.activeSelf);
 

@@ -168,16 +168,18 @@ namespace UnityEngine
 
     public sealed class Animator : Behaviour
     {
-        private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
-        private readonly HashSet<string> _triggers = new HashSet<string>();
+        private static readonly List<Animator> _running = new List<Animator>();
+        private readonly Dictionary<string, List<KeyValuePair<float, string>>> _events = new Dictionary<string, List<KeyValuePair<float, string>>>();
         private string _state = "";
+        private float _stateTime;
+        private int _nextEvent;
 
         private Animator() { }
 
         public Avatar avatar { get; set; }
         public float speed { get; set; } = 1f;
 
-        /// <summary>The state last given to Play (no clips run here).</summary>
+        /// <summary>The state last given to Play.</summary>
         public string CurrentStateName => _state;
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
@@ -186,13 +188,48 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             _state = stateName ?? "";
+            _stateTime = 0f;
+            _nextEvent = 0;
+            if (_events.ContainsKey(_state) && !_running.Contains(this)) _running.Add(this);
         }
 
         public void StopPlayback() { }
 
-        public void SetTrigger(string name) => _triggers.Add(name);
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && v is bool b && b;
+        /// <summary>
+        /// Stands in for an animation event of a state's clip, which Unity keeps in the controller asset: the setups
+        /// give them as the editor would. The method is sent to the animator's object when the state's time passes.
+        /// </summary>
+        public void AddEvent(string stateName, float time, string functionName)
+        {
+            if (!_events.TryGetValue(stateName, out List<KeyValuePair<float, string>> events))
+            {
+                events = new List<KeyValuePair<float, string>>();
+                _events[stateName] = events;
+            }
+            events.Add(new KeyValuePair<float, string>(time, functionName));
+            events.Sort((a, b) => a.Key.CompareTo(b.Key));
+        }
+
+        internal static void ResetAll() => _running.Clear();
+
+        /// <summary>After Update: the playing states' time advances with the scaled clock, and the events it passes run.</summary>
+        internal static void AdvanceAll(float deltaTime)
+        {
+            foreach (Animator a in _running.ToArray())
+            {
+                if (!IsAlive(a) || !a._events.TryGetValue(a._state, out List<KeyValuePair<float, string>> events) || a._nextEvent >= events.Count)
+                {
+                    _running.Remove(a);
+                    continue;
+                }
+                if (!a.isActiveAndEnabled) continue;
+                a._stateTime += deltaTime * a.speed;
+                while (a._nextEvent < events.Count && events[a._nextEvent].Key <= a._stateTime && IsAlive(a))
+                {
+                    Runtime.SendMessageToObject(a._gameObject, events[a._nextEvent++].Value, null);
+                }
+            }
+        }
     }
 
     public class AudioBehaviour : Behaviour

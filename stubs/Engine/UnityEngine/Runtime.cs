@@ -119,6 +119,7 @@ namespace UnityEngine
             CoroutineRunner.Reset();
             Physics2D.Reset();
             AudioSource.ResetAll();
+            Animator.ResetAll();
             Time.Reset();
             Input.Reset();
             Random.Reset();
@@ -707,6 +708,7 @@ namespace UnityEngine
             CoroutineRunner.ResumeFrame();
             RunInvokes();
             ProcessTimedDestroys();
+            Animator.AdvanceAll(Time.deltaTime);
 
             foreach (MonoBehaviour mb in Behaviours.ToArray())
             {

@@ -2,7 +2,6 @@
 // game's scripts. The player's song time advances on the simulated clock (scaled Time.deltaTime, so timeScale 0
 // holds it) and stops at the end of the Koreography's source clip; an AudioSource on the same object, if any,
 // is given the clip and follows Play / Pause / Stop.
-using SonicBloom.Koreo;
 using UnityEngine;
 
 namespace SonicBloom.Koreo.Players

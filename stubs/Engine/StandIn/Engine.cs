@@ -28,8 +28,6 @@ namespace StandIn
     /// <summary>The host's handle on the engine: boot, frames, prefabs, and the per-frame hook for plug-ins.</summary>
     public static class Engine
     {
-        public const float FrameTime = 1f / 60f;
-
         /// <summary>Raised every frame after all Update calls, before coroutines resume.</summary>
         public static event Action Updating;
 

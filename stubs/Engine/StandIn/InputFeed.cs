@@ -31,7 +31,7 @@ namespace StandIn
 
         public static void ReleaseButton(string name) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.ReleaseButton, Name = name });
 
-        /// <summary>A key is down for one frame (GetKeyDown, anyKeyDown, inputString that frame).</summary>
+        /// <summary>A key is down for one frame (GetKeyDown, anyKeyDown that frame).</summary>
         public static void PressKey(KeyCode key) => Input.Enqueue(new Input.FeedEvent { Kind = Input.FeedKind.PressKey, Key = key });
     }
 }

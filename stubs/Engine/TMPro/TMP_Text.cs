@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's text types (TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_Asset, TMP_FontAsset,
+// Stand-in for TextMesh Pro's text types (TMP_Text, TextMeshProUGUI, TMP_Asset, TMP_FontAsset,
 // FontStyles, ShaderUtilities): a headless version for the game's scripts; the text and its style are kept, no mesh is built.
 using System;
 using UnityEngine;
@@ -151,10 +151,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, EventSystem, event data, handler interfaces,
 // ExecuteEvents): a headless version for the game's scripts; the selection is kept and events reach the handler components.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace UnityEngine.EventSystems
 {
@@ -122,7 +121,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
 
-        public int pointerId { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -174,16 +172,6 @@ namespace UnityEngine.EventSystems
         void OnDeselect(BaseEventData eventData);
     }
 
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
-
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
-    }
-
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
@@ -213,9 +201,7 @@ namespace UnityEngine.EventSystems
 
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
 
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
         /// <summary>Calls the function on every active and enabled T component of the target; true if there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor)

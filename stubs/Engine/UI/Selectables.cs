@@ -92,7 +92,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -108,11 +108,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Press();
-        }
-
         private void Press()
         {
             if (IsActive() && IsInteractable())
@@ -122,7 +117,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool>
         {
@@ -155,11 +150,6 @@ namespace UnityEngine.UI
             {
                 Flip();
             }
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Flip();
         }
 
         private void Flip()

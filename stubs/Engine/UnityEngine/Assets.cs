@@ -1,7 +1,6 @@
 // Stand-in for Unity's asset types (Material, Shader, Texture, Sprite, AudioClip, ...) and Resources: blank named placeholders for the game's scripts.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {

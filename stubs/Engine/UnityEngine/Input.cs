@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Input (touches, mouse, keys, buttons, axes) fed only by StandIn.InputFeed: a headless version for the game's scripts.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -52,7 +51,6 @@ namespace UnityEngine
         private static readonly HashSet<string> _buttonsDown = new HashSet<string>();
         private static readonly HashSet<string> _buttonsUp = new HashSet<string>();
         private static readonly HashSet<string> _buttonsOneFrame = new HashSet<string>();
-        private static readonly StringBuilder _inputString = new StringBuilder();
         private static readonly List<Collider2D> _hovered = new List<Collider2D>();
 
         private static readonly List<Touch> _touches = new List<Touch>();
@@ -72,7 +70,6 @@ namespace UnityEngine
             _buttonsDown.Clear();
             _buttonsUp.Clear();
             _buttonsOneFrame.Clear();
-            _inputString.Clear();
             _hovered.Clear();
             _touches.Clear();
             _pointer = Vector2.zero;
@@ -89,7 +86,6 @@ namespace UnityEngine
             _keysUp.Clear();
             _buttonsDown.Clear();
             _buttonsUp.Clear();
-            _inputString.Clear();
             foreach (KeyCode k in _keysOneFrame)
             {
                 _keysHeld.Remove(k);
@@ -171,19 +167,9 @@ namespace UnityEngine
                         _keysDown.Add(e.Key);
                         _keysHeld.Add(e.Key);
                         _keysOneFrame.Add(e.Key);
-                        AppendTyped(e.Key);
                         break;
                 }
             }
-        }
-
-        private static void AppendTyped(KeyCode key)
-        {
-            if (key >= KeyCode.A && key <= KeyCode.Z) _inputString.Append((char)key);
-            else if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9) _inputString.Append((char)key);
-            else if (key == KeyCode.Space) _inputString.Append(' ');
-            else if (key == KeyCode.Return || key == KeyCode.KeypadEnter) _inputString.Append('\n');
-            else if (key == KeyCode.Backspace) _inputString.Append('\b');
         }
 
         /// <summary>
@@ -239,11 +225,7 @@ namespace UnityEngine
 
         // ----- keys -----
 
-        public static bool anyKey => _keysHeld.Count > 0 || _buttonsHeld.Count > 0 || GetMouseButton(0);
-
         public static bool anyKeyDown => _keysDown.Count > 0 || _buttonsDown.Count > 0 || GetMouseButtonDown(0);
-
-        public static string inputString => _inputString.ToString();
 
         public static bool GetKey(KeyCode key)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics (Box/Circle/Polygon colliders, trigger enter/stay/exit by overlap each fixed step, layers): a headless version for the game's scripts.
+// Stand-in for Unity's 2D physics (Box/Circle/Polygon colliders, trigger enter/stay/exit by overlap each fixed step): a headless version for the game's scripts.
 using System;
 using System.Collections.Generic;
 
@@ -7,32 +7,16 @@ namespace UnityEngine
     public struct ColliderDistance2D
     {
         public float distance { get; set; }
-        public bool isOverlapped => distance < 0f;
         public bool isValid { get; set; }
         public Vector2 pointA { get; set; }
         public Vector2 pointB { get; set; }
         public Vector2 normal { get; set; }
     }
 
-    public enum RigidbodyType2D
-    {
-        Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
-    }
-
     /// <summary>Kept for the scene setups and the scripts; bodies are not simulated (no gravity, no velocity integration).</summary>
     public sealed class Rigidbody2D : Component
     {
         private Rigidbody2D() { }
-
-        public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
-        public bool simulated { get; set; } = true;
     }
 
     public abstract class Collider2D : Behaviour
@@ -157,27 +141,15 @@ namespace UnityEngine
     public static class Physics2D
     {
         private static readonly List<Collider2D> _colliders = new List<Collider2D>();
-        private static readonly bool[,] _ignore = new bool[32, 32];
         private static Dictionary<long, (Collider2D A, Collider2D B)> _contacts = new Dictionary<long, (Collider2D, Collider2D)>();
 
         internal static void Reset()
         {
             _colliders.Clear();
-            Array.Clear(_ignore, 0, _ignore.Length);
             _contacts.Clear();
         }
 
         internal static void Register(Collider2D c) => _colliders.Add(c);
-
-        public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-        {
-            _ignore[layer1, layer2] = ignore;
-            _ignore[layer2, layer1] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => _ignore[layer1, layer2];
 
         private static List<Collider2D> LiveColliders()
         {
@@ -223,7 +195,6 @@ namespace UnityEngine
                     if (!a.isTrigger && !b.isTrigger) continue;
                     if (ReferenceEquals(a._gameObject, b._gameObject)) continue;
                     if (bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) continue;
-                    if (_ignore[a._gameObject.layer & 31, b._gameObject.layer & 31]) continue;
                     Collider2D.Shape sa = shapes[i], sb = shapes[j];
                     if (sa.Max.x < sb.Min.x || sb.Max.x < sa.Min.x || sa.Max.y < sb.Min.y || sb.Max.y < sa.Min.y) continue;
                     if (!Geometry.Overlap(sa, sb)) continue;

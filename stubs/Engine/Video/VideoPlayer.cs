@@ -2,7 +2,6 @@
 // picture: a playing video's time advances on the simulated clock (unscaled, as video runs on its own clock) and at
 // the clip's length loopPointReached is raised and the player stops.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace UnityEngine.Video
 {

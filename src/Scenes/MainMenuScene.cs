@@ -345,12 +345,6 @@ namespace SceneSetups
             return () => shower.PopupExitManager.CallPopup();
         }
 
-        private static TextMeshProUGUI Hidden(TextMeshProUGUI label)
-        {
-            label.alpha = 0f;
-            return label;
-        }
-
         private static Image Transparent(Image image)
         {
             image.color = new Color(0f, 0f, 0f, 0f);

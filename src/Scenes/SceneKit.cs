@@ -148,6 +148,14 @@ namespace SceneSetups
             return selector;
         }
 
+        /// <summary>A graphic that starts fully transparent, in its own colour (a script fades it in).</summary>
+        public static T Hidden<T>(T graphic) where T : Graphic
+        {
+            var color = graphic.color;
+            graphic.color = new Color(color.r, color.g, color.b, 0f);
+            return graphic;
+        }
+
         /// <summary>
         /// The collider that brings OnMouseEnter to a selector when the pointer comes over it. The
         /// setups lay out no rects, so it has no area of its own: a touch on the object brings the
@@ -191,8 +199,7 @@ namespace SceneSetups
             var inputField = pinInput.gameObject.AddComponent<TMP_InputField>();
             inputField.textComponent = Label("PinInputTxt", pinInput.transform);
             var inputSelector = Selector<UIOptionSelectorBase>(pinInput);
-            var errorMsg = Localized("ErrorMsgPin", popup.transform, "wrongPinNumber");
-            errorMsg.alpha = 0f;
+            var errorMsg = Hidden(Localized("ErrorMsgPin", popup.transform, "wrongPinNumber"));
             var acceptBtn = SelectableButton("PinAcceptBtn", popup.transform, accept);
             var acceptSelector = Selector<UIOptionSelectorBase>(acceptBtn);
             var acceptEnabled = Localized("AcceptTextEnabled", acceptBtn.transform, "accept").gameObject;

@@ -191,13 +191,6 @@ namespace SceneSetups
             reference.GameOverText = Hidden(Localized("GameOverText", canvas, "gameover"));
         }
 
-        /// <summary>A graphic that starts fully transparent (the tutorial fades it in).</summary>
-        private static T Hidden<T>(T graphic) where T : Graphic
-        {
-            graphic.color = Transparent(graphic.color);
-            return graphic;
-        }
-
         private static Color Transparent(Color color)
         {
             return new Color(color.r, color.g, color.b, 0f);

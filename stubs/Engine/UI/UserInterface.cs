@@ -65,21 +65,20 @@ namespace StandIn
 
         /// <summary>
         /// A finger dragged across the screen: begin drag and end drag reach the drag handler on top (the last active
-        /// one in hierarchy order), as the input module sends them. False if there is none.
+        /// one in hierarchy order), as the input module sends them.
         /// </summary>
-        public static bool Drag(Vector2 from, Vector2 to)
+        public static void Drag(Vector2 from, Vector2 to)
         {
             var target = Engine.AllObjects.LastOrDefault(o => o.activeInHierarchy
                 && ExecuteEvents.GetEventHandler<IBeginDragHandler>(o) == o);
             if (target == null)
             {
-                return false;
+                return;
             }
 
             var system = EventSystem.current;
             ExecuteEvents.Execute(target, new PointerEventData(system) { position = from }, ExecuteEvents.beginDragHandler);
             ExecuteEvents.Execute(target, new PointerEventData(system) { position = to }, ExecuteEvents.endDragHandler);
-            return true;
         }
 
         /// <summary>

@@ -100,10 +100,14 @@ namespace Game.Tests
         {
             using var run = new GameRun();
             run.StartTheme();
-            run.Play("wait 4");
+            run.Play("wait 8");
             var compass = GameObject.Find("Compass").transform;
+            var scoreManager = Object.FindObjectOfType<ScoreManager>();
+            for (var i = 0; i < 6; i++) scoreManager.AddBodyPerfectSpree();
 
-            run.Play("click PauseButton", "wait 1");
+            // The touch on the button is the button's alone: no attack on the radar, the spree stays.
+            Assert.DoesNotContain("Miss_Note", run.Play("click PauseButton", "wait 1"));
+            Assert.True(scoreManager.OnSpree);
             var angle = compass.eulerAngles.z;
             Assert.Equal(0f, Time.timeScale);
             var pause = run.Play("wait 2", "screen");

@@ -132,8 +132,8 @@ namespace StandIn
         }
 
         /// <summary>
-        /// A tap on the object, as on the device: the finger goes down on it (the pointer comes over its colliders),
-        /// the UI takes the click, and the finger lifts.
+        /// A tap on the object, as on the device: the finger goes down on it (the pointer comes over its colliders and
+        /// the UI takes the press), then lifts (the UI takes the click).
         /// </summary>
         private static void Click(string objectName)
         {
@@ -146,7 +146,6 @@ namespace StandIn
 
             InputFeed.TouchDown(UserInterface.ScreenPoint(target), target);
             Engine.Frame();
-            UserInterface.Click(target);
             InputFeed.TouchUp();
             Engine.Frame();
         }

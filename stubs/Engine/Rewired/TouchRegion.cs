@@ -1,5 +1,5 @@
 // Stand-in for Rewired's ComponentControls TouchInteractable / TouchRegion: raises pointer down / up events from the
-// touches Unity's Input reports.
+// touches Unity's Input reports that no other UI object takes.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,12 +16,20 @@ namespace Rewired.ComponentControls
 
         public event Action<PointerEventData> PointerUpEvent;
 
-        /// <summary>Each frame while active and enabled: a touch that began goes down, one that ended goes up.</summary>
+        /// <summary>
+        /// Each frame while active and enabled: a touch that began goes down, one that ended goes up, unless it landed
+        /// on another UI object (a button above the region), which takes it alone.
+        /// </summary>
         private void Update()
         {
             for (int i = 0; i < Input.touchCount; i++)
             {
                 Touch touch = Input.GetTouch(i);
+                if (touch.On != null && touch.On != gameObject)
+                {
+                    continue;
+                }
+
                 if (touch.phase == TouchPhase.Began)
                 {
                     PointerDownEvent?.Invoke(EventData(touch));

@@ -33,26 +33,40 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Clicks the object: pointer enter, down, up, click and exit, each reaching the handler components as Unity's
-        /// input module sends them.
+        /// The input module's step in each frame, before the game's scripts update as the event system does: a first
+        /// finger that goes down on an object presses it (pointer enter and down), and as it lifts the object gets
+        /// pointer up, the click and pointer exit, each reaching the handler components as Unity's input module sends
+        /// them.
         /// </summary>
-        public static void Click(GameObject target)
+        internal static void ProcessTouch()
         {
+            var touch = Input.touchCount > 0 ? Input.GetTouch(0) : default;
+            if (touch.On == null || (touch.phase != TouchPhase.Began && touch.phase != TouchPhase.Ended))
+            {
+                return;
+            }
+
+            var target = touch.On;
             var system = EventSystem.current;
             var pointer = new PointerEventData(system)
             {
                 button = PointerEventData.InputButton.Left,
                 position = target.transform.position
             };
-
-            // A press elsewhere than on the selection clears it; a Selectable pressed selects itself.
-            if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
+            if (touch.phase == TouchPhase.Began)
             {
-                system.SetSelectedGameObject(null, pointer);
+                // A press elsewhere than on the selection clears it; a Selectable pressed selects itself.
+                if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(target) != system.currentSelectedGameObject)
+                {
+                    system.SetSelectedGameObject(null, pointer);
+                }
+
+                ExecuteOnChain(target, pointer, ExecuteEvents.pointerEnterHandler);
+                ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler);
+                return;
             }
 
-            ExecuteOnChain(target, pointer, ExecuteEvents.pointerEnterHandler);
-            var pressed = ExecuteEvents.ExecuteHierarchy(target, pointer, ExecuteEvents.pointerDownHandler)
+            var pressed = ExecuteEvents.GetEventHandler<IPointerDownHandler>(target)
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             ExecuteEvents.Execute(pressed, pointer, ExecuteEvents.pointerUpHandler);
             if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(target))

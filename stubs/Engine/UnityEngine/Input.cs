@@ -18,6 +18,9 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
+
+        // The object a `click` put the finger on: a touch that UI object takes, not the touch regions under it.
+        internal GameObject On { get; set; }
     }
 
     public static class Input
@@ -125,7 +128,7 @@ namespace UnityEngine
                             _pointerOn = e.On;
                             _pointerKnown = true;
                         }
-                        _touches.Add(new Touch { position = e.Point, phase = TouchPhase.Began, deltaTime = Time.FrameTime });
+                        _touches.Add(new Touch { position = e.Point, phase = TouchPhase.Began, deltaTime = Time.FrameTime, On = e.On });
                         touchChanged = true;
                         break;
                     case FeedKind.TouchMove:

@@ -699,6 +699,8 @@ namespace UnityEngine
                 }
             }
 
+            // The event system updates first (order -1000): the UI takes the touches before the game's scripts.
+            StandIn.UserInterface.ProcessTouch();
             foreach (MonoBehaviour mb in Behaviours.ToArray())
             {
                 if (mb._started && mb._enabledSent && !mb._destroyed && HasMessage(mb, "Update")) CallMessage(mb, "Update");

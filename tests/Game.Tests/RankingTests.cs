@@ -131,13 +131,14 @@ namespace Game.Tests
                 dataPath = run.DataPath;
                 SignUp(run, "J18New");
 
-                // Theme 0 played to its end by the debug autoplay: its end hands the scores over.
+                // Theme 0 played to its end by the debug autoplay: its end hands the scores over,
+                // with the 20,000 points of the finish line the metronome broke.
                 run.StartTheme(0, true);
                 run.WaitUntil(() => run.Output.Contains("Success posting new user"), 40);
 
                 var row = GetScore(1).Split(';').ToList();
                 var score = int.Parse(row[row.IndexOf("J18New") + 1]);
-                Assert.True(score > 0);
+                Assert.True(score > 20000, score.ToString());
                 key = UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey;
                 Assert.False(string.IsNullOrEmpty(key));
                 Assert.Contains(key, GetPlayer("J18New"));

@@ -127,8 +127,8 @@ namespace SceneSetups
             objectReference.LoadingServerManager = loadingServerManager;
         }
 
-        //The pages side by side in a ScrollSnapRect that opens on chart 1 (the menu's chart); each
-        //page's header, rows and scroll selector go to its leaderboard, RankingShower and the
+        //The pages side by side in a ScrollSnapRect that opens on the chart GoToChart names (the
+        //leaderboard of that chart sets it); each page's header, rows and scroll selector go to its leaderboard, RankingShower and the
         //scroll control
         private static ScrollSnapRect BuildPages(Transform canvas, List<ServerLeaderboard> serverLeaderboards,
             RankingShower rankingShower, LeaderboardsScrollControl scrollControl)
@@ -141,7 +141,6 @@ namespace SceneSetups
             scroll.content = content;
 
             var scrollSnapRect = scroll.gameObject.AddComponent<ScrollSnapRect>();
-            scrollSnapRect.startingPage = 1;
             scrollSnapRect.OnPageChanged.AddListener(core.EventDispatcher.OnCallChart);
             rankingShower.ScrollSnapRect = scrollSnapRect;
             scrollControl.ScrollController = scrollSnapRect;

@@ -159,7 +159,7 @@ namespace Game.Tests
 
             // Theme 0 played in the default mode: the ranking opens on chart 1.
             Assert.Contains("Loaded scene Ranking", run.Play("click RankingButton", "wait 3"));
-            Assert.Equal(1, PlayerPrefs.GetInt("GoToChart"));
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<ScrollSnapRect>().CurrentPage);
             Assert.DoesNotContain("Error:", run.Output);
         }
 

@@ -67,6 +67,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheRankingFromAFinishedSongOpensOnTheChartOfTheThemePlayed()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J17Next");
+            UnityEngine.Object.FindObjectOfType<PlayerSaveManager>().SaveUnlockedThemes("111111111111");
+            var gameManager = run.StartTheme(10, true);
+            run.WaitUntil(() => gameManager.OnFinishedSong, 20);
+
+            var ranking = run.Play("wait 5", "click RankingFinishedSongButton", "wait 3", "screen");
+
+            Assert.Equal(11, UnityEngine.Object.FindObjectOfType<ScrollSnapRect>().CurrentPage);
+            Assert.Contains("J17Next", Usernames(ranking));
+            run.Play("swipe left", "wait 2");
+            Assert.Equal(12, UnityEngine.Object.FindObjectOfType<ScrollSnapRect>().CurrentPage);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
         public void WithoutAConnectionTheRankingButtonShowsThePopupAndStays()
         {
             using var run = new GameRun();

@@ -87,9 +87,10 @@ namespace Game.Leaderboards
             _snapToUserBtn = FindObjectOfType<SnapToUser>();
             _alreadyCalled = false;
             int chart = PlayerPrefs.GetInt("GoToChart");
+            // The ranking opens on this chart's page, whose page change loads it.
             if (Id == chart)
             {
-                ActivateServerLoad(chart);
+                _scrollSnapRect.startingPage = chart;
             }
             _snapToUserBtn.SetButtonColor(_playerSaveManager.GetPlayersColor());
         }

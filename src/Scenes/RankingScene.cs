@@ -127,9 +127,9 @@ namespace SceneSetups
             objectReference.LoadingServerManager = loadingServerManager;
         }
 
-        //The pages side by side in a ScrollSnapRect that opens on the chart GoToChart names (the
-        //leaderboard of that chart sets it); each page's header, rows and scroll selector go to its leaderboard, RankingShower and the
-        //scroll control
+        //The pages side by side in a ScrollSnapRect that opens on the chart GoToChart names (that
+        //chart's leaderboard sets it); each page's header, rows and scroll selector go to its
+        //leaderboard, RankingShower and the scroll control
         private static ScrollSnapRect BuildPages(Transform canvas, List<ServerLeaderboard> serverLeaderboards,
             RankingShower rankingShower, LeaderboardsScrollControl scrollControl)
         {

@@ -162,7 +162,7 @@ namespace SceneSetups
                 serverLeaderboard.CurrentPlayerHighscore = Label("CurrentPlayerHighscore", header);
                 if (serverLeaderboard.IsDefaultChart)
                 {
-                    serverLeaderboard.CurrentStarDefault = Transparent(Ui<Image>("CurrentStarDefault", header));
+                    serverLeaderboard.CurrentStarDefault = Hidden(Ui<Image>("CurrentStarDefault", header));
                 }
 
                 Localized("RankTitle", page, "rank");
@@ -229,7 +229,7 @@ namespace SceneSetups
             entry.Medal = Ui<Image>("Medal", row.transform, false).gameObject;
             if (isDefault)
             {
-                entry.Star = Transparent(Ui<Image>("Star", row.transform));
+                entry.Star = Hidden(Ui<Image>("Star", row.transform));
             }
 
             return row;
@@ -275,12 +275,6 @@ namespace SceneSetups
             var rectTransform = (RectTransform)node.transform;
             rectTransform.sizeDelta = size;
             return rectTransform;
-        }
-
-        private static Image Transparent(Image image)
-        {
-            image.color = new Color(1f, 1f, 1f, 0f);
-            return image;
         }
 
         #endregion

@@ -80,9 +80,9 @@ namespace SceneSetups
             shower.ThemeNameLabel = themeName.gameObject;
             shower.ThemeParticles = UiNode("ThemeParticles", menu.transform);
             shower.ThemeParticles.transform.localScale = Vector3.zero;
-            shower.LabelParticles = Faded(Ui<Image>("LabelParticles", shower.ThemeParticles.transform));
-            shower.RightLine = Faded(Ui<Image>("RightLine", menu.transform));
-            shower.LeftLine = Faded(Ui<Image>("LeftLine", menu.transform));
+            shower.LabelParticles = Hidden(Ui<Image>("LabelParticles", shower.ThemeParticles.transform));
+            shower.RightLine = Hidden(Ui<Image>("RightLine", menu.transform));
+            shower.LeftLine = Hidden(Ui<Image>("LeftLine", menu.transform));
             for (var i = 0; i < ThemeArtNames.Length; i++)
             {
                 typeof(FinishedSongShower).GetField("Line" + ThemeArtNames[i])
@@ -98,8 +98,8 @@ namespace SceneSetups
 
             shower.ExitBtn = EndButton("ExitFinishedSongButton", menu.transform, "exit", ToMenu);
             shower.RetryBtn = EndButton("RetryFinishedSongButton", menu.transform, "Retry", Retry, false);
-            shower.ShareBtn = Faded(Ui<Image>("ShareFinishedSongButton", menu.transform));
-            shower.RankingBtn = Faded(Ui<Image>("RankingFinishedSongButton", menu.transform));
+            shower.ShareBtn = Hidden(Ui<Image>("ShareFinishedSongButton", menu.transform));
+            shower.RankingBtn = Hidden(Ui<Image>("RankingFinishedSongButton", menu.transform));
         }
 
         private static void BuildFinishedGame(ObjectReference objectReference, Transform canvas)
@@ -108,7 +108,7 @@ namespace SceneSetups
             objectReference.FinishedGameMenu = menu;
             var shower = menu.AddComponent<FinishedGameShower>();
             shower.ObjectReference = objectReference;
-            shower.SonarBeatLogo = Faded(Ui<Image>("GameLogo", menu.transform)).gameObject;
+            shower.SonarBeatLogo = Hidden(Ui<Image>("GameLogo", menu.transform)).gameObject;
 
             shower.ScoreLabel = Label("ScoreValueFinishedGame", menu.transform);
             shower.HighscoreLabel = Label("HighscoreValueFinishedGame", menu.transform);
@@ -117,21 +117,21 @@ namespace SceneSetups
 
             // The first finish offers the share and the way on to the credits; later ones the usual buttons.
             shower.PackBtnsFirst = UiNode("PackBtnsFirst", menu.transform, false);
-            shower.FirstShareBtn = Faded(Ui<Image>("FirstShareButton", shower.PackBtnsFirst.transform));
+            shower.FirstShareBtn = Hidden(Ui<Image>("FirstShareButton", shower.PackBtnsFirst.transform));
             shower.NextBtn = EndButton("NextButton", shower.PackBtnsFirst.transform, "next",
                 () => Object.FindObjectOfType<LoadScene>().LoadNewScene("CreditsScene"));
 
             shower.PackBtnsLater = UiNode("PackBtnsLater", menu.transform, false);
             shower.ExitBtn = EndButton("ExitFinishedGameButton", shower.PackBtnsLater.transform, "exit", ToMenu);
             shower.RetryBtn = EndButton("RetryFinishedGameButton", shower.PackBtnsLater.transform, "Retry", Retry, false);
-            shower.ShareBtn = Faded(Ui<Image>("ShareFinishedGameButton", shower.PackBtnsLater.transform));
-            shower.RankingBtn = Faded(Ui<Image>("RankingFinishedGameButton", shower.PackBtnsLater.transform));
+            shower.ShareBtn = Hidden(Ui<Image>("ShareFinishedGameButton", shower.PackBtnsLater.transform));
+            shower.RankingBtn = Hidden(Ui<Image>("RankingFinishedGameButton", shower.PackBtnsLater.transform));
         }
 
         //The Plus badge and text of the HUD, faded in by PlusInfo in a Mode Plus run
         private static void BuildPlusInfo(Transform hud)
         {
-            var plusInfo = Faded(Ui<Image>("PlusInfo", hud));
+            var plusInfo = Hidden(Ui<Image>("PlusInfo", hud));
             var info = plusInfo.gameObject.AddComponent<PlusInfo>();
             info.PlusImage = plusInfo;
             info.PlusText = Localized("PlusText", plusInfo.transform, "mode");
@@ -153,16 +153,10 @@ namespace SceneSetups
         private static Image EndButton(string name, Transform parent, string label, UnityEngine.Events.UnityAction onClick,
             bool localized = true)
         {
-            var image = Faded(Ui<Image>(name, parent));
+            var image = Hidden(Ui<Image>(name, parent));
             image.gameObject.AddComponent<Button>().onClick.AddListener(onClick);
             if (localized) Localized(name + "Text", image.transform, label);
             else Label(name + "Text", image.transform, label);
-            return image;
-        }
-
-        private static Image Faded(Image image)
-        {
-            image.color = new Color(1f, 1f, 1f, 0f);
             return image;
         }
     }

@@ -119,8 +119,7 @@ namespace SceneSetups
             manager.ArrowPink = Placeholder<Sprite>("ArrowPink");
             manager.ArrowYellow = Placeholder<Sprite>("ArrowYellow");
 
-            manager.ControlBackground = Ui<Image>("ControlBackground", canvas);
-            manager.ControlBackground.color = Transparent(manager.ControlBackground.color);
+            manager.ControlBackground = Hidden(Ui<Image>("ControlBackground", canvas));
             return manager;
         }
 
@@ -189,11 +188,6 @@ namespace SceneSetups
             reference.MovementArrowAnimator = reference.MovementArrowGo.AddComponent<Animator>();
 
             reference.GameOverText = Hidden(Localized("GameOverText", canvas, "gameover"));
-        }
-
-        private static Color Transparent(Color color)
-        {
-            return new Color(color.r, color.g, color.b, 0f);
         }
     }
 }

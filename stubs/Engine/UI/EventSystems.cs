@@ -120,7 +120,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
 
         public InputButton button { get; set; }
-
     }
 
     public interface IEventSystemHandler
@@ -200,8 +199,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-
-
 
         /// <summary>Calls the function on every active and enabled T component of the target; true if there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor)

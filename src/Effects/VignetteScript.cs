@@ -70,6 +70,14 @@ namespace Effects
             }
         }
         /// <summary>
+        /// The runtime material goes with the effect.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (_curMaterial != null) Destroy(_curMaterial);
+        }
+
+        /// <summary>
         /// Does nothing while no shader is assigned, so the frame is not blitted through this
         /// effect.
         /// </summary>

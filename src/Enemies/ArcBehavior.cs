@@ -328,6 +328,7 @@ namespace Enemies
 
             _arcPoints.RemoveAt(0);
             LineRendererPositions = _arcPoints.ToArray();
+            RecalculateCollider();
             ArcUtils.DrawSpline(_lineRenderer, _arcPoints.ToArray());
             _detectorChild.UpdateColliderLess();
         }

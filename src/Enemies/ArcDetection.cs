@@ -64,7 +64,7 @@ namespace Enemies
         public void UpdateColliderLess()
         {
             // The collider is never shrunk below FirstNumPoints points.
-            if (_managablePointsToDelete.Count < FirstNumPoints) return;
+            if (_managablePointsToDelete.Count <= FirstNumPoints) return;
 
             _managablePointsToDelete.RemoveAt(0);
             List<Vector2> newPoints = SetVector2Points();

@@ -61,6 +61,10 @@ namespace Enemies
         /// </summary>
         private readonly Dictionary<float, int> _beatTimesWaitingSpawn = new Dictionary<float, int>();
         /// <summary>
+        /// The type chosen for each waiting beat time, from its own payload.
+        /// </summary>
+        private readonly Dictionary<float, GameObject> _beatTypesWaitingSpawn = new Dictionary<float, GameObject>();
+        /// <summary>
         /// Where BringLeftoverEnemies resumes in _beatTimesWaitingSpawn. It is reset to 0 each
         /// cycle.
         /// </summary>
@@ -183,6 +187,7 @@ namespace Enemies
             _differenceToRepositionTime = DistanceToRepositionInTime * (float)_clipController.BeatLengthInSeconds;
             _beatTimesSpawned.Clear();
             _beatTimesWaitingSpawn.Clear();
+            _beatTypesWaitingSpawn.Clear();
             _indexLeftoverBeats = 0;
             // Body and tail parts are parented here until a head creates its own container.
             _containerEnemyBTransform = transform;
@@ -235,6 +240,7 @@ namespace Enemies
                 if (!EnemyLeftoverSpawn(enemy.Value, enemy.Key)) continue;
 
                 //Spawn
+                _enemyTypeToSpawn = _beatTypesWaitingSpawn[enemy.Key];
                 SetEnemy(enemy.Key, enemyId, false, "");
             }
         }
@@ -371,6 +377,7 @@ namespace Enemies
                     // B Hold OubleTail
                     case "tailDouble":
                         _enemyTypeToSpawn = _objectReference.EnemyType2;
+                        _enemyBPart = "tail";
                         SetEnemy(enemyTime, enemyId, false, txtEnemy);
                         break;
                     //B Hold Tail Behind
@@ -718,8 +725,10 @@ namespace Enemies
                 return spawned;
             }
 
-            // Above 300 the decision is deferred to BringLeftoverEnemies.
-            _beatTimesWaitingSpawn.Add(time, value);
+            // Above 300 the decision is deferred to BringLeftoverEnemies. Of several events at one
+            // time, the first is kept.
+            _beatTimesWaitingSpawn.TryAdd(time, value);
+            _beatTypesWaitingSpawn.TryAdd(time, _enemyTypeToSpawn);
             return false;
         }
         
@@ -985,9 +994,8 @@ namespace Enemies
             {
                 var enemyToMove = enemiesToReposition[count];
                 var closestTime = CalculateClosestBeatTime(enemyToMove.EnemyTime, enemyToMove.InternalSector);
-                // The first enemy with no beat in range stops repositioning for all the enemies
-                // after it.
-                if (closestTime <= -1) return;
+                // An enemy with no beat in range stays where it is.
+                if (closestTime <= -1) continue;
                 enemyToMove.MoveToClosestBeat(closestTime, SectionsPerCycle);
             }
         }

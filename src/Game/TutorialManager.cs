@@ -75,6 +75,7 @@ namespace Game
 
         private string _currentControlText = "";
         private TutorialReference _tutorialReference;
+        private Material _instructionGlowMaterial;
         private ScoreManager _scoreManager;
         private PlayerManager _playerManager;
         private CompassMovement _compassMovement;
@@ -424,11 +425,15 @@ namespace Game
 
         /// <summary>
         /// Copies the shared font material before changing the glow, so other texts using the same
-        /// material keep their colour. Each call creates a new material instance.
+        /// material keep their colour. Each call creates a new material instance and destroys the
+        /// one the call before made.
         /// </summary>
         private void SetTextGlow(Color color)
         {
-            _tutorialReference.InstructionText.fontSharedMaterial = Instantiate(_tutorialReference.InstructionText.fontSharedMaterial);
+            var previousGlowMaterial = _instructionGlowMaterial;
+            _instructionGlowMaterial = Instantiate(_tutorialReference.InstructionText.fontSharedMaterial);
+            _tutorialReference.InstructionText.fontSharedMaterial = _instructionGlowMaterial;
+            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
             _tutorialReference.InstructionText.fontSharedMaterial.SetColor(ShaderUtilities.ID_GlowColor, color);
             _tutorialReference.InstructionText.UpdateMeshPadding();
         }
@@ -1351,9 +1356,8 @@ namespace Game
             
             var arrowRot = beat.GetArrowRotation();
 
-            // Adds 107 to the raw z component of the quaternion, not to an angle in degrees. The
-            // result depends on the exact values GetArrowRotation returns.
-            _tutorialReference.MovementArrowGo.transform.localRotation = new Quaternion(arrowRot.x, arrowRot.y, (arrowRot.z + 107f), arrowRot.w);
+            // The arrow follows the beat's direction, turned a further 107 degrees about z.
+            _tutorialReference.MovementArrowGo.transform.localRotation = arrowRot * Quaternion.Euler(0f, 0f, 107f);
             // Quarters 3 and 4 set their own flips. Every other quarter flips on both axes.
             switch (beat.Quarter)
             {

@@ -37,21 +37,29 @@ namespace Game
 
         private bool _enteredStandBy;
 
+        /// <summary>
+        /// Set while ShowStandby waits; a launch in that wait clears it, so the standby stays hidden.
+        /// </summary>
+        private bool _standbyPending;
+
         public GameObject SonarStandby;
         public GameObject SonarStandByOut;
         public Animator SonarStandByOutAnimator;
 
         /// <summary>
-        /// Waits one second before showing the standby sonar.
+        /// Waits one second before showing the standby sonar, unless a theme launches meanwhile.
         /// </summary>
         public IEnumerator ShowStandby()
         {
+            _standbyPending = true;
             var startTime = Time.time;
             while (Time.time < startTime + 1f)
             {
                 yield return null;
             }
 
+            if (!_standbyPending) yield break;
+            _standbyPending = false;
             _enteredStandBy = true;
             ManageStandby(true);
         }
@@ -63,10 +71,11 @@ namespace Game
 
         /// <summary>
         /// Only plays the out animation if standby was actually entered, so a launch before the
-        /// one-second delay ends skips it.
+        /// one-second delay ends skips it, and the standby waiting to show is not shown.
         /// </summary>
         private void HideStandby()
         {
+            _standbyPending = false;
             if (!_enteredStandBy)
             {
                 return;

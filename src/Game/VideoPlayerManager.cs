@@ -22,7 +22,7 @@ namespace Game
         private void Awake()
         {
             core.EventDispatcher.SongStartEvent += StartVideo;
-            core.EventDispatcher.GameOverEvent += PauseVideo;
+            core.EventDispatcher.GameOverEvent += PauseVideoOnGameOver;
             core.EventDispatcher.PauseEvent += PauseHandling;
 
             _videoPlayer = GetComponent<VideoPlayer>();
@@ -33,7 +33,7 @@ namespace Game
         private void OnDestroy()
         {
             core.EventDispatcher.SongStartEvent -= StartVideo;
-            core.EventDispatcher.GameOverEvent -= PauseVideo;
+            core.EventDispatcher.GameOverEvent -= PauseVideoOnGameOver;
             core.EventDispatcher.PauseEvent -= PauseHandling;
         }
 
@@ -87,6 +87,17 @@ namespace Game
             PauseVideo();
             _gameplayInit = true;
             StartCoroutine(ContinueVideo());
+        }
+
+        /// <summary>
+        /// Game over also ends the intro hold: its scheduled resume is cancelled and the video
+        /// paused.
+        /// </summary>
+        private void PauseVideoOnGameOver()
+        {
+            StopAllCoroutines();
+            _gameplayInit = false;
+            PauseVideo();
         }
 
         private void PauseVideo()

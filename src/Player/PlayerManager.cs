@@ -63,6 +63,7 @@ namespace Player
         private bool _startedSynch;
         private bool _failed;
         private bool _showingCircle;
+        private Coroutine _shieldHitOff;
 
         //References
         private RhythmEnemyController _rhythmEnemyController;
@@ -172,8 +173,8 @@ namespace Player
             _vfxManager = Finder.FindVfxManager();
             _objectReference = Finder.FindObjectReference();
             // The synchronizing controller and beat counter are cached only in this scene.
-            // SynchPlayerToMusic and the pause branch for this scene are the only code that uses
-            // them.
+            // SynchPlayerToMusic and the pause branch for this scene and the load scene are the
+            // only code that uses them; the load scene has no synchronizing controller.
             if (_gameManager.OnScene == "SynchronizeSound")
             {
                 _synchronizingController = _objectReference.SynchronizingController;
@@ -215,7 +216,9 @@ namespace Player
         private void ShieldHitOn()
         {
             ShieldBeingHit = true;
-            StartCoroutine(ShieldHitOff());
+            // A new hit starts its own two seconds: an earlier hit's timer no longer clears the flag.
+            if (_shieldHitOff != null) StopCoroutine(_shieldHitOff);
+            _shieldHitOff = StartCoroutine(ShieldHitOff());
         }
 
         private IEnumerator ShieldHitOff()
@@ -593,7 +596,7 @@ namespace Player
                 _objectReference.AudioReference.MusicPlayer.Pause();
                 // While paused, beats are blocked. ReBeat unblocks them 1.5 s after the music
                 // resumes, so the restart does not count as a beat.
-                _synchronizingController.CanBeat = false;
+                if (_synchronizingController != null) _synchronizingController.CanBeat = false;
                 PlayPauseAmbiance(true);
             }
             else
@@ -620,7 +623,7 @@ namespace Player
         {
             var startTime = Time.time;
             while (Time.time < startTime + 1.5f) yield return null;
-            _synchronizingController.CanBeat = true;
+            if (_synchronizingController != null) _synchronizingController.CanBeat = true;
         }
         #endregion
 

@@ -942,6 +942,8 @@ namespace Player
                 return;
 
             AddedSpreeScore = _lastMaxChain = PerfectSpree = 0;
+            // The label is emptied, so the next spree's first tier sets it again.
+            _currentMultiplier = 0;
             
             _spreeMultiplierScoreText.text = "";
             _spreeMultiplierScoreTag.text = "";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Code.Scripts.Game.UI;
 using core.utilities;
 using DG.Tweening;
@@ -74,7 +75,7 @@ namespace Radar
             SetCompassType();
         }
         
-        private void SetCompassType() => CompassType = "Compass";
+        private void SetCompassType() => CompassType = "Compass" + _currentSizeCone;
 
         /// <summary>
         /// Must run after the clip controller and the active song are set, because the beat length
@@ -223,11 +224,12 @@ namespace Radar
 
             if (speed[0] != "none")
             {
-                // The speed value is whatever follows the first "x", e.g. "speed_x1.5" gives 1.5.
-                // When no x is present, IndexOf gives -1 and the whole segment is parsed. A parse
-                // failure stores 0.
+                // The speed value is whatever follows the first "x", e.g. "speed_x1.5" gives 1.5
+                // with a dot for the decimal mark on every device. When no x is present, IndexOf
+                // gives -1 and the whole segment is parsed. A parse failure stores 0.
                 var charIndex = speed[1].IndexOf("x", StringComparison.CurrentCulture);
-                float.TryParse(speed[1].Substring(charIndex + 1), out var result);
+                float.TryParse(speed[1].Substring(charIndex + 1), NumberStyles.Float, CultureInfo.InvariantCulture,
+                    out var result);
                 // Dictionary.Add throws if two speed markers round to the same time. The cone map
                 // below has the same rule.
                 _masterSpeedTimes.Add(time, result);

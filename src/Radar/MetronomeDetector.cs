@@ -238,7 +238,8 @@ namespace Radar
                     return;
                 }
             }
-            else if (CollidingBeats.Count == 0)
+
+            if (CollidingBeats.Count == 0)
             {
                 _playerManager.AttackFailed();
                 // MISS LOGIC

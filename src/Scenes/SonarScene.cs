@@ -297,8 +297,7 @@ namespace SceneSetups
             };
             var coneSprite = compass.AddComponent<tk2dSprite>();
             var coneAnimator = compass.AddComponent<tk2dSpriteAnimator>();
-            coneAnimator.Library = AnimationLibrary(compass, ("Compass_Flow", true), ("Compass_Flow_Spree", true),
-                ("Compass_Idle", true));
+            coneAnimator.Library = AnimationLibrary(compass, ("Compass_Flow", true), ("Compass_Flow_Spree", true));
             radar.CompassMovement = compass.AddComponent<CompassMovement>();
             radar.CompassModifier = compass.AddComponent<CompassModifier>();
             radar.CompassMovement.ConeSprite = coneSprite;

@@ -63,19 +63,40 @@ namespace Game.Tests
 
         /// <summary>
         /// A theme in SonarScene in Default mode, as Play leads there for a synched player who has
-        /// done the tutorial; with the debug panel's autoplay on when asked.
+        /// done the tutorial; with the debug panel's autoplay on when asked, and with the given
+        /// chart (a chart file's text) in place of the theme's own when one is given.
         /// </summary>
-        public GameManager StartTheme(int theme = 0, bool autoPlay = false)
+        public GameManager StartTheme(int theme = 0, bool autoPlay = false, string chart = null)
         {
             Play("wait 3");
             var gameManager = UnityEngine.Object.FindObjectOfType<GameManager>();
             gameManager.SetModeDefault();
             PlayerPrefs.SetInt("LevelOn", theme);
             gameManager.RestartGame();
+            if (chart != null) ReplaceChart(theme, chart);
             SceneManager.LoadScene("SonarScene");
             Play("wait 0.1");
             if (autoPlay) Play("click DebugBtn", "click AutoPlayBtn", "click DebugBtn");
             return gameManager;
+        }
+
+        /// <summary>
+        /// Once the next scene is set up, and before its scripts start, the theme's chart is the
+        /// given one (theme 0's is also the one the Koreographer starts with).
+        /// </summary>
+        private void ReplaceChart(int theme, string chart)
+        {
+            var file = Path.Combine(DataPath, "chart.json");
+            File.WriteAllText(file, chart);
+            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> replace = null;
+            replace = (scene, mode) =>
+            {
+                SceneManager.sceneLoaded -= replace;
+                var koreography = SonicBloom.Koreo.Koreography.Load(file);
+                if (theme == 0) SonicBloom.Koreo.Koreographer.Instance.LoadedKoreography[0] = koreography;
+                UnityEngine.Object.FindObjectOfType<Music.ThemeReferencer>().KoreographyThemes[theme] = koreography;
+            };
+            SceneManager.sceneLoaded += replace;
         }
 
         /// <summary>

@@ -220,6 +220,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterAThemesEndANewSpreeAtX2ShowsItsMultiplierAgain()
+        {
+            using var run = new GameRun();
+            run.StartTheme(1, true);
+            var scoreManager = Object.FindObjectOfType<ScoreManager>();
+            void SpreeToX2()
+            {
+                while (scoreManager.AddedSpreeScore + scoreManager.SpreeMinimum < 25) scoreManager.AddBodyPerfectSpree();
+                Assert.Contains("SpreeMultiplierValue: x2", run.Play("wait 0.5", "screen"));
+            }
+
+            run.Play("wait 6");
+            SpreeToX2();
+
+            // The theme's end clears the spree and its label; the next theme's spree is new.
+            var nextTheme = Object.FindObjectOfType<Music.NextTheme>();
+            run.WaitUntil(() => nextTheme.ActiveSong == 2, 20);
+            run.Play("wait 6");
+            SpreeToX2();
+        }
+
+        [Fact]
         public void AHoldTakenAtItsHeadScoresItsBodyAndLeavesTheTailAlone()
         {
             using var run = new GameRun();
@@ -274,6 +296,68 @@ namespace Game.Tests
             Assert.Equal("BeatA", At(10.75f).EnemyType);
             Assert.Equal("BeatB", At(11.25f).EnemyType);
             Assert.Equal("", At(11.25f).EnemyBTag);
+        }
+
+        [Fact]
+        public void PayloadsAbove300AreJudgedOnceTheSpinsOtherNotesAreOut()
+        {
+            // Beat 18's -399 waits on beat 19's note and is a B note; beat 21 has a 399 on both
+            // tracks, one note.
+            const string chart = @"{ ""name"": ""Theme1"", ""sampleRate"": 48000, ""clipLengthSeconds"": 30, ""tempo"": 240,
+                ""tracks"": [ { ""eventID"": ""Master"", ""events"": [ { ""beat"": 16, ""text"": ""counter0"" } ] },
+                  { ""eventID"": ""Beats"", ""events"": [ { ""beat"": 17 }, { ""beat"": 18, ""int"": -399 }, { ""beat"": 19 },
+                    { ""beat"": 21, ""int"": 399 }, { ""beat"": 22 } ] },
+                  { ""eventID"": ""Extra"", ""events"": [ { ""beat"": 21, ""int"": 399 } ] } ] }";
+            using var run = new GameRun();
+            run.StartTheme(chart: chart);
+            var generation = Object.FindObjectOfType<Enemies.EnemyGeneration>();
+
+            run.Play("wait 5.5");
+
+            Assert.Equal(new[] { 4.25f, 4.5f, 4.75f, 5.25f, 5.5f }, generation.BeatsInRadar.Select(e => e.EnemyTime).OrderBy(t => t));
+            Assert.Equal("BeatB", generation.BeatsInRadar.Find(e => e.EnemyTime == 4.5f).EnemyType);
+            Assert.Equal("BeatA", generation.BeatsInRadar.Find(e => e.EnemyTime == 5.25f).EnemyType);
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void ASpeedMarkerIsReadAlikeWhereTheDecimalMarkIsAComma()
+        {
+            const string chart = @"{ ""name"": ""Theme1"", ""sampleRate"": 48000, ""clipLengthSeconds"": 30, ""tempo"": 240,
+                ""tracks"": [ { ""eventID"": ""Master"", ""events"": [ { ""beat"": 16, ""text"": ""counter0"" },
+                    { ""beat"": 20, ""text"": ""speed_x0.5;none;none"" } ] },
+                  { ""eventID"": ""Beats"", ""events"": [ { ""beat"": 17 } ] }, { ""eventID"": ""Extra"" } ] }";
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                using var run = new GameRun();
+                run.StartTheme(chart: chart);
+
+                run.Play("wait 6");
+
+                Assert.Equal(128, Object.FindObjectOfType<Koreographer.RhythmEnemyController>().NumberOfBeatsPerSpin);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AConeMarkerTakesTheConesClipsToItsSize()
+        {
+            using var run = new GameRun();
+            run.StartTheme(0, true);
+            var modifier = Object.FindObjectOfType<CompassModifier>();
+
+            // cone_3 at beat 16.5, cone_4 at beat 48 (12 s).
+            run.Play("wait 14");
+
+            Assert.Equal("Compass4", modifier.CompassType);
         }
 
         [Fact]

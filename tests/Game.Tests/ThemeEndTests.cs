@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using core.configs;
+using DG.Tweening;
 using Enemies;
 using Menus;
 using Music;
@@ -98,6 +99,38 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("Submarine"));
             Assert.True(File.Exists(gameManager.LastCapturedImage));
             Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void InTheNextThemeEachOfTheShieldsRingsTurnsByOneTween()
+        {
+            using var run = new GameRun();
+            run.StartTheme(10, true);
+            var nextTheme = Object.FindObjectOfType<NextTheme>();
+            run.WaitUntil(() => nextTheme.ActiveSong == 11, 20);
+            run.Play("wait 3");
+            var shieldRadar = Object.FindObjectOfType<Code.Scripts.Game.UI.ShieldRadar>();
+
+            Assert.Equal(1, shieldRadar.OutCircleTransform.DOKill());
+            Assert.Equal(1, shieldRadar.InCircleTransform.DOKill());
+        }
+
+        [Fact]
+        public void AFinishLineBrokenAsTheThemeEndsLeavesNoStandbyOnTheNextTheme()
+        {
+            // The line shows at beat 100 and stands at beat 111.5, so the metronome breaks it just
+            // before the lap that starts theme 1.
+            var chart = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "charts/theme0.json"))
+                .Replace("\"beat\": 84, \"text\": \"showFinishLine\"", "\"beat\": 100, \"text\": \"showFinishLine\"")
+                .Replace("\"beat\": 96, \"text\": \"none;none;bomb_1\"", "\"beat\": 111.5, \"text\": \"none;none;bomb_1\"");
+            using var run = new GameRun();
+            run.StartTheme(0, true, chart);
+            var nextTheme = Object.FindObjectOfType<NextTheme>();
+
+            run.WaitUntil(() => nextTheme.ActiveSong == 1, 35);
+            run.Play("wait 3");
+
+            Assert.False(Object.FindObjectOfType<VfxAnimationsPlayer>().SonarStandby.activeSelf);
         }
 
         [Fact]

@@ -124,7 +124,8 @@ namespace Game.UI
             _spreeAnimator.Play("iconspree_idle");
             _starImage.sprite = EnabledStar;
             // Endless spin of -360 degrees per RotationTime; incremental loops keep adding
-            // rotation without snapping back.
+            // rotation without snapping back. A spin still running from an earlier show is killed.
+            _rotationTween.Kill();
             _rotationTween = transform.DORotate(new Vector3(0, 0, -360), RotationTime, RotateMode.LocalAxisAdd)
                 .SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
@@ -138,7 +139,7 @@ namespace Game.UI
             fadeSequence.Append(_starImage.DOFade(1, 0.15f));
             fadeSequence.Append(_starImage.DOFade(0, 0.15f));
             fadeSequence.SetLoops(3);
-            fadeSequence.AppendCallback(HideFailedSpree);
+            fadeSequence.OnComplete(HideFailedSpree);
         }
 
         private void HideFailedSpree()

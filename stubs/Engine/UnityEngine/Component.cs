@@ -90,6 +90,8 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) => CoroutineRunner.Stop(this, c => c._methodName == methodName);
 
+        public void StopAllCoroutines() => CoroutineRunner.StopAll(this);
+
         // ----- Invoke -----
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Runtime.AddInvoke(this, methodName, time, repeatRate);

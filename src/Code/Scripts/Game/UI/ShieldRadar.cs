@@ -25,8 +25,8 @@ namespace Code.Scripts.Game.UI
         private float _rotationTime;
         
         /// <summary>
-        /// Each call starts new endless tweens without killing the earlier ones, and AppearShield
-        /// calls this again each time.
+        /// AppearShield calls this each time: the rings' earlier endless tweens are killed before
+        /// the new ones start.
         /// </summary>
         public void StartRotation(float rotation){
             _rotationTime = rotation;
@@ -36,6 +36,7 @@ namespace Code.Scripts.Game.UI
 
         private void RotateEndless(Transform elemenTransform, int direction)
         {
+            elemenTransform.DOKill();
             elemenTransform.DORotate(new Vector3(0, 0, direction), _rotationTime, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
         

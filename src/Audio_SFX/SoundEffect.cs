@@ -31,7 +31,7 @@ namespace Audio_SFX
 
         /// <summary>
         /// Subscribes to the start-game event so all interface sounds go silent once gameplay
-        /// begins.
+        /// begins, hidden or not; the subscription ends with the object.
         /// </summary>
         private void Awake()
         {
@@ -59,7 +59,7 @@ namespace Audio_SFX
             }
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             EventDispatcher.StartGameEvent -= DisableAudioInteractions;
         }

@@ -139,10 +139,13 @@ namespace Game
 		// Event when a finger/cursor makes contact
 		private void OnTouchDown(UnityEngine.EventSystems.PointerEventData touchInfo)
 		{
-			if (_touch == null || !InputHandler.InputEnabled)
+			if (_touch == null)
 				return;
 
+			// Fingers are counted while input is off too, so the count always matches the screen.
 			_touchCount++;
+			if (!InputHandler.InputEnabled)
+				return;
 
 			// On touch devices one finger is a basic press and a second finger is a double attack;
 			// a third or later finger does nothing here.
@@ -181,8 +184,14 @@ namespace Game
 		// Event when a finger/cursor releases contact
 		private void OnTouchRelease(UnityEngine.EventSystems.PointerEventData touchInfo)
 		{
-			if (_touch == null || !InputHandler.InputEnabled)
+			if (_touch == null)
 				return;
+
+			if (!InputHandler.InputEnabled)
+			{
+				_touchCount--;
+				return;
+			}
 
 			// With more than one pointer down, the release counts as a double release, even if the
 			// first finger is the one lifted.
@@ -353,7 +362,9 @@ namespace Game
 		{
 			if (_gameManager.OnScene != "SonarScene" && _gameManager.OnScene != "Tutorial") return;
 
-			_attackBTimePressed = Time.time;
+			// Set on the hold's first frame only (a double release clears it), so the double-attack
+			// window runs from the press.
+			if (_attackBTimePressed == 0) _attackBTimePressed = Time.time;
 			EventDispatcher.OnDoubleHold();
 
 			if (InputHandler.ProcessInputAsKillBeatA())

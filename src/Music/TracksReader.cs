@@ -20,8 +20,9 @@ namespace Music
 
         void ReadFile()
         {
-            // Copies the bundled file into persistent storage first when it is missing there.
-            if (!File.Exists(PlatformPath.GetPersistentPath() + "/" + FileName)) UnpackMobileFile();
+            // Copies the bundled file into persistent storage first when it is missing there or
+            // older there.
+            UnpackMobileFile();
 
             if (File.Exists(PlatformPath.GetPersistentPath() + "/" + FileName))
             {
@@ -62,6 +63,8 @@ namespace Music
                 {
                     Debug.LogWarning("Error: The file " + FileName + " doesn't exit in the Streaming Assets folder.");
                 }
+
+                req.Dispose();
             }
             else if (File.Exists(basePath))
             {

@@ -322,10 +322,12 @@ namespace core {
                     Cursor.visible = false;
                     Cursor.lockState = CursorLockMode.Locked;
                     break;
-                // Custom controllers are classified like joysticks. DetermineConsoleType reads the
-                // joystick list, so it throws if no joystick is connected.
+                // Custom controllers are classified like joysticks when the player has one;
+                // DetermineConsoleType reads the joystick list. With none, like any other type.
                 case ControllerType.Custom:
-                    LastInputUsed = DetermineConsoleType();
+                    LastInputUsed = _player.controllers.Joysticks.Count > 0
+                        ? DetermineConsoleType()
+                        : LastController.Keyboard;
                     Cursor.visible = false;
                     Cursor.lockState = CursorLockMode.Locked;
                     break;

@@ -116,6 +116,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheOptionsButtonsShownAndHiddenGoSilentWithTheOthersWhenTheGameStarts()
+        {
+            using var run = new GameRun();
+            ToOptions(run);
+            run.Play("click OptionsBackBtn", "wait 1");
+            var credits = UnityEngine.Object.FindObjectsOfType<Audio_SFX.SoundEffect>(true).Single(s => s.name == "CreditsBtn");
+
+            run.Play("click PlayBtn", "wait 0.5");
+
+            Assert.False(credits.IsActive);
+        }
+
+        [Fact]
         public void J7_FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
         {
             string dataPath;

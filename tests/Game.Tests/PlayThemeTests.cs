@@ -434,6 +434,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ANewerBundledTrackFileTakesThePlaceOfTheOlderCopy()
+        {
+            using var run = new GameRun();
+            var copy = System.IO.Path.Combine(run.DataPath, "data_tracks.json");
+            System.IO.File.WriteAllText(copy, "{\"Themes\": []}");
+            System.IO.File.SetLastWriteTimeUtc(copy, new DateTime(2020, 1, 1));
+
+            run.StartTheme();
+
+            var bundled = System.IO.Path.Combine(Application.streamingAssetsPath, "data_tracks.json");
+            Assert.Equal(System.IO.File.ReadAllText(bundled), System.IO.File.ReadAllText(copy));
+            Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
         public void ALaterThemePlaysItsOwnChart()
         {
             using var run = new GameRun();

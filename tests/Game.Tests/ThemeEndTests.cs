@@ -55,8 +55,8 @@ namespace Game.Tests
 
             Assert.True(spawned > 0);
             Assert.Equal(spawned.ToString(), Text("TotalEnemiesText"));
-            // The share destroyed counts one more than the notes taken.
-            Assert.Equal(Mathf.RoundToInt((float)(perfects + 1 + goods) / spawned * 100) + "%", Text("TotalDestroyedText"));
+            // The share destroyed is the notes taken of those spawned.
+            Assert.Equal(Mathf.RoundToInt((float)(perfects + goods) / spawned * 100) + "%", Text("TotalDestroyedText"));
             Assert.Equal(perfects.ToString(), Text("TotalPerfectsText"));
             Assert.Equal("+" + maxChain, Text("MaxChainText"));
 

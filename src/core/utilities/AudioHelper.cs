@@ -13,6 +13,7 @@ namespace core.utilities
     {
         public static AudioClip ClipBeingPlayed;
         private static Action _cachedAction;
+        private static SoundGroupVariation _endActionVariation;
 
         public static void LaunchTheme(string themeName, bool fadeIn = false, float volumePercentage = 1.0f,
             float? pitch = null, float delaySoundTime = 0.0f, string variationName = null,
@@ -27,7 +28,7 @@ namespace core.utilities
 
             if (fadeIn)
             {
-                FadeInAudio(themeName);
+                FadeInAudio(themeName, volumePercentage);
             }
 
             // Only one end callback is held at a time, and a later call replaces it. Input stays
@@ -36,8 +37,11 @@ namespace core.utilities
             if (onEndAction != null)
             {
                 // Unsubscribing first keeps the handler from being attached twice to the same
-                // variation.
+                // variation, or left on the variation of an earlier theme, whose end would run
+                // this callback.
                 objectPlaying.ActingVariation.SoundFinished -= ThemeEndAction;
+                if (_endActionVariation != null) _endActionVariation.SoundFinished -= ThemeEndAction;
+                _endActionVariation = objectPlaying.ActingVariation;
 
                 _cachedAction = onEndAction;
 

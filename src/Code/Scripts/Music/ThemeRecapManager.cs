@@ -85,7 +85,7 @@ namespace Code.Scripts.Music
 			_totalEnemiesSpawned = _enemyGeneration.TotalEnemiesSpawned;
 			_totalPerfects = _scoreManager.TotalPerfects;
 			_totalGoods = _scoreManager.TotalGoods;
-			var total = (float)(_totalPerfects + 1 + _totalGoods) / _totalEnemiesSpawned;
+			var total = (float)(_totalPerfects + _totalGoods) / _totalEnemiesSpawned;
 			_totalDestroyed = Mathf.RoundToInt(total * 100);
 			if (_totalDestroyed >= 98.5f)
 			{

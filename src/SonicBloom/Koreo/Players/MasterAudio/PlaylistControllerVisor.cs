@@ -52,8 +52,12 @@ namespace SonicBloom.Koreo.Players.MasterAudio
 				activeClipName = activeClip.name;
 			}
 
-			// If we got here, we're all set.  Become the Music Playback Controller for Koreographer.
-			Koreographer.Instance.musicPlaybackController = this;
+			// If we got here, we're all set.  Become the Music Playback Controller for Koreographer,
+			// when this visor is meant to be it.
+			if (isMusicController)
+			{
+				Koreographer.Instance.musicPlaybackController = this;
+			}
 		}
 
 		void OnEnable()

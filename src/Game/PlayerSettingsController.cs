@@ -237,7 +237,7 @@ namespace Game
                 // run first.
                 Resolution resolution = _filteredResolutions[_objectReference.ResolutionDropdown.value];
                 PlayerPrefs.SetString("resolution", resolution.width + " x " + resolution.height);
-                int quality = 0;
+                int quality = _objectReference.QualityDropdown.value;
                 SaveSettings(quality, resolution.width, resolution.height, _isFullscreen, language);
             }
         }

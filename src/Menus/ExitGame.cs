@@ -19,7 +19,7 @@ namespace Menus
             GetComponent<Button>().onClick.AddListener(QuitApplication);
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             EventDispatcher.StartGameEvent -= DisableQuitting;
         }

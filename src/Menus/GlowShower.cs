@@ -74,6 +74,7 @@ namespace Menus
         private bool _isExit;
         private InputManager _inputManager;
         private GameManager _gameManager;
+        private Material _glowMaterial;
         /// <summary>
         /// When true, the Button component is disabled whenever this option is not selected, so
         /// only the highlighted option reacts to input.
@@ -229,12 +230,13 @@ namespace Menus
                 ExitUnderline.sprite = HoverUnderline;
             }
 
-            // Start may not have run yet when OnEnable selects this button, so the manager is
+            // Start may not have run yet when OnEnable selects this button, so the managers are
             // looked up lazily.
             if (_selectionsManager == null)
             {
                 _selectionsManager = Finder.FindSelectionsManager();
                 _pauseController = Finder.FindPauseController();
+                _gameManager = Finder.FindGameManager();
             }
 
             _selectionsManager.DeselectCurrent();
@@ -298,8 +300,11 @@ namespace Menus
         public void SetSelectedText(bool isWhite = false)
         {
             // Copying the shared material keeps the glow from spreading to every label that uses
-            // the same font material; a new copy is made on each hover.
-            BtnText.fontSharedMaterial = Instantiate(BtnText.fontSharedMaterial);
+            // the same font material; a new copy is made on each hover, and the last one goes.
+            var previousGlowMaterial = _glowMaterial;
+            _glowMaterial = Instantiate(BtnText.fontSharedMaterial);
+            BtnText.fontSharedMaterial = _glowMaterial;
+            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
             BtnText.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 1f);
             if (isWhite)
             {

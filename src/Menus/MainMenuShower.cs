@@ -372,6 +372,10 @@ namespace Menus
                 {
                     AudioHelper.ButtonEnableSounds(AcceptBtnKey);
                 }
+                else
+                {
+                    AudioHelper.ButtonDisableSounds(AcceptBtnKey);
+                }
                     
                 SetAcceptTextSecurityKey();
             }
@@ -663,10 +667,6 @@ namespace Menus
         {
              HideLoading();
             
-             // Every PlayerPrefs key is cleared on each result, including a taken name or a lost
-             // connection.
-             PlayerPrefs.DeleteAll();
-            
              if (!_playerManager.IsConnected)                                            //Check if the Application is still connected or not.
              {
                  HideUsernameShowGuest();
@@ -683,6 +683,10 @@ namespace Menus
                  else                                                                    //If Username is not taken
                  {
                      ErrorMsgUsernameTxt.DOFade(0, 0.4f);
+
+                     // Only a new player starts with every PlayerPrefs key cleared; a taken name
+                     // or a lost connection keeps them.
+                     PlayerPrefs.DeleteAll();
                      
                      GetNameAndHideUsernameBox();
                  }

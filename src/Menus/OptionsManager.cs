@@ -294,9 +294,9 @@ namespace Menus
         {
             
             
-            // Keyboard uses the Back action; every other device uses Close.
+            // Keyboard and mouse use the Back action; every other device uses Close.
             if(InputHandler.LastInputUsed == InputHandler.LastController.Keyboard
-               || InputHandler.LastInputUsed == InputHandler.LastController.Keyboard)
+               || InputHandler.LastInputUsed == InputHandler.LastController.Mouse)
             {
                 if (InputHandler.Back()) CloseAction();
             }
@@ -309,7 +309,7 @@ namespace Menus
         private void CheckBackAction(System.Action BackAction)
         {
             if (InputHandler.LastInputUsed == InputHandler.LastController.Keyboard
-                || InputHandler.LastInputUsed == InputHandler.LastController.Keyboard)
+                || InputHandler.LastInputUsed == InputHandler.LastController.Mouse)
             {
                 if (InputHandler.Back()) BackAction.Invoke();
             }

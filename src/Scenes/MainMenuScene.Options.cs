@@ -30,11 +30,11 @@ namespace SceneSetups
         /// The remappable actions in the panel's row order (ControlMapButton.ActionId): label key
         /// and Rewired action id.
         /// </summary>
-        private static readonly (string Key, int ActionId, string Name, string DefaultGlyph)[] RemapActions =
+        private static readonly (string Key, int ActionId, string Name)[] RemapActions =
         {
-            ("mainAttack", 0, "MainAttackBtn", "space"),
-            ("dualAttack", 11, "DualAttackBtn", "x"),
-            ("pauseControl", 3, "PauseMapBtn", "p")
+            ("mainAttack", 0, "MainAttackBtn"),
+            ("dualAttack", 11, "DualAttackBtn"),
+            ("pauseControl", 3, "PauseMapBtn")
         };
 
         /// <summary>
@@ -260,8 +260,6 @@ namespace SceneSetups
                 mapButton.KButtonText = Label("KeyText", button.transform);
                 mapButton.CButtonText = Label("PadText", button.transform);
                 mapButton.KeySprite = Ui<Image>("KeySprite", button.transform);
-                // The default key's glyph, which a reset shows again.
-                mapButton.KeySprite.sprite = mapperReference.KeyboardGlyphs.Find(g => g.name == RemapActions[i].DefaultGlyph);
                 mapButton.ButtonSprite = Ui<Image>("PadSprite", button.transform);
                 if (i == 0) optionsManager.MainAttackButtonSelector = mapButton.ButtonSelector;
             }

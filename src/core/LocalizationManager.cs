@@ -20,18 +20,22 @@ namespace core
         public static Dictionary<string, string> DictionaryLanguages;
 
         /// <summary>
-        /// Reads a StringKeys field by name through reflection, not the dictionary. Only public
-        /// static fields are searched, and StringKeys declares instance fields, so as shown this
-        /// finds nothing and returns null.
+        /// The active language's strings, kept by SetDataLanguage for GetValueByVarName.
+        /// </summary>
+        private static StringKeys _currentStrings;
+
+        /// <summary>
+        /// Reads a StringKeys field by name through reflection, not the dictionary, from the
+        /// active language's strings.
         /// </summary>
         public static string GetValueByVarName(string variableName)
         {
             Type type = typeof(LocalizationManager.StringKeys);
             Debug.Log("HAAAAAA " + variableName);
-            FieldInfo fi_instance = type.GetField(variableName, BindingFlags.Public | BindingFlags.Static);
+            FieldInfo fi_instance = type.GetField(variableName, BindingFlags.Public | BindingFlags.Instance);
 
             // A null field yields null; a found field whose value is null throws on ToString.
-            return fi_instance?.GetValue(null).ToString();
+            return fi_instance?.GetValue(_currentStrings).ToString();
         }
 
         /// <summary>
@@ -40,6 +44,7 @@ namespace core
         /// </summary>
         public static void SetDataLanguage(LanguageStrings languageStrings)
         {
+            _currentStrings = languageStrings.MyStrings;
             SetDictionary(languageStrings);
             UpdateSceneTexts();
         }

@@ -227,6 +227,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AButtonRemappedJustBeforeThePanelClosedRemapsAgainOnceItOpens()
+        {
+            using var run = new GameRun();
+            ToControls(run);
+            run.Play("click MainAttackBtn", "wait 0.1", "key X", "wait 0.1", "tap 100 100", "click ControlsBackBtn",
+                "wait 0.5", "click ControlsBtn", "wait 0.5");
+
+            run.Play("click MainAttackBtn", "wait 0.1", "key Z", "wait 0.6");
+
+            Assert.Equal(KeyCode.Z, Binding(0));
+        }
+
+        [Fact]
         public void BackClosesTheControlsPanelButIsTakenAsTheKeyWhileListening()
         {
             using var run = new GameRun();

@@ -123,11 +123,14 @@ namespace Game.Tests
 
             using var run = new GameRun();
             ToUsernameBox(run);
+            // A marker an earlier player left, as the finished game does.
+            PlayerPrefs.SetInt("gameFinished", 1);
             var box = run.Play("type J2Taken", "click AcceptBtn", "wait 1", "screen");
 
             Assert.Contains("ErrorMsgUsernameTxt: That username is already taken", box);
             Assert.True(GameObject.Find("UsernameSection").activeSelf);
             Assert.False(File.Exists(Path.Combine(run.DataPath, Saves.SAVEDATA_FILE)));
+            Assert.Equal(1, PlayerPrefs.GetInt("gameFinished"));
         }
 
         [Fact]

@@ -130,6 +130,8 @@ namespace Game.UI
 				{
 					Debug.LogWarning("Error: The file " + FileName + " doesn't exit in the Streaming Assets folder.");
 				}
+
+				www.Dispose();
 			}
 			else
 			{

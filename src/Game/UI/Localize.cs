@@ -29,6 +29,7 @@ namespace Game.UI
         private string _textToShow;
         private bool _initialFontSaved;
         private Material _fontMaterial;
+        private Material _outlineMaterial;
         /// <summary>
         /// Caches the text component, game manager and the font the label started with; UpdateFont
         /// calls this again if it runs before Awake.
@@ -101,8 +102,11 @@ namespace Game.UI
                 return;
 
             // Copies the material first so the outline width applies to this label only, not to
-            // every text sharing the font material.
-            _textMesh.fontSharedMaterial = Instantiate(_textMesh.fontSharedMaterial);
+            // every text sharing the font material; the copy of the last call goes.
+            var previousOutlineMaterial = _outlineMaterial;
+            _outlineMaterial = Instantiate(_textMesh.fontSharedMaterial);
+            _textMesh.fontSharedMaterial = _outlineMaterial;
+            if (previousOutlineMaterial != null) Destroy(previousOutlineMaterial);
             _textMesh.fontSharedMaterial.SetFloat(ShaderUtilities.ID_OutlineWidth, 0.086f);
         }
 
@@ -219,9 +223,6 @@ namespace Game.UI
                             if (SpreeTag)
                             {
                                 font = _gameManager.LatinSpreeFont;
-                                // Spree labels return here, so their font, spacing and material
-                                // stay as they were.
-                                return;
                             }
 
                             if (Key == "play" || Key == "none") 

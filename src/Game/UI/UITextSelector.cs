@@ -13,6 +13,7 @@ namespace Game.UI
 		public bool WhiteText;
 
 		private GameManager _gameManager;
+		private Material _glowMaterial;
 
 		protected override void Reference()
 		{
@@ -35,8 +36,11 @@ namespace Game.UI
 		public void SetSelectedText(bool isWhite = false)
 		{
 			// The material is copied before glow is changed, so other texts using the shared
-			// material stay unlit.
-			OptionText.fontSharedMaterial = Instantiate(OptionText.fontSharedMaterial);
+			// material stay unlit; the copy of the last selection goes.
+			var previousGlowMaterial = _glowMaterial;
+			_glowMaterial = Instantiate(OptionText.fontSharedMaterial);
+			OptionText.fontSharedMaterial = _glowMaterial;
+			if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
 			OptionText.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 1f);
 
 			if (isWhite)

@@ -85,13 +85,11 @@ namespace Menus.Buttons
             _mapperButtonInfoController = _controllerActionsRoot.GetChild(ActionId).GetChild(0).GetComponent<InputFieldInfo>();
             _mapperKeyText = _mapperButtonInfoKeyboard.GetComponentInChildren<Text>();
             _mapperButtonText = _mapperButtonInfoController.GetComponentInChildren<Text>();
-            // The labels are copied from the Rewired fields before CacheInitialSprites, so a reset
-            // restores the binding shown at startup.
+            // The labels are copied from the Rewired fields, and the glyph set from them, before
+            // CacheInitialSprites, so a reset restores the binding shown at startup.
             CButtonText.text = _mapperButtonText.text;
             KButtonText.text = _mapperKeyText.text;
 
-            CacheInitialSprites();
-            
             if (ControlsMapper.MappingKeyboard)
             {
                 // Glyph lookup takes the lowercased label after the special-key renaming. A null
@@ -111,6 +109,7 @@ namespace Menus.Buttons
                 }
             }
 
+            CacheInitialSprites();
             _allowPolling = true;
         }
         
@@ -121,6 +120,8 @@ namespace Menus.Buttons
 
         private void OnEnable()
         {
+            // A post-remap cooldown cut short when the panel closed is over once it opens again.
+            _allowPolling = true;
             EventDispatcher.KeyRemappedEvent += KeyboardInputMappedByUser;
             EventDispatcher.CheckRemapDuplicateEvent += SwapIfDuplicate;
             EventDispatcher.ButtonRemappedEvent += ControllerInputMappedByUser;

@@ -181,10 +181,10 @@ namespace core.utilities
             gameObj.SetActive(true);
         }
 
-        public static FieldInfo SendValueToGenericVar<T>(T script, string varName)
+        public static FieldInfo SendValueToGenericVar<T>(T script, string varName, object value)
         {
             var fieldName = script.GetType().GetField(varName);
-            fieldName.SetValue(script, varName);
+            fieldName.SetValue(script, value);
             
             return fieldName;
         }

@@ -22,6 +22,7 @@ namespace Code.Scripts.Menus
         public Image ExitBtn, RetryBtn, ShareBtn, RankingBtn;
         public ThemeRecapManager ThemeRecapManager;
         public NextTheme NextTheme;
+        private Material _themeNameMaterial;
 
         public Sprite LineAdrift, LineHigh, LineCrow, LineBale, LineAfternoon, LineCut, 
             LineDeep, LineCruising, LineFeeling, LineDavy, LineSea, LineEternal;
@@ -110,8 +111,11 @@ namespace Code.Scripts.Menus
             textMesh.text = GetThemeName();
             var themeColor = GetThemeColorGlow();
             // The shared font material is cloned first so the glow set below tints only this label
-            // and not every text using the same font asset.
-            textMesh.fontSharedMaterial = Instantiate(textMesh.fontSharedMaterial);
+            // and not every text using the same font asset; the clone of the last call goes.
+            var previousGlowMaterial = _themeNameMaterial;
+            _themeNameMaterial = Instantiate(textMesh.fontSharedMaterial);
+            textMesh.fontSharedMaterial = _themeNameMaterial;
+            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
             textMesh.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 0.115f);
             textMesh.fontSharedMaterial.SetColor(ShaderUtilities.ID_GlowColor, themeColor);
             // Glow widens the glyph outline; without refreshing the padding the glow would be

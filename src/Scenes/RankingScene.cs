@@ -155,7 +155,8 @@ namespace SceneSetups
                 page.anchoredPosition = new Vector2(PageSize.x * i, 0f);
                 var serverLeaderboard = serverLeaderboards[i];
 
-                // The player's own line: rank, name, score, and the star of a theme's chart.
+                // The player's own line: rank, name, score, and the star of a theme's chart or the
+                // level reached and stars of the Mode Plus chart.
                 var header = UiNode("CurrentPlayer", page).transform;
                 serverLeaderboard.CurrentPlayerRank = Label("CurrentPlayerRank", header);
                 serverLeaderboard.CurrentPlayerUsername = Label("CurrentPlayerUsername", header);
@@ -163,6 +164,11 @@ namespace SceneSetups
                 if (serverLeaderboard.IsDefaultChart)
                 {
                     serverLeaderboard.CurrentStarDefault = Hidden(Ui<Image>("CurrentStarDefault", header));
+                }
+                else
+                {
+                    serverLeaderboard.CurrentPlayerLevel = Label("CurrentPlayerLevel", header);
+                    serverLeaderboard.CurrentPlayerPlusStars = Label("CurrentPlayerPlusStars", header);
                 }
 
                 Localized("RankTitle", page, "rank");

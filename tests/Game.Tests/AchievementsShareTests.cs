@@ -63,6 +63,21 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
         }
 
+        [Fact]
+        public void CloserCountsOnceWhicheverThemesReachFivePlays()
+        {
+            using var run = new GameRun();
+            PlayerPrefs.SetInt("AdriftPlays", 4);
+            PlayerPrefs.SetInt("HighTidePlays", 4);
+
+            AchievementsManager.AddThemePlays(0);
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+            AchievementsManager.AddThemePlays(1);
+
+            Assert.Equal(5, PlayerPrefs.GetInt("HighTidePlays"));
+            Assert.Equal(1, PlayerPrefs.GetInt("AllAchievements"));
+        }
+
         #endregion
 
         #region J24 Share
@@ -114,6 +129,27 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("ThatsWhatFriendsAreFor"));
             Assert.False(File.Exists(capture));
             Assert.DoesNotContain("Error:", run.Output);
+        }
+
+        [Fact]
+        public void AShareTheServiceRefusesHidesTheLoadingTellsThePlayerAndCanBeTriedAgain()
+        {
+            using var run = new GameRun();
+            FinishGame(run);
+            // A link whose tokens the service no longer takes.
+            PlayerPrefs.SetInt("twitterAuthorized", 1);
+            PlayerPrefs.SetString("twitterPlayerPin", "7654321");
+            PlayerPrefs.SetString("oauthToken", "revoked");
+            PlayerPrefs.SetString("oauthTokenSecret", "revoked");
+
+            for (var attempt = 0; attempt < 2; attempt++)
+            {
+                var shared = run.Play("click FirstShareButton", "wait 2", "screen");
+
+                Assert.Contains(core.configs.Popups.Texts.ErrNoConnection, shared);
+                Assert.Equal(0f, GameObject.Find("LoadingBlack").GetComponent<Image>().color.a, 2);
+                run.Play("wait 4");
+            }
         }
 
         [Fact]

@@ -135,9 +135,46 @@ namespace Game.Tests
             Assert.DoesNotContain("Error:", run.Output);
         }
 
+        [Fact]
+        public void TheModePlusChartsHeaderShowsThePlayersLevelAndStars()
+        {
+            using var run = new GameRun();
+            SignUp(run, "P23Plus");
+            // The player's Mode Plus run as posted: 1 point, theme 3 reached with 2 stars.
+            AddPlayer("P23Plus", 1, 2, 3);
+
+            run.Play("click RankingBtn", "wait 2", "swipe right", "wait 1");
+
+            Assert.Equal("3", Chart(0).CurrentPlayerLevel.text);
+            Assert.Equal("2", Chart(0).CurrentPlayerPlusStars.text);
+        }
+
         #endregion
 
         #region J18 Score upload
+
+        [Fact]
+        public void APostOfANameTakenMeanwhileIsAnErrorNotASuccess()
+        {
+            using var run = new GameRun();
+            SignUp(run, "J18Meanwhile");
+            // Another device posts the same name first.
+            AddPlayer("J18Meanwhile", 5);
+            var errors = 0;
+            core.EventDispatcher.POSTError countError = () => errors++;
+            core.EventDispatcher.POSTErrorEvent += countError;
+            try
+            {
+                PlayThemeOne(run, 100);
+            }
+            finally
+            {
+                core.EventDispatcher.POSTErrorEvent -= countError;
+            }
+
+            Assert.Equal(1, errors);
+            Assert.True(string.IsNullOrEmpty(UnityEngine.Object.FindObjectOfType<PlayerManager>().SecurityKey));
+        }
 
         [Fact]
         public void J18_APlayedRunPostsTheNewPlayerKeepsTheKeyAndTheRankingShowsIt()
@@ -231,11 +268,11 @@ namespace Game.Tests
         }
 
         //A player posted as PlayersInserter posts one, with a Mode Plus highscore
-        private string AddPlayer(string username, int highscore)
+        private string AddPlayer(string username, int highscore, int starsPlus = 0, int levelReached = 1)
         {
             var themes = string.Concat(Enumerable.Range(1, 12).Select(i => $"&ScoreTheme{i}=0&StarTheme{i}=false"));
             var hash = VarHelper.Md5Sum(username + highscore + Saves.SecretKey);
-            return Get($"AddNewPlayer.php?Username={username}&Score={highscore}{themes}&StarsPlus=0&LevelReached=1&SaveData=&ThemeData=&hash={hash}");
+            return Get($"AddNewPlayer.php?Username={username}&Score={highscore}{themes}&StarsPlus={starsPlus}&LevelReached={levelReached}&SaveData=&ThemeData=&hash={hash}");
         }
 
         private string GetScore(int chart)

@@ -75,17 +75,21 @@ namespace Game.Database
             else
             {
                 Debug.Log("Success posting new user ");
-                core.EventDispatcher.OnPOSTSuccess();
                 string[] data = Encoding.UTF8.GetString(postData.bytes).Split(';');
 
+                // A reply starting "Error" is a refused post: the player was not stored.
                 if (data[0] != null && !data[0].Contains("Error")) 
                 {
+                    core.EventDispatcher.OnPOSTSuccess();
                     _securityKey = data[0];
                     _playerManager.SetSecurityKey(_securityKey);
                     _playerSaveManager.SaveSecurityKey(_securityKey);
                 }
                 else
+                {
                     Debug.Log("Error on recieving info on post");
+                    core.EventDispatcher.OnPOSTError();
+                }
             }
         }
 

@@ -133,6 +133,7 @@ namespace Game.Leaderboards
             _currentRank = 0;
             _currentHighscore = 0;
             _currentStar = null;
+            _currentLevelReached = _currentStarsPlus = 0;
             _currentPlayersEntry = null;
             GetPlayersSaves();
             CleanEntries();
@@ -274,6 +275,11 @@ namespace Game.Leaderboards
             if (IsDefaultChart)
             {
                 CurrentStarDefault.DOFade(_currentStar == "true" ? 1f : 0f, 0.2f);
+            }
+            else
+            {
+                CurrentPlayerLevel.text = _currentLevelReached.ToString();
+                CurrentPlayerPlusStars.text = _currentStarsPlus.ToString();
             }
         }
 

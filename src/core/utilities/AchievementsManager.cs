@@ -445,10 +445,11 @@ namespace core.utilities
             }
 
             // Fires only on the step to exactly 5, because SetThemePlays returns -1 once the count
-            // is already 5.
-            if (newValue >= 5)
+            // is already 5, and only for the first theme to get there: the flag blocks the rest.
+            if (newValue >= 5 && PlayerPrefs.GetInt("Closer") == 0)
             {
                 UnlockAchievement("Closer");
+                PlayerPrefs.SetInt("Closer", 1);
                 AddNewAchievementCompleted();
             }
         }

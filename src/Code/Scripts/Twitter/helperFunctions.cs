@@ -22,7 +22,9 @@ namespace Code.Scripts.Twitter
                 Debug.Log("Avatar downloaded");
             }
 
-            return www.texture;
+            var texture = www.texture;
+            www.Dispose();
+            return texture;
         }
 
         public static Tweet[] GetTweetsFromString(string input)

@@ -207,6 +207,8 @@ namespace Code.Scripts.Game.UI
             {
                 Debug.LogWarning("User hasn't authorized Sonar Beat");
                 _isAuthorizing = false;
+                _objectReference.LoadingServerManager.HideLoading();
+                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
 
                 PlayerPrefs.SetString("twitterPlayerPin", "forbidden");
                 return;
@@ -366,8 +368,12 @@ namespace Code.Scripts.Game.UI
             }
             else
             {
-                // On a failed upload the loading indicator stays up and _isSharing stays set.
+                // A failed upload hides the loading indicator, tells the player and lets the share
+                // be tried again.
                 Debug.Log("Error uploading image: " + response);
+                _objectReference.LoadingServerManager.HideLoading();
+                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
+                _isSharing = false;
             }
         }
 
@@ -392,6 +398,8 @@ namespace Code.Scripts.Game.UI
             else
             {
                 Debug.Log(response);
+                _objectReference.LoadingServerManager.HideLoading();
+                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
             }
             // The button is disabled whether or not the post succeeded, so each result screen can
             // share only once.
@@ -481,6 +489,8 @@ namespace Code.Scripts.Game.UI
             }
             else
             {
+                // The stored tokens need no request token, so nothing is left pending.
+                _isAuthorizing = false;
                 ShareContentWithoutPin();
             }
         }

@@ -430,10 +430,8 @@ namespace Game
         /// </summary>
         private void SetTextGlow(Color color)
         {
-            var previousGlowMaterial = _instructionGlowMaterial;
-            _instructionGlowMaterial = Instantiate(_tutorialReference.InstructionText.fontSharedMaterial);
-            _tutorialReference.InstructionText.fontSharedMaterial = _instructionGlowMaterial;
-            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
+            _instructionGlowMaterial =
+                core.utilities.TextUtils.CopyFontMaterial(_tutorialReference.InstructionText, _instructionGlowMaterial);
             _tutorialReference.InstructionText.fontSharedMaterial.SetColor(ShaderUtilities.ID_GlowColor, color);
             _tutorialReference.InstructionText.UpdateMeshPadding();
         }

@@ -301,10 +301,7 @@ namespace Menus
         {
             // Copying the shared material keeps the glow from spreading to every label that uses
             // the same font material; a new copy is made on each hover, and the last one goes.
-            var previousGlowMaterial = _glowMaterial;
-            _glowMaterial = Instantiate(BtnText.fontSharedMaterial);
-            BtnText.fontSharedMaterial = _glowMaterial;
-            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
+            _glowMaterial = TextUtils.CopyFontMaterial(BtnText, _glowMaterial);
             BtnText.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 1f);
             if (isWhite)
             {

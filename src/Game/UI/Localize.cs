@@ -103,10 +103,7 @@ namespace Game.UI
 
             // Copies the material first so the outline width applies to this label only, not to
             // every text sharing the font material; the copy of the last call goes.
-            var previousOutlineMaterial = _outlineMaterial;
-            _outlineMaterial = Instantiate(_textMesh.fontSharedMaterial);
-            _textMesh.fontSharedMaterial = _outlineMaterial;
-            if (previousOutlineMaterial != null) Destroy(previousOutlineMaterial);
+            _outlineMaterial = TextUtils.CopyFontMaterial(_textMesh, _outlineMaterial);
             _textMesh.fontSharedMaterial.SetFloat(ShaderUtilities.ID_OutlineWidth, 0.086f);
         }
 

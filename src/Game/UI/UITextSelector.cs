@@ -37,10 +37,7 @@ namespace Game.UI
 		{
 			// The material is copied before glow is changed, so other texts using the shared
 			// material stay unlit; the copy of the last selection goes.
-			var previousGlowMaterial = _glowMaterial;
-			_glowMaterial = Instantiate(OptionText.fontSharedMaterial);
-			OptionText.fontSharedMaterial = _glowMaterial;
-			if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
+			_glowMaterial = TextUtils.CopyFontMaterial(OptionText, _glowMaterial);
 			OptionText.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 1f);
 
 			if (isWhite)

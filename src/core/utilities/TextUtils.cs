@@ -1,9 +1,23 @@
+using TMPro;
 using UnityEngine;
 
 namespace core.utilities
 {
     public static class TextUtils
     {
+        /// <summary>
+        /// Gives the text its own copy of its current font material, so a change to it stays on
+        /// this text, and destroys the copy the caller made the time before; returns the new copy
+        /// for the caller to keep.
+        /// </summary>
+        public static Material CopyFontMaterial(TMP_Text text, Material previousCopy)
+        {
+            var copy = Object.Instantiate(text.fontSharedMaterial);
+            text.fontSharedMaterial = copy;
+            if (previousCopy != null) Object.Destroy(previousCopy);
+            return copy;
+        }
+
         public static void CleanGameobjectName(GameObject gameobjToClean, string strToRemove)
         {
             // Removes every occurrence anywhere in the name, not just a suffix.

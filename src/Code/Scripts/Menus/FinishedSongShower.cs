@@ -112,10 +112,7 @@ namespace Code.Scripts.Menus
             var themeColor = GetThemeColorGlow();
             // The shared font material is cloned first so the glow set below tints only this label
             // and not every text using the same font asset; the clone of the last call goes.
-            var previousGlowMaterial = _themeNameMaterial;
-            _themeNameMaterial = Instantiate(textMesh.fontSharedMaterial);
-            textMesh.fontSharedMaterial = _themeNameMaterial;
-            if (previousGlowMaterial != null) Destroy(previousGlowMaterial);
+            _themeNameMaterial = core.utilities.TextUtils.CopyFontMaterial(textMesh, _themeNameMaterial);
             textMesh.fontSharedMaterial.SetFloat(ShaderUtilities.ID_GlowPower, 0.115f);
             textMesh.fontSharedMaterial.SetColor(ShaderUtilities.ID_GlowColor, themeColor);
             // Glow widens the glyph outline; without refreshing the padding the glow would be

@@ -207,8 +207,7 @@ namespace Code.Scripts.Game.UI
             {
                 Debug.LogWarning("User hasn't authorized Sonar Beat");
                 _isAuthorizing = false;
-                _objectReference.LoadingServerManager.HideLoading();
-                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
+                ShowConnectionError();
 
                 PlayerPrefs.SetString("twitterPlayerPin", "forbidden");
                 return;
@@ -371,8 +370,7 @@ namespace Code.Scripts.Game.UI
                 // A failed upload hides the loading indicator, tells the player and lets the share
                 // be tried again.
                 Debug.Log("Error uploading image: " + response);
-                _objectReference.LoadingServerManager.HideLoading();
-                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
+                ShowConnectionError();
                 _isSharing = false;
             }
         }
@@ -398,8 +396,7 @@ namespace Code.Scripts.Game.UI
             else
             {
                 Debug.Log(response);
-                _objectReference.LoadingServerManager.HideLoading();
-                PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
+                ShowConnectionError();
             }
             // The button is disabled whether or not the post succeeded, so each result screen can
             // share only once.
@@ -504,6 +501,14 @@ namespace Code.Scripts.Game.UI
             }
 
             _isCheckingConnection = false;
+            ShowConnectionError();
+        }
+
+        /// <summary>
+        /// Takes the loading overlay down and tells the player to check the connection.
+        /// </summary>
+        private void ShowConnectionError()
+        {
             _objectReference.LoadingServerManager.HideLoading();
             PopupNotificationManager.ShowPopup(Popups.Texts.ErrNoConnection, false, _gameManager.OnScene == "SonarScene");
         }

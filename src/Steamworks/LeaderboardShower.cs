@@ -17,10 +17,10 @@ namespace Steamworks
         {
             LeaderboardScreen.SetActive(true);
             GameOverScreen.SetActive(false);
-            FecthEntries();
+            FetchEntries();
         }
 
-        private void FecthEntries()
+        private void FetchEntries()
         {
             // The screen always opens on the global tab.
             GlobalTab.GetComponent<TabManager>().Activate();

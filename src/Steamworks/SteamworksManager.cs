@@ -56,7 +56,7 @@ namespace Steamworks
             {
                 // This static flag outlives the instance, so starting Steam a second time in one
                 // process throws.
-                if (SteamworksManager.bEverInitialized_k)
+                if (SteamworksManager.bEverInitialized_)
                 {
                     throw new Exception("Tried to Initialize the SteamAPI twice in one session!");
                 }
@@ -140,7 +140,7 @@ namespace Steamworks
 			}
 			else
 			{
-				SteamworksManager.bEverInitialized_k = true;
+				SteamworksManager.bEverInitialized_ = true;
 			}
 			return this.bInitialized_;
 		}
@@ -181,7 +181,7 @@ namespace Steamworks
         }
 
 		private static SteamworksManager instance_;
-		private static bool bEverInitialized_k;
+		private static bool bEverInitialized_;
 		public bool steamworkVersion;
 		private bool bInitialized_;
 		private SteamAPIWarningMessageHook_t SteamAPIWarningMessageHook_;

@@ -26,7 +26,7 @@ namespace Game.Database
 		string _highscorePlayerTh11;
 		string _highscorePlayerTh12;
 
-		string _PlusStars;
+		string _plusStars;
 
 		string _starPlayerTh1;
 		string _starPlayerTh2;
@@ -57,22 +57,22 @@ namespace Game.Database
 		IEnumerator CheckUsername(string username, Action endEvent)
 		{
 			string url = core.configs.Saves.Routes.GetPlayerDataUrl + "Username=" + WWW.EscapeURL(username);
-			WWW Check = new WWW(url);
+			WWW www = new WWW(url);
 
-			while (!Check.isDone)
+			while (!www.isDone)
 			{
 				yield return null;
 			}
 
-			if (!string.IsNullOrEmpty(Check.error))
+			if (!string.IsNullOrEmpty(www.error))
 			{
-				Debug.Log("Error connecting to DB - " + Check.error);
-				core.EventDispatcher.OnGETError(Check);
+				Debug.Log("Error connecting to DB - " + www.error);
+				core.EventDispatcher.OnGETError(www);
 			}
 			else
 			{
-				core.EventDispatcher.OnGETSuccess(Check);
-				string[] data = Encoding.UTF8.GetString(Check.bytes).Split(';');
+				core.EventDispatcher.OnGETSuccess(www);
+				string[] data = Encoding.UTF8.GetString(www.bytes).Split(';');
 				string userStatus = data[0];
 
 				UsernameExists = userStatus == "Already Exists";
@@ -94,7 +94,7 @@ namespace Game.Database
 					_highscorePlayerTh11 = data[12];
 					_highscorePlayerTh12 = data[13];
 
-					_PlusStars = data[14];
+					_plusStars = data[14];
 
 					_starPlayerTh1 = data[15];
 					_starPlayerTh2 = data[16];
@@ -260,7 +260,7 @@ namespace Game.Database
 
 		public string GetPlusStars()
 		{
-			return _PlusStars;
+			return _plusStars;
 		}
 
 		public int GetReachedLevel()

@@ -33,16 +33,15 @@ namespace Game.Database
             else
             {
                 core.EventDispatcher.OnGETSuccess(www);
-                var bytes = System.Text.Encoding.UTF8.GetString(www.bytes).Split(';');
-                var msg = bytes[0];
+                var data = System.Text.Encoding.UTF8.GetString(www.bytes).Split(';');
 
-                KeyExists = msg == "All ok";
+                KeyExists = data[0] == "All ok";
                 if (KeyExists)
                 {
-                    _usernamePlayer = bytes[1];
-                    _highscorePlayer = bytes[2];
-                    _saveDataPlayer = bytes[3];
-                    _themeDataPlayer = bytes[4];
+                    _usernamePlayer = data[1];
+                    _highscorePlayer = data[2];
+                    _saveDataPlayer = data[3];
+                    _themeDataPlayer = data[4];
                 }
             }
             FinishedPetition = true;

@@ -46,9 +46,9 @@ namespace Game.Leaderboards
 			if (Rank != 1 && Rank != 2 && Rank != 3)
 				return;
 
-			GlowSharedMateral(LabelRank, Colors.WhiteTrans, 1f);
-			GlowSharedMateral(LabelUsername, Colors.WhiteTrans, 1f);
-			GlowSharedMateral(LabelHighscore, Colors.WhiteTrans, 1f);
+			GlowSharedMaterial(LabelRank, Colors.WhiteTrans, 1f);
+			GlowSharedMaterial(LabelUsername, Colors.WhiteTrans, 1f);
+			GlowSharedMaterial(LabelHighscore, Colors.WhiteTrans, 1f);
 		}
 
 		public void SetGlowPlayer(int color)
@@ -59,12 +59,12 @@ namespace Game.Leaderboards
 			var actualColor = Colors.GetPlayersColor(color);
 			
 			// Player-colour glow uses power 0.35, weaker than the white glow at 1.
-			GlowSharedMateral(LabelRank, actualColor, 0.35f);
-			GlowSharedMateral(LabelUsername, actualColor, 0.35f);
-			GlowSharedMateral(LabelHighscore, actualColor, 0.35f);
+			GlowSharedMaterial(LabelRank, actualColor, 0.35f);
+			GlowSharedMaterial(LabelUsername, actualColor, 0.35f);
+			GlowSharedMaterial(LabelHighscore, actualColor, 0.35f);
 		}
 		
-		private void GlowSharedMateral(TextMeshProUGUI thisText, Color thisColor, float glowPower)
+		private void GlowSharedMaterial(TextMeshProUGUI thisText, Color thisColor, float glowPower)
 		{
 			// Copies the material on every call, so each glowing label gets its own instance.
 			thisText.fontSharedMaterial = Instantiate(thisText.fontSharedMaterial);
@@ -89,9 +89,9 @@ namespace Game.Leaderboards
 			LabelRank.text = Rank == 0 ? "-" : Rank.ToString();
 		}
 
-		public void SetUsername(string n)
+		public void SetUsername(string username)
 		{
-			Username = n;
+			Username = username;
 			LabelUsername.text = Username;
 		}
 

@@ -178,9 +178,9 @@ namespace Code.Scripts.Game.UI
 
         private void SetAcceptTextTwitter()
         {
-            bool btwrIsInteractable = AcceptBtnTwtr.IsInteractable();
-            AcceptTextEnabledTwitter.SetActive(btwrIsInteractable);
-            AcceptTextDisabledTwitter.SetActive(!btwrIsInteractable);
+            bool acceptIsInteractable = AcceptBtnTwtr.IsInteractable();
+            AcceptTextEnabledTwitter.SetActive(acceptIsInteractable);
+            AcceptTextDisabledTwitter.SetActive(!acceptIsInteractable);
         }
 
         public void ShareOnSocialMedia()

@@ -1,6 +1,3 @@
-using SimpleJSON;
-using System.Security.Cryptography;
-
 namespace Twity
 {
     public delegate void TwitterCallback(bool success, string response);

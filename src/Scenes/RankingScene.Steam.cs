@@ -6,7 +6,7 @@ using static SceneSetups.SceneKit;
 namespace SceneSetups
 {
     /// <summary>
-    /// The Steam leaderboard of the Ranking scene (job J25): the screen "SteamLeaderboard" with
+    /// The Steam leaderboard of the Ranking scene: the screen "SteamLeaderboard" with
     /// its LeaderboardShower, the NGUI tabs "GlobalTab" and "FriendsTab" (TabManager, each the
     /// other's OtherTab), the row grid "SteamEntriesGrid" and "LeaderboardFetcher"
     /// (FetchLeaderboardEntries, found by name), which fills the grid from the "SteamEntry" template.

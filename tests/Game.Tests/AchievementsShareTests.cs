@@ -80,10 +80,10 @@ namespace Game.Tests
 
         #endregion
 
-        #region J24 Share
+        #region Share
 
         [Fact]
-        public void J24_TheOptionsLinkTwitterWithAPinAndStayLinkedOnTheNextStart()
+        public void TheOptionsLinkTwitterWithAPinAndStayLinkedOnTheNextStart()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -110,7 +110,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_AFinishedGamesShareLinksByPinPostsTheRunWithItsCaptureAndDeletesIt()
+        public void AFinishedGamesShareLinksByPinPostsTheRunWithItsCaptureAndDeletesIt()
         {
             using var run = new GameRun();
             FinishGame(run);
@@ -201,10 +201,10 @@ namespace Game.Tests
 
         #endregion
 
-        #region J25 Steam leaderboard tabs
+        #region Steam leaderboard tabs
 
         [Fact]
-        public void J25_ATabOfTheSteamBoardLogsTheFailureWithNoSteamRunning()
+        public void ATabOfTheSteamBoardLogsTheFailureWithNoSteamRunning()
         {
             using var run = new GameRun();
             SignUp(run, "J25Steam");

@@ -13,9 +13,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs J17 (the online ranking from the menu) and J18 (a run's scores uploaded to the score
-    /// server), against the score-server stand-in; the players on the server are signed up
-    /// through the game.
+    /// The online ranking from the menu and a run's scores uploaded to the score server, against
+    /// the score-server stand-in; the players on the server are signed up through the game.
     /// </summary>
     public class RankingTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
@@ -33,10 +32,10 @@ namespace Game.Tests
             _host.Dispose();
         }
 
-        #region J17 Ranking
+        #region Ranking
 
         [Fact]
-        public void J17_TheRankingShowsTheChartBestFirstWithThePlayerHighlighted()
+        public void TheRankingShowsTheChartBestFirstWithThePlayerHighlighted()
         {
             SignUpAndPlay("J17Top", 900300);
             SignUpAndPlay("J17Low", 900100);
@@ -151,7 +150,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J18 Score upload
+        #region Score upload
 
         [Fact]
         public void APostOfANameTakenMeanwhileIsAnErrorNotASuccess()
@@ -177,7 +176,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_APlayedRunPostsTheNewPlayerKeepsTheKeyAndTheRankingShowsIt()
+        public void APlayedRunPostsTheNewPlayerKeepsTheKeyAndTheRankingShowsIt()
         {
             SignUpAndPlay("J18Top", 900000);
             string dataPath, key;

@@ -15,7 +15,7 @@ using static SceneSetups.SceneKit;
 namespace SceneSetups
 {
     /// <summary>
-    /// The settings of the main menu (jobs J7 and J8). The touch options window ("OptionsWindow",
+    /// The settings of the main menu. The touch options window ("OptionsWindow",
     /// which OptionsManagerAlt opens) gets the language dropdown "LanguageMobileDropdown", the music
     /// and effects sliders ("MusicOption"/"MusicSlider", "SfxOption"/"SfxSlider"), the fullscreen
     /// toggle ("FullscreenBtn"/"FullscreenToggle") and "ApplyOptionsBtn". The desktop window

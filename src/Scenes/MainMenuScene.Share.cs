@@ -7,8 +7,8 @@ using static SceneSetups.SceneKit;
 namespace SceneSetups
 {
     /// <summary>
-    /// The Twitter link of the options window (job J24): ShareManager sits on "TwitterBtn", which
-    /// links the account by PIN or unlinks it. The PIN popup "PinPopup" (under the inactive
+    /// The Twitter link of the options window: ShareManager sits on "TwitterBtn", which links the
+    /// account by PIN or unlinks it. The PIN popup "PinPopup" (under the inactive
     /// "CanvasPinMainMenu") holds "PinInputField", "ErrorMsgPin", "PinAcceptBtn" and "PinBackBtn".
     /// </summary>
     internal static partial class MainMenuScene

@@ -28,7 +28,7 @@ namespace Game.Tests
             _host.Dispose();
         }
 
-        #region J19 Credits
+        #region Credits
 
         [Fact]
         public void J19_CreditsShowIntroTitleAndSectionsThenReturnToTheMenuByThemselves()
@@ -150,7 +150,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J22 Exit
+        #region Exit
 
         [Fact]
         public void J22_CancelOnTheMenuAsksAndYesEndsTheRun()

@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs J7 (options: language, volume, fullscreen, settings.json) and J8 (controls remap),
-    /// played from scene 0 through the main menu's options as a guest without a connection.
+    /// The options (language, volume, fullscreen, settings.json) and the controls remap, played
+    /// from scene 0 through the main menu's options as a guest without a connection.
     /// </summary>
     public class OptionsTests : IDisposable
     {
@@ -33,7 +33,7 @@ namespace Game.Tests
             _host.Dispose();
         }
 
-        #region J7 Options
+        #region Options
 
         [Fact]
         public void J7_SpanishRetextsTheMenuAtOnceIsSavedAndTheNextStartIsInSpanish()
@@ -171,7 +171,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J8 Controls remap
+        #region Controls remap
 
         [Fact]
         public void J8_TheNextKeyBecomesTheBindingTheDuplicateSwapsAndApplyKeepsIt()

@@ -13,8 +13,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs J1-J6: start-up, sign up, player colour, guest, account recovery, log out and the
-    /// sign-up of a guest, played from scene 0 through the main menu's buttons.
+    /// Start-up, sign up, player colour, guest, account recovery, log out and the sign-up of a
+    /// guest, played from scene 0 through the main menu's buttons.
     /// </summary>
     public class StartUpTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
@@ -32,7 +32,7 @@ namespace Game.Tests
             _host.Dispose();
         }
 
-        #region J1 Start-up
+        #region Start-up
 
         [Fact]
         public void J1_FirstStartPlaysLogoThenNoticeThenAsksForAName()
@@ -88,7 +88,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J2 Sign up
+        #region Sign up
 
         [Fact]
         public void J2_AFreeNameCreatesThePlayerAndTheNextStartGoesToTheMenu()
@@ -148,7 +148,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J3 Player colour
+        #region Player colour
 
         [Fact]
         public void J3_TheChosenColourIsKeptForTheNextStart()
@@ -178,7 +178,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J4 Guest
+        #region Guest
 
         [Fact]
         public void J4_WithoutAConnectionTheGuestBoxLeadsToTheMenuAsAGuest()
@@ -201,7 +201,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J5 Recover an account
+        #region Recover an account
 
         [Fact]
         public void J5_AKnownSecurityKeyRestoresTheAccount()
@@ -237,7 +237,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J6 Log out, sign a guest up
+        #region Log out, sign a guest up
 
         [Fact]
         public void J6_LogOutRemovesTheSaveAndAsksForANameAgain()

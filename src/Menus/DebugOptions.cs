@@ -75,7 +75,7 @@ namespace Menus
                 TimescaleModifier = Parse.StringToFloat(timescaleText.text);
             }
             // The value is a percentage. For example, 50 gives a timeScale of 0.5.
-            Time.timeScale = (float)TimescaleModifier / 100f;
+            Time.timeScale = TimescaleModifier / 100f;
         }
 
         public void AutoPlay(Image button)

@@ -28,7 +28,7 @@ namespace Menus
             {
                 // For example, 30 frames over 0.5 s gives 60. The frame that does the division is
                 // not counted.
-                _lastFramerate = (float) _frameCounter / _timeCounter;
+                _lastFramerate = _frameCounter / _timeCounter;
                 _frameCounter = 0;
                 _timeCounter = 0.0f;
             }

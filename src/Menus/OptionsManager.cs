@@ -121,8 +121,7 @@ namespace Menus
         {
             if (valueChanged)
             {
-                var r = resol;
-                SetKeyBox(r,false);
+                SetKeyBox(resol,false);
             }
             else
             {
@@ -229,7 +228,7 @@ namespace Menus
             _menuSelectionsManager.DeselectCurrent();
 
             OptionsWindowAnimator.Play("window_close");
-            core.utilities.AudioHelper.LaunchTheme("Cancel_Action", false, 1f, null, 0f, null, null, false, false, null, false);
+            AudioHelper.LaunchTheme("Cancel_Action");
             StartCoroutine(FadeBackground(Options));
         }
 

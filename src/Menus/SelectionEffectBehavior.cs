@@ -66,8 +66,7 @@ namespace Menus
 					var pos = _btnSelectedTransform.position;
 					// In gameplay scenes the pause button highlight is shifted 60 units down and
 					// left of the button.
-					Vector3 posNew = new Vector3(pos.x - 60, pos.y - 60, pos.z);
-					_myTransform.position = posNew;
+					_myTransform.position = new Vector3(pos.x - 60, pos.y - 60, pos.z);
 				}
 				else
 				{
@@ -79,8 +78,7 @@ namespace Menus
 				if (_btnSelectedGo.name == "AcceptBtn")
 				{
 					var pos = _btnSelectedTransform.position;
-					Vector3 posNew = new Vector3(pos.x-60, pos.y, pos.z);
-					_myTransform.position = posNew;
+					_myTransform.position = new Vector3(pos.x-60, pos.y, pos.z);
 				}
 				else if (_btnSelectedGo.name == "CreateBtn")
 				{

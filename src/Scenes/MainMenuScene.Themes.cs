@@ -106,8 +106,7 @@ namespace SceneSetups
                 lockAnimator.AddEvent("lock_explode", 0.4f, "HideLock");
                 lockImg.gameObject.AddComponent<LockBehavior>();
 
-                var newTag = Ui<Image>("NewTag", themeImg.transform);
-                newTag.color = new Color(1f, 1f, 1f, 0f);
+                var newTag = Hidden(Ui<Image>("NewTag", themeImg.transform));
 
                 SetNumbered("ThemeSpr", i, themeImg.sprite);
                 SetNumbered("ThemeImg", i, themeImg);

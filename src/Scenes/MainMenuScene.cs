@@ -347,7 +347,7 @@ namespace SceneSetups
 
         private static Image Transparent(Image image)
         {
-            image.color = new Color(0f, 0f, 0f, 0f);
+            image.color = Color.clear;
             return image;
         }
 

@@ -80,7 +80,7 @@ namespace Menus.Buttons
     
         private void LoadHowToPlay()
         {
-            core.Loader.GoToScene(8);
+            core.Loader.GoToScene(core.configs.Scenes.Order.VideoScene);
         }
     }
 }

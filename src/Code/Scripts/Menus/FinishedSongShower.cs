@@ -162,8 +162,7 @@ namespace Code.Scripts.Menus
         /// </summary>
         private string GetThemeName()
         {
-            var t = NextTheme.ActiveSong + 1;
-            return ThemeNames.GetThemeTitle("Theme" + t);
+            return ThemeNames.GetThemeTitle("Theme" + (NextTheme.ActiveSong + 1));
         }
         
         /// <summary>

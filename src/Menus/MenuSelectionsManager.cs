@@ -24,12 +24,12 @@ namespace Menus
         /// </summary>
         private void OnEnable()
         {
-            core.EventDispatcher.SceneExitEvent += OnSceneLoad;
+            core.EventDispatcher.SceneExitEvent += OnSceneExit;
         }
 
         private void OnDisable()
         {
-            core.EventDispatcher.SceneExitEvent -= OnSceneLoad;
+            core.EventDispatcher.SceneExitEvent -= OnSceneExit;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Menus
         /// Clears the selection on scene exit so the next scene never touches an item left over
         /// from the previous one.
         /// </summary>
-        private void OnSceneLoad()
+        private void OnSceneExit()
         {
             core.EventDispatcher.OnButtonSelected(null);
             LastButtonSelected = null;

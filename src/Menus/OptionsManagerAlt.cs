@@ -241,7 +241,7 @@ namespace Menus
         /// Dropdown or slider focus swallows the back press, and an active share is cancelled
         /// instead of closing the window.
         /// </summary>
-        private void CloseAction(System.Action CloseAction)
+        private void CloseAction(System.Action closeAction)
         {
             if (DropdownOpen || InSlider)
             {
@@ -255,7 +255,7 @@ namespace Menus
             }
             
             
-            CloseAction.Invoke();
+            closeAction.Invoke();
         }
 
         #endregion

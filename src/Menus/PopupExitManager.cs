@@ -120,9 +120,9 @@ namespace Menus
             }
         }
 
-        private void SetAnimatingFlag(bool disabled=false)
+        private void SetAnimatingFlag(bool animating=false)
         {
-            _popupAnimating = disabled;
+            _popupAnimating = animating;
         }
         #endregion
 

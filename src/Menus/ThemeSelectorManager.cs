@@ -739,14 +739,14 @@ namespace Menus
             // entry is read as name:score:star, and only fields 1 and 2 are used.
             for (int i = 0; i < themeInfo.Length - 1; i++)
             {
-                var themeNoteName = themeInfo[i].Split(':')[1];
+                var themeScore = themeInfo[i].Split(':')[1];
                 var themeStarString = themeInfo[i].Split(':')[2];
                 switch (i)
                 {
                     case 0:
                         // The score text is always set. A locked theme hides the whole score
                         // object instead of clearing it.
-                        ThemeHighscore1.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore1.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar1.SetActive(false);
@@ -767,7 +767,7 @@ namespace Menus
                         break;
 
                     case 1:
-                        ThemeHighscore2.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore2.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar2.SetActive(false);
@@ -793,7 +793,7 @@ namespace Menus
                         break;
 
                     case 2:
-                        ThemeHighscore3.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore3.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar3.SetActive(false);
@@ -817,7 +817,7 @@ namespace Menus
                         break;
 
                     case 3:
-                        ThemeHighscore4.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore4.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar4.SetActive(false);
@@ -841,7 +841,7 @@ namespace Menus
                         break;
 
                     case 4:
-                        ThemeHighscore5.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore5.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar5.SetActive(false);
@@ -865,7 +865,7 @@ namespace Menus
                         break;
 
                     case 5:
-                        ThemeHighscore6.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore6.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar6.SetActive(false);
@@ -889,7 +889,7 @@ namespace Menus
                         break;
 
                     case 6:
-                        ThemeHighscore7.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore7.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar7.SetActive(false);
@@ -913,7 +913,7 @@ namespace Menus
                         break;
 
                     case 7:
-                        ThemeHighscore8.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore8.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar8.SetActive(false);
@@ -937,7 +937,7 @@ namespace Menus
                         break;
 
                     case 8:
-                        ThemeHighscore9.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore9.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar9.SetActive(false);
@@ -961,7 +961,7 @@ namespace Menus
                         break;
 
                     case 9:
-                        ThemeHighscore10.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore10.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar10.SetActive(false);
@@ -985,7 +985,7 @@ namespace Menus
                         break;
 
                     case 10:
-                        ThemeHighscore11.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore11.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar11.SetActive(false);
@@ -1009,7 +1009,7 @@ namespace Menus
                         break;
 
                     case 11:
-                        ThemeHighscore12.text = TextUtils.GetHighScoreText(themeNoteName);
+                        ThemeHighscore12.text = TextUtils.GetHighScoreText(themeScore);
                         if (themeStarString == "false")
                         {
                             ThemeStar12.SetActive(false);

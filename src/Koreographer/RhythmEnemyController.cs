@@ -188,12 +188,12 @@ namespace Koreographer
                 var trackID = _clipCtrl.EventID[i];
                 var track = koreo.GetTrackByID(trackID);
                 
-                var x = new TrackInfo
+                var trackInfo = new TrackInfo
                 {
                     TrackEvents = track.GetAllEvents()
                 };
                 
-                AllTracks.Add(x);
+                AllTracks.Add(trackInfo);
             }
         }
         #endregion
@@ -212,8 +212,7 @@ namespace Koreographer
         {
             // The spin length is divided by the beats per spin. This throws DivideByZeroException
             // if NumberOfBeatsPerSpin is 0.
-            var beatLength = GetRadarSpin() / NumberOfBeatsPerSpin;
-            return beatLength;
+            return GetRadarSpin() / NumberOfBeatsPerSpin;
         }
         #endregion
 
@@ -289,8 +288,7 @@ namespace Koreographer
         #region Calculations
         public decimal GetCompassLength()
         {
-            var compassLength = GetSubCompassLength() * 4;
-            return compassLength;
+            return GetSubCompassLength() * 4;
         }
         
         public decimal GetSubCompassLength()
@@ -304,20 +302,20 @@ namespace Koreographer
 
         public decimal GetRadarSpin()
         {
-            var subCompassLength = GetCompassLength();
+            var compassLength = GetCompassLength();
             // 64 beats per spin (speed 1) keeps 4 compasses per spin; 32 uses 2 and 128 uses 8.
             // Example at 120 BPM: 8 s per spin, so 8/64 = 0.125 s per beat.
-            double radarSpinsInCompass = 4;
+            double compassesPerSpin = 4;
 
             if (NumberOfBeatsPerSpin == 32)  // Speed 2
-                radarSpinsInCompass = 2;
+                compassesPerSpin = 2;
             else
             {
                 if (NumberOfBeatsPerSpin == 128) // Speed 0-5
-                    radarSpinsInCompass = 8;
+                    compassesPerSpin = 8;
             } 
 
-            var radarSpinLength = (subCompassLength * (decimal) radarSpinsInCompass);
+            var radarSpinLength = (compassLength * (decimal) compassesPerSpin);
             return radarSpinLength;
         }
         #endregion

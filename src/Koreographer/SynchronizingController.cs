@@ -169,9 +169,9 @@ namespace Koreographer
             var fixTime = GetDelay(time);
             
             // Takes the integer part, whatever the culture's decimal mark.
-            var delay = fixTime.ToString(CultureInfo.InvariantCulture).Split('.')[0];
+            var wholeSeconds = fixTime.ToString(CultureInfo.InvariantCulture).Split('.')[0];
 
-            if (delay == "1")
+            if (wholeSeconds == "1")
             {
                 fixTime -= 1;
             }
@@ -218,9 +218,7 @@ namespace Koreographer
 
         private float CalculateAverage()
         {
-            float average = PlayerDelays.Average();
-              
-            return average;
+            return PlayerDelays.Average();
         }
 
         private void CheckIfEnoughDelays(float average)
@@ -263,12 +261,10 @@ namespace Koreographer
 
         private bool IsInRange(float currentDelay, float currentAverage)
         {
-            // The names are swapped; the accepted band is strictly between average minus and plus
-            // RangeAverage.
-            var upperEnd = currentAverage - RangeAverage;
-            var lowerEnd = currentAverage + RangeAverage;
+            var lowerEnd = currentAverage - RangeAverage;
+            var upperEnd = currentAverage + RangeAverage;
             
-            return currentDelay > upperEnd && currentDelay < lowerEnd;
+            return currentDelay > lowerEnd && currentDelay < upperEnd;
         }
 
         private void AddRange()

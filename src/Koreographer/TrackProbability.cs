@@ -99,13 +99,13 @@ namespace Koreographer
             }
             
             
-            var theme = ThemesAndTracks[chosenTheme].MyTracks;
+            var themeTracks = ThemesAndTracks[chosenTheme].MyTracks;
             var tracks = new List<string>();
 
 
-            for (var i = 0; i < theme.Count; i++)
+            for (var i = 0; i < themeTracks.Count; i++)
             {
-                tracks.Add(theme[i].Track);
+                tracks.Add(themeTracks[i].Track);
             }
 
             return tracks;
@@ -115,14 +115,14 @@ namespace Koreographer
         {
             for (var j = 0; j < fileThemes.Themes.Length; j++)
             {
-                var t = new ThemeList
+                var theme = new ThemeList
                 {
                     Theme = fileThemes.Themes[j].Theme,
                     MyTracks = fileThemes.Themes[j].MyTracks,
                 };
                 // Appends, so calling this twice duplicates themes and shifts nothing, but it
                 // reinitializes the theme each time.
-                ThemesAndTracks.Add(t);
+                ThemesAndTracks.Add(theme);
             }
             
             RhythmEnemyController.InitializeTheme();

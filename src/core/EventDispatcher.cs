@@ -11,10 +11,6 @@ namespace core {
     /// stops the handlers after it.
     /// </summary>
     public static class EventDispatcher {
-        /// <summary>
-        /// Delegates and events may be declared in any order; C# resolves the names across the
-        /// class, so an event can appear above its delegate type.
-        /// </summary>
         public delegate void ArcBeingDestroyed();
 
         public static event ArcBeingDestroyed ArcBeingDestroyedEvent;
@@ -91,9 +87,6 @@ namespace core {
 
         public static event BeatRelease BeatReleaseEvent;
 
-        /// <summary>
-        /// The event is declared above its delegate type BeatTouch; both forms compile the same.
-        /// </summary>
         public static event BeatTouch BeatTouchEvent;
 
         public delegate void BeatTouch(); //touching beat notification event

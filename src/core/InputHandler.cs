@@ -246,10 +246,10 @@ namespace core {
         /// throws if there are no touches, and it ignores InputEnabled.
         /// </summary>
         public static Vector3 GetTouchPosition() {
-            Vector2 position1 = Input.touches[0].position;
+            Vector2 touchPosition = Input.touches[0].position;
             Vector2 position = Input.GetTouch(0).position;
-            Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(position1.x, position1.y,Camera.main.nearClipPlane));
-            Debug.Log("TOUCHHH "+screenPos+"; "+position);
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint(new Vector3(touchPosition.x, touchPosition.y,Camera.main.nearClipPlane));
+            Debug.Log("TOUCHHH "+worldPoint+"; "+position);
             return Input.GetTouch(0).position;
         }
 
@@ -294,7 +294,7 @@ namespace core {
                 _newKeyPressed = false;
                 Cursor.lockState = CursorLockMode.None;
                 Cursor.visible = true;
-                return LastInputUsed;;
+                return LastInputUsed;
             }
             ControllerType type = controller.type;
             // If the controller type is unchanged, the family is kept and the cursor is only

@@ -57,11 +57,11 @@ namespace core
         {
             // The list is a snapshot; Localize components created after this call are not
             // refreshed here.
-            var findLocalizers = Resources.FindObjectsOfTypeAll<Localize>().ToList();
+            var localizers = Resources.FindObjectsOfTypeAll<Localize>().ToList();
 
-            for (int i = 0; i < findLocalizers.Count; i++)
+            for (int i = 0; i < localizers.Count; i++)
             {
-                findLocalizers[i].UpdateLocalValue();
+                localizers[i].UpdateLocalValue();
 
             }
 

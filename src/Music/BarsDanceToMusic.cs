@@ -48,10 +48,8 @@ namespace Music
         {
             for (var i = 0; i < _blendWeights.Count; i++)
             {
-                var currentWeight = _blendWeights[i];
-
                 // Values from music analyzer
-                currentWeight = (MusicAnalyzer.Calculate()[i] * (i + 1)) * 15;
+                var currentWeight = (MusicAnalyzer.Calculate()[i] * (i + 1)) * 15;
 
                 // Band i is scaled by (i + 1) * 15, so a band value of 0.5 gives 7.5, 15 and 22.5,
                 // floored to 7, 15 and 22.

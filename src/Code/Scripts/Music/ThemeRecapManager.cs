@@ -123,7 +123,7 @@ namespace Code.Scripts.Music
 			_metronome.StopAllSparkles();
 
 			StartCoroutine(PlayRecapDataSfx(true));
-			var totalEnemiesSpawned = TotalEnemiesValue.transform;
+			var totalEnemiesValue = TotalEnemiesValue.transform;
 			var enemiesShakeDuration = 0.2f;
 			var enemiesShakeStrength = 0.15f;
 			var enemiesVibrato = 50;
@@ -131,7 +131,7 @@ namespace Code.Scripts.Music
 			var moveDuration = 0.3f;
 			var intervalDuration = 0.05f;
 			
-			DOTween.Sequence().Append(totalEnemiesSpawned.DOLocalMoveX(endPositionEnemies, moveDuration)).Append(totalEnemiesSpawned.DOShakeScale(enemiesShakeStrength, enemiesShakeDuration, 2, enemiesVibrato))
+			DOTween.Sequence().Append(totalEnemiesValue.DOLocalMoveX(endPositionEnemies, moveDuration)).Append(totalEnemiesValue.DOShakeScale(enemiesShakeStrength, enemiesShakeDuration, 2, enemiesVibrato))
 				.AppendInterval(intervalDuration).Append(TotalDestroyedEnemiesValue.transform.DOLocalMoveX(endPositionEnemies, moveDuration)).Append(TotalDestroyedEnemiesValue.transform.DOShakeScale(enemiesShakeStrength, enemiesShakeDuration, 1, enemiesVibrato))
 				.AppendInterval(intervalDuration).Append(TotalPerfectsValue.transform.DOLocalMoveX(675, moveDuration)).Append(TotalPerfectsValue.transform.DOShakeScale(enemiesShakeStrength, enemiesShakeDuration, 1, enemiesVibrato))
 				.AppendInterval(intervalDuration).Append(MaxChainValue.transform.DOLocalMoveX(675, moveDuration)).Append(MaxChainValue.transform.DOShakeScale(enemiesShakeStrength, enemiesShakeDuration, 1, enemiesVibrato));

@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// J9, sound synchronisation: taps in time with the sync clip's beats give the device delay and
+    /// Sound synchronisation: taps in time with the sync clip's beats give the device delay and
     /// Continue; taps off the beat give neither.
     /// </summary>
     public class SynchronizationTests

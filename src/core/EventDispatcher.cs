@@ -67,10 +67,6 @@ namespace core {
 
         public static event AutoplayPerfect AutoplayPerfectEvent;
 
-        /// <summary>
-        /// BeatKilled and BeatKilledD share a signature but are separate events, so a subscriber to
-        /// one never hears the other.
-        /// </summary>
         public delegate void BeatKilled(EnemyBehavior beat);
 
         public static event BeatKilled BeatKilledEvent;
@@ -295,10 +291,6 @@ namespace core {
         public delegate void Synchronize(); //flags the hit checks for mashing
 
         public delegate void ButtonSelected(GameObject button);
-        /// <summary>
-        /// The annotation marks the event as possibly null, which is true of every event here until
-        /// someone subscribes.
-        /// </summary>
         [CanBeNull] public static event ButtonSelected ButtonSelectedEvent;
 
         public static event Synchronize SynchronizeEvent;
@@ -393,10 +385,6 @@ namespace core {
 
         public static event TutorialBeat TutorialBeatEvent;
 
-        /// <summary>
-        /// The raisers below are plain forwarders; an event declared above but not listed here
-        /// cannot be raised from outside this class.
-        /// </summary>
         public static void OnAttackHold() {
                 AttackHoldEvent?.Invoke();
         }

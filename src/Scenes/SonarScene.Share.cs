@@ -9,13 +9,13 @@ using static SceneSetups.SceneKit;
 namespace SceneSetups
 {
     /// <summary>
-    /// The finished game screen's share (job J24): a ShareManager on each share button
+    /// The finished game screen's share: a ShareManager on each share button
     /// ("FirstShareButton", "ShareFinishedGameButton") posts the capture and the score to Twitter,
     /// linking the account by PIN first. The PIN popup "PinPopup" carries ShareGameFinished, whose
     /// "PinAcceptBtn" and "PinBackBtn" go to the manager of the share button shown; the managers
     /// report on "PopupNotification". The game over and finished song screens' share buttons open
     /// the native share sheet (ShareDialog) with the screen's score; their ranking buttons go to
-    /// the ranking (EnterRanking, job J17).
+    /// the ranking (EnterRanking).
     /// </summary>
     internal static partial class SonarScene
     {

@@ -67,7 +67,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J20 Idle demo
+        #region Idle demo
 
         [Fact]
         public void J20_FortyFiveSecondsIdleOnTheMenuPlayTheDemoVideoAndATapGoesOnToTheGame()
@@ -101,7 +101,7 @@ namespace Game.Tests
 
         #endregion
 
-        #region J21 Debug menu
+        #region Debug menu
 
         [Fact]
         public void J21_DebugAutoplayDestroysTheNotesWithoutInput()

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// Playing theme 0 in SonarScene (J11), game over and retry (J12) and pause (J16), then the
+    /// Playing theme 0 in SonarScene, game over and retry and pause, then the
     /// rules they rest on. Theme 0's chart: countdown in the first spin, plain notes from the
     /// second (4 s a spin at 240 BPM).
     /// </summary>

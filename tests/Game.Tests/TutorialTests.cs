@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// J10, the tutorial: four stages (press, hold and release, then the double-tap stages) played on
+    /// The tutorial: four stages (press, hold and release, then the double-tap stages) played on
     /// the radar to their end, which saves the tutorial as finished; a failed stage repeats; from
     /// the menu it returns to the menu. Its charts (themes 14 to 17) play in every spin from the
     /// second (4 s a spin): three notes, three holds, then the D note and the pairs (OubleA, OubleD,

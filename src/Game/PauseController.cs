@@ -21,8 +21,8 @@ namespace Game
 		// References
 		private ObjectReference _objectReference;
 
-		// Helper to cancel click sound
-		private bool _auxPause;
+		// Open or closed, as the Pause key toggles the menu
+		private bool _pauseOpen;
 		// True for the Delay time between switching menu states
 		private bool _animatingPause;
 		/// <summary>
@@ -88,8 +88,8 @@ namespace Game
 			{
 				// Flips between open and closed on each press; ClosePauseContainer sets it back to
 				// false, so closing from a button keeps it in step.
-				_auxPause = !_auxPause;
-				HandlePauseWithCancel(_auxPause);
+				_pauseOpen = !_pauseOpen;
+				HandlePauseWithCancel(_pauseOpen);
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace Game
 			// Block the animation of pausing until its finished
 			_animatingPause = true;
 			// In step with the Pause key's toggle when a button opens the menu.
-			_auxPause = true;
+			_pauseOpen = true;
 			
 			_gameManager.OnPause = true;
 			PauseShowing = true;
@@ -178,7 +178,7 @@ namespace Game
 		{
 			if (_gameManager.OnScene == "MainMenu") return;
 			_animatingPause = true;
-			_auxPause = false;
+			_pauseOpen = false;
 
 			PauseShowing = false;
 			AudioHelper.LaunchTheme("Exit");
@@ -207,9 +207,9 @@ namespace Game
 		/// </summary>
 		private IEnumerator ClosePauseAnim()
 		{
-			DisableBeat(false);
+			SetCanBeat(false);
 			yield return new WaitForSecondsRealtime(.7f);
-			DisableBeat(true);
+			SetCanBeat(true);
 
 			if (!BlockPause)
 			{
@@ -235,7 +235,7 @@ namespace Game
 		/// </summary>
 		public void ResetPauseOnSceneChange()
 		{
-			_auxPause = false;
+			_pauseOpen = false;
 			_animatingPause = true;
 			PauseShowing = false;
 			_gameManager.OnPause = false;
@@ -250,12 +250,12 @@ namespace Game
 
 		private void DisablePauseAnimationFlag() => _animatingPause = false;
 		
-		private void DisableBeat(bool beat)
+		private void SetCanBeat(bool canBeat)
 		{
 			if (_gameManager.OnScene != "SynchronizeSound")
 				return;
 			 
-			Finder.FindSynchronizingController().CanBeat = beat;
+			Finder.FindSynchronizingController().CanBeat = canBeat;
 		}
 		
 		public void PauseInGameElements()

@@ -138,14 +138,10 @@ namespace Game
 		
 		private void AnimateLoadingText(string savingText)
 		{
-			string saving0 = savingText + "...";
-			string saving1 = savingText + ".";
-			string saving2 = savingText + "..";
-			
 			// The dots go "...", ".", "..", each step 0.8s, and this repeats 5 times, for about
 			// 12s in all before it stops by itself.
-			_loadingSequence = DOTween.Sequence().Append(LoadingText.DOText(saving0, .8f))
-				.Append(LoadingText.DOText(saving1, .8f)).Append(LoadingText.DOText(saving2, .8f))
+			_loadingSequence = DOTween.Sequence().Append(LoadingText.DOText(savingText + "...", .8f))
+				.Append(LoadingText.DOText(savingText + ".", .8f)).Append(LoadingText.DOText(savingText + "..", .8f))
 				.SetLoops(5);
 		}
 

@@ -91,22 +91,22 @@ namespace Game
         /// </summary>
         private void BuildListLanguages()
         {
-            List<string> temp = new List<string>();
-            temp.Add(LocalizationManager.DictionaryLanguages["english"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["spanish"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["french"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["german"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["italian"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["russian"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["chinese"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["japanese"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["korean"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["polish"]);
-            temp.Add(LocalizationManager.DictionaryLanguages["portuguese"]);
+            List<string> languages = new List<string>();
+            languages.Add(LocalizationManager.DictionaryLanguages["english"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["spanish"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["french"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["german"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["italian"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["russian"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["chinese"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["japanese"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["korean"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["polish"]);
+            languages.Add(LocalizationManager.DictionaryLanguages["portuguese"]);
             LanguageOptions.Clear();
             // Replaced rather than refilled, so any list handed out earlier keeps the old
             // contents.
-            LanguageOptions = temp;
+            LanguageOptions = languages;
             if (IsPreSceen())
             {
                 if (_objectReference == null)

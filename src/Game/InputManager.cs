@@ -295,8 +295,8 @@ namespace Game
 			// First press in the main menu "Skip" the actual scene
 			// First press in credits
 			// Skip main menu
-			if (((_gameManager.OnScene == "MainMenu" && _gameManager.SkipEnabled)
-			     || _gameManager.OnScene == "Credits"))
+			if ((_gameManager.OnScene == "MainMenu" && _gameManager.SkipEnabled)
+			    || _gameManager.OnScene == "Credits")
 			{
 				EventDispatcher.OnSkip();
 				return;

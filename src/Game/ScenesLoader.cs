@@ -129,7 +129,7 @@ namespace Game
 
         private void Update()
         {
-            if (!(_unloadedAll) || !InputHandler.ProcessAnyKey())
+            if (!_unloadedAll || !InputHandler.ProcessAnyKey())
                 return;
 
             // Cleared first so a held key cannot start a second load on the next frame.

@@ -141,7 +141,7 @@ namespace Game
         /// </summary>
         public int GetCurrentSkinIndex()
         {
-            return (CurrentTheme + 1);
+            return CurrentTheme + 1;
         }
     }
 }

@@ -1,5 +1,6 @@
 using Steamworks;
 using UnityEngine;
+using static core.configs.Values;
 
 namespace core.utilities
 {
@@ -299,12 +300,12 @@ namespace core.utilities
         /// </summary>
         public static void AddDied()
         {
-            SetAchievement("DieTimes_10", 10, "Die10Times");
+            SetAchievement("DieTimes_10", Achievements.DieCount, "Die10Times");
         }
 
         public static void AddShieldDetonations()
         {
-            SetAchievement("HitTimes_10", 10, "RingFire");
+            SetAchievement("HitTimes_10", Achievements.HitCount, "RingFire");
         }
 
         /// <summary>
@@ -317,7 +318,7 @@ namespace core.utilities
             int current = PlayerPrefs.GetInt("DestroyPairs");
 
             // Once capped the counter stops changing, so the 100 tier cannot fire again.
-            if (current >= 100)
+            if (current >= Achievements.KillPairCount3)
             {
                 return;
             }
@@ -326,13 +327,13 @@ namespace core.utilities
 
             PlayerPrefs.SetInt("DestroyPairs", newValue);
 
-            if (newValue >= 10 && current < 10)
+            if (newValue >= Achievements.KillPairCount1 && current < Achievements.KillPairCount1)
             {
                 UnlockAchievement("TakesTwo");
                 AddNewAchievementCompleted();
             }
 
-            if (newValue >= 50 && current < 50)
+            if (newValue >= Achievements.KillPairCount2 && current < Achievements.KillPairCount2)
             {
                 UnlockAchievement("Physical");
                 AddNewAchievementCompleted();
@@ -340,7 +341,7 @@ namespace core.utilities
 
             // No lower-bound check is needed here. Reaching this line means current was below 100,
             // so this is true only on the step to exactly 100.
-            if (newValue >= 100)
+            if (newValue >= Achievements.KillPairCount3)
             {
                 UnlockAchievement("GoodVibes");
                 AddNewAchievementCompleted();
@@ -355,7 +356,7 @@ namespace core.utilities
         {
             int current = PlayerPrefs.GetInt("DestroyEnemies");
 
-            if (current >= 5000)
+            if (current >= Achievements.KillEnemyCount5)
             {
                 return;
             }
@@ -364,32 +365,32 @@ namespace core.utilities
 
             PlayerPrefs.SetInt("DestroyEnemies", newValue);
 
-            if (newValue >= 99 && current < 99)
+            if (newValue >= Achievements.KillEnemyCount1 && current < Achievements.KillEnemyCount1)
             {
                 UnlockAchievement("99Problems");
                 AddNewAchievementCompleted();
             }
 
-            if (newValue >= 1000 && current < 1000)
+            if (newValue >= Achievements.KillEnemyCount2 && current < Achievements.KillEnemyCount2)
             {
                 UnlockAchievement("BiteDust");
                 AddNewAchievementCompleted();
             }
 
-            if (newValue >= 3500 && current < 3500)
+            if (newValue >= Achievements.KillEnemyCount3 && current < Achievements.KillEnemyCount3)
             {
                 UnlockAchievement("AllInGame");
                 AddNewAchievementCompleted();
             }
 
-            if (newValue >= 2112 && current < 2112)
+            if (newValue >= Achievements.KillEnemyCount4 && current < Achievements.KillEnemyCount4)
             {
                 UnlockAchievement("2112");
                 AddNewAchievementCompleted();
             }
 
             // True only on the step from 4999 to 5000; after that the cap returns earlier.
-            if (newValue >= 5000)
+            if (newValue >= Achievements.KillEnemyCount5)
             {
                 UnlockAchievement("Crazy");
                 AddNewAchievementCompleted();
@@ -446,7 +447,7 @@ namespace core.utilities
 
             // Fires only on the step to exactly 5, because SetThemePlays returns -1 once the count
             // is already 5, and only for the first theme to get there: the flag blocks the rest.
-            if (newValue >= 5 && PlayerPrefs.GetInt("Closer") == 0)
+            if (newValue >= Achievements.PlaysCount && PlayerPrefs.GetInt("Closer") == 0)
             {
                 UnlockAchievement("Closer");
                 PlayerPrefs.SetInt("Closer", 1);
@@ -461,7 +462,7 @@ namespace core.utilities
         {
             int current = PlayerPrefs.GetInt(prefName);
 
-            if (current >= 5)
+            if (current >= Achievements.PlaysCount)
             {
                 return -1;
             }
@@ -475,17 +476,17 @@ namespace core.utilities
 
         public static void AddBlueDied()
         {
-            SetAchievement("Blue_1500", 1500, "BoomPow");
+            SetAchievement("Blue_1500", Achievements.BlueDiedCount, "BoomPow");
         }
 
         public static void AddGreenDied()
         {
-            SetAchievement("Green_20", 20, "WalkLine");
+            SetAchievement("Green_20", Achievements.GreenDiedCount, "WalkLine");
         }
 
         public static void AddPinkDied()
         {
-            SetAchievement("Pink_20", 20, "BallsOfFire");
+            SetAchievement("Pink_20", Achievements.PinkDiedCount, "BallsOfFire");
         }
 
         /// <summary>
@@ -493,7 +494,7 @@ namespace core.utilities
         /// </summary>
         public static void AddNewAchievementCompleted()
         {
-            SetAchievement("AllAchievements", 43, "Respect");
+            SetAchievement("AllAchievements", Achievements.AllAchievements, "Respect");
         }
 
         /// <summary>

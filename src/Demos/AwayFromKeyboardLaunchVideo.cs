@@ -1,4 +1,5 @@
 using core;
+using core.configs;
 using Rewired.ComponentControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -55,7 +56,7 @@ namespace Demos
 
         /// <summary>
         /// Any key or touch restarts the idle timer; after 45 s of real time without input it goes
-        /// to scene 8.
+        /// to the gameplay video scene.
         /// </summary>
         private void AwayFromKeyboardCount()
         {
@@ -81,7 +82,7 @@ namespace Demos
             _totalTime = Time.realtimeSinceStartup;
             // Restores normal time so the loaded scene does not start paused.
             Time.timeScale = 1;
-            Loader.GoToScene(8);
+            Loader.GoToScene(Scenes.Order.VideoScene);
         }
 
         /// <summary>

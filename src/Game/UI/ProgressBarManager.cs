@@ -103,7 +103,7 @@ namespace Game.UI
         {
             _startedProgress = false;
             _nextStepValue = 0;
-            ProgressRenderer.material.SetFloat("_Progress", 0);
+            ProgressRenderer.material.SetFloat(ShaderProgress, 0);
         }
     }
 }

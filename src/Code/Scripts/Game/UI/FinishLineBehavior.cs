@@ -78,9 +78,9 @@ namespace Code.Scripts.Game.UI
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            // Only objects on layer 10 break the line, and only while it is showing; clearing the
-            // flag keeps points from being added twice.
-            if (other.gameObject.layer != 10 || !_isShowing) return;
+            // Only objects on the metronome layer break the line, and only while it is showing;
+            // clearing the flag keeps points from being added twice.
+            if (other.gameObject.layer != (int)Layers.Metronome || !_isShowing) return;
             _scoreManager.AddFinishLinePoints();
             _isShowing = false;
             FinishLineAnimator.Play("EndlineBreak");

@@ -60,32 +60,27 @@ namespace Game.UI
         /// </summary>
         public Sprite GetKeyboardGlyph(string glyphToFind)
         {
-            var glyph = KeyboardGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
-            return glyph;
+            return KeyboardGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
         }
 
         private Sprite GetXboxGlyph(string glyphToFind)
         {
-            var glyph = XboxGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
-            return glyph;
+            return XboxGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
         }
 
         private Sprite GetSonyGlyph(string glyphToFind)
         {
-            var glyph = SonyGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
-            return glyph;
+            return SonyGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
         }
 
         private Sprite GetSteamGlyph(string glyphToFind)
         {
-            var glyph = SteamGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
-            return glyph;
+            return SteamGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
         }
 
         private Sprite GetSwitchGlyph(string glyphToFind)
         {
-            var glyph = SwitchGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
-            return glyph;
+            return SwitchGlyphs.FirstOrDefault(glyph => glyph.name == glyphToFind);
         }
     }
 }

@@ -116,7 +116,7 @@ namespace Game.UI
             if(_gameManager == null || !_initialFontSaved){
                 Awake();
             }
-            switch ((_gameManager.CurrentActiveLanguage))
+            switch (_gameManager.CurrentActiveLanguage)
             {
                 //Cyrillic
                 case 5:

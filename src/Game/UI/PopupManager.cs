@@ -28,8 +28,7 @@ namespace Game.UI
         {
             _imgPopup = GetComponent<Image>();
             _animatorPopup = GetComponent<Animator>();
-            GameObject o = MessagePopup.gameObject;
-            _myLocalize = o.GetComponent<Localize>();
+            _myLocalize = MessagePopup.GetComponent<Localize>();
         }
 
         public void ShowPopup(string message, bool success, bool sonarScene)

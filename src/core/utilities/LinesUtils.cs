@@ -20,7 +20,7 @@ namespace core.utilities
 
             // Example: 4 points with smoothness 2.6 round to 3, so curvedLength is 11 and the loop
             // yields 12 samples at t = 0, 1/11 … 1.
-            curvedLength = (int)(pointsLength * Mathf.RoundToInt(smoothness)) - 1;
+            curvedLength = pointsLength * Mathf.RoundToInt(smoothness) - 1;
             var curvedPoints = new List<Vector3>(curvedLength);
 
 

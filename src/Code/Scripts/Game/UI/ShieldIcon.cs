@@ -62,8 +62,7 @@ namespace Code.Scripts.Game.UI
             transform.DORotate(new Vector3(0, 0, 0), 0.1f, RotateMode.Fast);
             ShieldIconClone.SetActive(true);
             // Example: 3 shields gives "+30000".
-            int tempPoints = Shields.CurrentShields * 10000;
-            ShieldPoints.text = "+" + tempPoints;
+            ShieldPoints.text = "+" + Shields.CurrentShields * 10000;
             _shieldAnimator.Play("shieldicon_addScoreAlt");
         }
 

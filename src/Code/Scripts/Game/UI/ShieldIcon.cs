@@ -21,8 +21,8 @@ namespace Code.Scripts.Game.UI
         public TextMeshProUGUI ShieldPoints;
         public float RotationSpeed;
         private Animator _shieldAnimator;
-        private Tween _rotateSequence;
-        private Tween _rotateSequence2;
+        private Tween _outCircleRotation;
+        private Tween _subCircleRotation;
         private ScoreManager _scoreManager;
         private const float _standbyTime = 2f;
 
@@ -43,13 +43,13 @@ namespace Code.Scripts.Game.UI
         {
             // LocalAxisAdd with Incremental loops adds 360 degrees on every loop, so the ring
             // keeps spinning; RotationSpeed is the seconds per turn.
-            _rotateSequence = elemenTransform.DORotate(new Vector3(0, 0, direction), RotationSpeed, RotateMode.LocalAxisAdd)
+            _outCircleRotation = elemenTransform.DORotate(new Vector3(0, 0, direction), RotationSpeed, RotateMode.LocalAxisAdd)
                 .SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
         
         private void RotateEndlessNew(Transform elemenTransform, int direction)
         {
-            _rotateSequence2 = elemenTransform.DORotate(new Vector3(0, 0, direction), RotationSpeed, RotateMode.LocalAxisAdd)
+            _subCircleRotation = elemenTransform.DORotate(new Vector3(0, 0, direction), RotationSpeed, RotateMode.LocalAxisAdd)
                 .SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
 
@@ -57,8 +57,8 @@ namespace Code.Scripts.Game.UI
         {
             // The ring tweens are killed before the score animation and restarted by
             // ResetShieldIcon through StartRotation.
-            _rotateSequence.Kill();
-            _rotateSequence2.Kill();
+            _outCircleRotation.Kill();
+            _subCircleRotation.Kill();
             transform.DORotate(new Vector3(0, 0, 0), 0.1f, RotateMode.Fast);
             ShieldIconClone.SetActive(true);
             // Example: 3 shields gives "+30000".

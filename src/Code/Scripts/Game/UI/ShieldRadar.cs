@@ -81,9 +81,7 @@ namespace Code.Scripts.Game.UI
             OuterCircle.DOFade(1, _fadeInDisappearTime);
 
             
-            Tweener dOFadeFlash = Flash.DOFade(1, _fadeFlashTime);
-            
-            yield return dOFadeFlash.WaitForCompletion();
+            yield return Flash.DOFade(1, _fadeFlashTime).WaitForCompletion();
 
             float startTime = Time.time;
             // Waits at least one frame after the flash peaks before the sprites go back to normal.

@@ -27,10 +27,10 @@ namespace Menus
             TweaksMenu.SetActive(false);
             OnlineLeaderboardScreen.SetActive(true);
             GameOverScreen.SetActive(false);
-            FecthEntries();
+            FetchEntries();
         }
 
-        private void FecthEntries()
+        private void FetchEntries()
         {
         }
     }

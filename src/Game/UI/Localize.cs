@@ -129,7 +129,7 @@ namespace Game.UI
                         // and skip the shared material assignment at the end.
                         if (DangerTag)
                         {
-                            GlowSharedMateral(font, core.configs.Colors.DangerTag, 1);
+                            GlowSharedMaterial(font, core.configs.Colors.DangerTag, 1);
                             return;
                         }
                         else
@@ -154,7 +154,7 @@ namespace Game.UI
 
                         if (DangerTag)
                         {
-                            GlowSharedMateral(font, core.configs.Colors.DangerTag, 1);
+                            GlowSharedMaterial(font, core.configs.Colors.DangerTag, 1);
                             return;
                         }
                         else
@@ -178,7 +178,7 @@ namespace Game.UI
 
                         if (DangerTag)
                         {
-                            GlowSharedMateral(font, core.configs.Colors.DangerTag, 1);
+                            GlowSharedMaterial(font, core.configs.Colors.DangerTag, 1);
                             return;
                         }
                         else
@@ -212,7 +212,7 @@ namespace Game.UI
 
                         if (DangerTag)
                         {
-                            GlowSharedMateral(_gameManager.LatinDangerFont, core.configs.Colors.DangerTag, 1);
+                            GlowSharedMaterial(_gameManager.LatinDangerFont, core.configs.Colors.DangerTag, 1);
                             return;
                         }
                         else
@@ -247,7 +247,7 @@ namespace Game.UI
         /// <summary>
         /// Works on a material copy so the danger glow color and power do not reach other labels.
         /// </summary>
-        private void GlowSharedMateral(TMP_FontAsset font, Color thisColor, float glowPower)
+        private void GlowSharedMaterial(TMP_FontAsset font, Color thisColor, float glowPower)
         {
             _textMesh.font = font;
 

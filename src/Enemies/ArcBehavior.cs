@@ -123,7 +123,7 @@ namespace Enemies
 
         /// <summary>
         /// Each hold event removes one point from the front. It only acts while the arc overlaps
-        /// the layer-10 collider and the head is dead.
+        /// the metronome's collider and the head is dead.
         /// </summary>
         private void DestroyArcEnemyB()
         {
@@ -223,13 +223,13 @@ namespace Enemies
 
         private void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.gameObject.layer != 10) return;
+            if (other.gameObject.layer != (int)Layers.Metronome) return;
             InMetronome = true;
         }
 
         private void OnTriggerExit2D(Collider2D other)
         {
-            if (other.gameObject.layer != 10) return;
+            if (other.gameObject.layer != (int)Layers.Metronome) return;
             InMetronome = false;
         }
 

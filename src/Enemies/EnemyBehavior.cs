@@ -1576,15 +1576,15 @@ namespace Enemies
         }
 
         /// <summary>
-        /// The layer 10 trigger drives hit windows. Every other layer is passed to CheckRadar.
-        /// Hidden notes ignore the layer 10 window.
+        /// The metronome trigger drives hit windows. Every other layer is passed to CheckRadar.
+        /// Hidden notes ignore the metronome window.
         /// </summary>
         private void OnTriggerEnter2D(Collider2D other)
         {
             if(InPool || IsDead)
                 return;
             
-            if (other.gameObject.layer == 10)
+            if (other.gameObject.layer == (int)core.Layers.Metronome)
             {
                 if (HasToBeUndetected)
                     return;
@@ -1610,7 +1610,7 @@ namespace Enemies
         }
 
         /// <summary>
-        /// Leaving the layer 10 trigger ends the hit window: report head misses, dim the note and
+        /// Leaving the metronome trigger ends the hit window: report head misses, dim the note and
         /// schedule the next step.
         /// </summary>
         private void OnTriggerExit2D(Collider2D other)
@@ -1618,7 +1618,7 @@ namespace Enemies
             if(InPool)
                 return;
             
-            if (other.gameObject.layer != 10)
+            if (other.gameObject.layer != (int)core.Layers.Metronome)
                 return;
             
             if (HasToBeUndetected)
@@ -1651,7 +1651,7 @@ namespace Enemies
             if(EnemyBTag != "tail" && EnemyBTag != "body")
                 return;
             
-            if(other.gameObject.layer != 10)
+            if(other.gameObject.layer != (int)core.Layers.Metronome)
                 return;
 
             if (EnemyBTag == "body")

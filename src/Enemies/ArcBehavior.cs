@@ -366,8 +366,7 @@ namespace Enemies
             _arcPointsInit = mypoints;
             _arcPoints = _arcPointsInit;
             SetLineRenderer(rendering);
-            var s = ArcUtils.DoSplineArcCalcs(mypoints, smoothness);
-            ArcUtils.DefineSpline(_lineRenderer, s, width);
+            ArcUtils.DefineSpline(_lineRenderer, ArcUtils.DoSplineArcCalcs(mypoints, smoothness), width);
             // The order matters. The sampled spline positions must be copied before the collider
             // is built from them and before the drawn line is emptied for growing.
             SetAuxiliarPoints();

@@ -134,7 +134,7 @@ namespace Enemies
             // driven. Every handler must be matched by a removal in OnDestroy.
             SubscribeToEvents();
 
-            CacheMeshRenderer();
+            HideMesh();
             CalculateCollider();
             _myTransform = transform;
             // Zero, not the field default of -1, so that UpdateInternalSector counts steps from
@@ -210,7 +210,7 @@ namespace Enemies
             SpriteAnimator.AnimationCompleted = AnimationCompleted;
         }
         
-        private void CacheMeshRenderer()
+        private void HideMesh()
         {
             Mesh.enabled = false;
         }
@@ -615,7 +615,7 @@ namespace Enemies
             }
 
             var enemiesInFront = 0;
-            bool enemyA = false;
+            bool foundFirst = false;
             
             for (var i = 0; i <= parent.childCount - 1; i++)
             {
@@ -630,9 +630,9 @@ namespace Enemies
                         if (enemy != null && enemy.EnemyBTag != "body"
                                           && enemy.PosInCircle == PosInCircle && enemy.Sector < Sector)
                         {
-                            if (!enemyA)
+                            if (!foundFirst)
                             {
-                                enemyA = true;
+                                foundFirst = true;
                                 _enemyInFrontFirst = enemy;
                             }
 
@@ -650,9 +650,9 @@ namespace Enemies
                     var enemy = child.GetComponent<EnemyBehavior>();
                     if (enemy != null && enemy.PosInCircle == PosInCircle && enemy.Sector < Sector)
                     {
-                        if (!enemyA)
+                        if (!foundFirst)
                         {
-                            enemyA = true;
+                            foundFirst = true;
                             _enemyInFrontFirst = enemy;
                         }
 
@@ -1952,8 +1952,7 @@ namespace Enemies
         {
             SpriteAnimator.Sprite.DOColor(Colors.Transparent, 0.15f).OnComplete(() =>
             {
-                var newCount = count + 1;
-                BeatFlickerIn(newCount);
+                BeatFlickerIn(count + 1);
             });
         }
 
@@ -2168,11 +2167,11 @@ namespace Enemies
 
             var angleInRadar = RadarUtils.AngleInRadar(false, sectionsPerCycle, position);
 
-            var temp = PositionInRadar;
+            var previousPosition = PositionInRadar;
 
             PositionInRadar = RadarUtils.PlaceOnRadar(_radarBase.GetCenter(), angleInRadar, DistanceFromCenter);
 
-            if (temp == PositionInRadar)
+            if (previousPosition == PositionInRadar)
             {
                 return;
             }

@@ -42,16 +42,16 @@ namespace Enemies
 
         private void CheckEmpty()
         {
-            var childCout = _myTransform.childCount;
-            if (childCout > 1)
+            var childCount = _myTransform.childCount;
+            if (childCount > 1)
                 return;
 
-            if (childCout == 0)
+            if (childCount == 0)
                 Destroy(this.gameObject);
 
             // A single remaining child counts as empty only when its name contains "Spline"; any
             // other lone child keeps the group alive.
-            if (childCout == 1 && _myTransform.GetChild(0).name.Contains("Spline"))
+            if (childCount == 1 && _myTransform.GetChild(0).name.Contains("Spline"))
                 Destroy(this.gameObject);
         }
     }

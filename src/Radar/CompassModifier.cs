@@ -87,8 +87,8 @@ namespace Radar
             _clipCtrl = Finder.FindClipController();
             _timeBetweenBeats = _clipCtrl.BeatLengthInSeconds;
             
-            var themeIndex = ThemeReferencer.KoreographyThemes[NextTheme.ActiveSong];
-            var masterTrack = themeIndex.GetTrackByID("Master");
+            var koreography = ThemeReferencer.KoreographyThemes[NextTheme.ActiveSong];
+            var masterTrack = koreography.GetTrackByID("Master");
             _masterEvents = masterTrack.GetAllEvents();
             ClearMasterTimes();
 
@@ -237,8 +237,7 @@ namespace Radar
 
             if (cone[0] != "none")
             {
-                var result = 0;
-                int.TryParse(cone[1], out result);
+                int.TryParse(cone[1], out var result);
                 _masterSizeTimes.Add(time, result);
             }
 
@@ -478,8 +477,7 @@ namespace Radar
         {
             if (_currentSizeCone > _finalSizeCone)
             {
-                var tweenStop = _currentSizeCone - 1;
-                return "Compass" + tweenStop + "_Transition";
+                return "Compass" + (_currentSizeCone - 1) + "_Transition";
             }
             
             return CompassType + "_Transition";
@@ -501,14 +499,12 @@ namespace Radar
             if (clip.name.Contains("_Transition"))
             {
                 UpdateAnimationValues(true);
-                var idle = CompassType + "_Idle";
-                SpriteAnimator.Play(idle);
+                SpriteAnimator.Play(CompassType + "_Idle");
             }
             else
             {
                 UpdateAnimationValues(false);
-                var idle = CompassType + "_Transition";
-                SpriteAnimator.Play(idle);
+                SpriteAnimator.Play(CompassType + "_Transition");
             }
         }
 

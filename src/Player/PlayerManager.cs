@@ -396,18 +396,18 @@ namespace Player
 
         private void FailLinesRotation()
         {
-            var firstPos = Vector3.zero;
+            var leftRotation = Vector3.zero;
             // The left line rotates by a zero vector, so only the right line turns, adding -33
             // degrees over 0.5 s on its local axis.
-            var rotationAngle = new Vector3(0, 0, -33);
+            var rightRotation = new Vector3(0, 0, -33);
 
             _failLineLeftSequence = DOTween.Sequence();
             _failLineRightSequence = DOTween.Sequence();
 
             // OnComplete is attached to the sequence, so whichever rotation ends first runs
             // ResetFailEffect and clears both lines.
-            _failLineLeftSequence.Append(_objectReference.FailEffectL.transform.DORotate(firstPos, .5f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear)).OnComplete(ResetFailEffect);
-            _failLineRightSequence.Append(_objectReference.FailEffectR.transform.DORotate(rotationAngle, .5f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear)).OnComplete(ResetFailEffect);
+            _failLineLeftSequence.Append(_objectReference.FailEffectL.transform.DORotate(leftRotation, .5f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear)).OnComplete(ResetFailEffect);
+            _failLineRightSequence.Append(_objectReference.FailEffectR.transform.DORotate(rightRotation, .5f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear)).OnComplete(ResetFailEffect);
         }
 
         private void ResetFailEffect()

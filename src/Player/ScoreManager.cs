@@ -357,7 +357,7 @@ namespace Player
             var score = section;
             switch (section)
             {
-                case 7:
+                case (int) ScoreSections.ANY:
                 {
                     switch (enemySector)
                     {
@@ -376,10 +376,10 @@ namespace Player
                     switch (enemySector)
                     {
                         case 1:
-                            score = section == 10 ? 6 : 2;
+                            score = section == (int) ScoreSections.EXCELLENT ? 6 : 2;
                             break;
                         case 2:
-                            score = section == 10 ? 8 : 3;
+                            score = section == (int) ScoreSections.EXCELLENT ? 8 : 3;
                             break;
                     }
 
@@ -588,7 +588,7 @@ namespace Player
             // value of 0 or less gives an invalid log, so _activeGlow is not a valid 1–3.
             var digits = Math.Floor(Math.Log10(spreeNum) + 1);
             _activeGlow = (int) digits;
-            switch ((int) digits)
+            switch (_activeGlow)
             {
                 case 1:
                     _glow1Sprite.DOFade(1, 0.2f);

@@ -159,9 +159,9 @@ namespace Effects
         /// True starts the blow-up of the drown image; false starts the fade back, remembering the
         /// current drown amount so the fade begins from it.
         /// </summary>
-        public void SetupDrowning(bool val)
+        public void SetupDrowning(bool isDrowning)
         {
-            drowning = val;
+            drowning = isDrowning;
             timePassed = 0.0f;
 
             if (!drowning)
@@ -287,17 +287,17 @@ namespace Effects
                 }
                 else
                 {
-                    var complement = timePassed / timeToStartDrown;
+                    var progress = timePassed / timeToStartDrown;
                     // Fades from the amount saved by SetupDrowning down to zero across
                     // timeToStartDrown.
-                    drownAmount = (1.0f - complement) * currentDrownAmount;
+                    drownAmount = (1.0f - progress) * currentDrownAmount;
                     drowningTempValue = 0f;
 
                     // Grows the spread back from 0 toward the default; e.g. halfway gives 0.4 with
                     // the default 0.8.
                     if (vignetteSpread != vignetteAmountDefault)
                     {
-                        vignetteSpread = complement * vignetteAmountDefault;
+                        vignetteSpread = progress * vignetteAmountDefault;
                     }
                 }
             }

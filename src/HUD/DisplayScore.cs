@@ -96,7 +96,7 @@ namespace HUD
             }
         }
 
-        private void UpdateScore(Vector3 positionInWorld, int score)
+        private void UpdateScore(Vector3 positionOnScreen, int score)
         {
             UpdateColor(_textMesh, score);
 
@@ -104,7 +104,7 @@ namespace HUD
             // paired.
             ScoreVisible = !ScoreVisible;
             _textMesh.text = score.ToString();
-            _scoreRect.anchoredPosition = positionInWorld;
+            _scoreRect.anchoredPosition = positionOnScreen;
         }
     }
 }

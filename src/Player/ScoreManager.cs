@@ -97,7 +97,7 @@ namespace Player
         private Image _glow2Sprite;
         private Image _glow3Sprite;
         private int _activeGlow;
-        private bool _onFlickr;
+        private bool _onFlicker;
         private Sequence _hideSequence;
 
         public Dictionary<string, int> PlayerScores = new Dictionary<string, int>();
@@ -289,7 +289,7 @@ namespace Player
             _killedDualD = false;
         }
 
-        private void AddEnemyScore(EnemyInfo enemyInfo, EnemyBehavior enemyGo)
+        private void AddEnemyScore(EnemyInfo enemyInfo, EnemyBehavior enemy)
         {
             // Good is checked first, so a hit inside both margins scores as good. A hit outside
             // every margin scores nothing and leaves the chain alone.
@@ -297,55 +297,55 @@ namespace Player
             {
                 _dualDScoreSector = 1;
                 AddGood();
-                SetScoreType(enemyGo, ScoreSections.GOOD, 0);
+                SetScoreType(enemy, ScoreSections.GOOD, 0);
             }
             else if (EnemiesHelper.CheckDistanceToCenter(enemyInfo, PerfectMargin) ||
                      EnemiesHelper.CheckDistanceToCenter(enemyInfo, 0))
             {
                 _dualDScoreSector = 2;
                 AddPerfect();
-                SetScoreType(enemyGo, ScoreSections.EXCELLENT, 1);
+                SetScoreType(enemy, ScoreSections.EXCELLENT, 1);
             }
         }
 
-        public void SetScoreType(EnemyBehavior enemyGo, ScoreSections section, int spree)
+        public void SetScoreType(EnemyBehavior enemy, ScoreSections section, int spree)
         {
             if (_gameManager.OnScene == "Tutorial")
             {
                 // Head and body pieces do not count as tutorial kills.
-                if (enemyGo.EnemyBTag != "head" && enemyGo.EnemyBTag != "body")
+                if (enemy.EnemyBTag != "head" && enemy.EnemyBTag != "body")
                 {
                     DestroyedTutorialEnemies++;
-                    EventDispatcher.OnBeatKilled(enemyGo);
+                    EventDispatcher.OnBeatKilled(enemy);
                 }
 
-                SetScoreEnemy(enemyGo, section, true);
+                SetScoreEnemy(enemy, section, true);
             }
             else
             {
                 // Only calls with spree == 1 add to the chain. Good hits pass 0.
                 if (spree == 1) PerfectSpree += spree;
-                SetScoreEnemy(enemyGo, section, false);
+                SetScoreEnemy(enemy, section, false);
             }
         }
 
-        private void SetScoreEnemy(EnemyBehavior enemyGo, ScoreSections section, bool onTutorial)
+        private void SetScoreEnemy(EnemyBehavior enemy, ScoreSections section, bool onTutorial)
         {
-            var sector = enemyGo.Sector;
+            var sector = enemy.Sector;
 
-            var score = SetScoreBySector(sector, (int) section, enemyGo.EnemyType);
+            var score = SetScoreBySector(sector, (int) section, enemy.EnemyType);
             AchievementsManager.AddEnemyKills();
 
             // Tutorial hits still set the shown score on the enemy but never add to the player's
             // score.
             if (onTutorial)
             {
-                UpdateScoreOnScreen(enemyGo, score);
+                UpdateScoreOnScreen(enemy, score);
                 return;
             }
 
             _playerManager.Score += score;
-            UpdateScoreOnScreen(enemyGo, score);
+            UpdateScoreOnScreen(enemy, score);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Player
             AddShieldOnMaelstrom(totalSpree);
             if (!added)
             {
-                _onFlickr = true;
+                _onFlicker = true;
                 _gameManager.ResetCameraSize();
                 _spreeScoreText.color = Colors.LineAttack.IdleShot2;
                 // The multiplier text is visible only from x2 upward, so it is turned red only
@@ -566,10 +566,10 @@ namespace Player
 
         private void HideFailedSpree()
         {
-            // _onFlickr makes sure the fail sequence stops the spree only once, even if it
+            // _onFlicker makes sure the fail sequence stops the spree only once, even if it
             // completes again.
-            if (!_onFlickr) return;
-            _onFlickr = false;
+            if (!_onFlicker) return;
+            _onFlicker = false;
             StopSpree();
         }
 

@@ -407,7 +407,7 @@ namespace Radar
 
             if (enemy.EnemyBTag != "tail")
             {
-                var tailCollidingId = IsTailColliding();
+                var tailCollidingId = IndexOfCollidingTail();
 
                 if (tailCollidingId == -1) return;
 
@@ -438,7 +438,7 @@ namespace Radar
         /// <summary>
         /// Returns the index of the first tail in the list, or -1 when none is in reach.
         /// </summary>
-        private int IsTailColliding()
+        private int IndexOfCollidingTail()
         {
             var collidingId = -1;
 

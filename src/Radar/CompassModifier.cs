@@ -53,10 +53,9 @@ namespace Radar
         private readonly List<decimal> _masterTransitionNote = new List<decimal>();
 
         /// <summary>
-        /// decimal(0,0,0,false,1) is zero with scale 1, so the first action fires once _passedTime
-        /// goes above zero.
+        /// Starts at zero, so the first action fires once _passedTime goes above zero.
         /// </summary>
-        private decimal _nextActionTime = new decimal(0, 0, 0, false, 1);
+        private decimal _nextActionTime = 0.0m;
         private decimal _passedTime;
         private decimal _timeBetweenBeats;
         private bool _songStarted;
@@ -559,7 +558,7 @@ namespace Radar
             // Starting one beat length below zero delays the first beat action by one beat,
             // because an action fires only once _passedTime exceeds _nextActionTime.
             _passedTime = -_clipCtrl.BeatLengthInSeconds;
-            _nextActionTime = new decimal(0, 0, 0, false, 1);
+            _nextActionTime = 0.0m;
             _songStarted = true;
         }
     }

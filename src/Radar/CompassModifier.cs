@@ -53,10 +53,9 @@ namespace Radar
         private readonly List<decimal> _masterTransitionNote = new List<decimal>();
 
         /// <summary>
-        /// decimal(0,0,0,false,1) is zero with scale 1, so the first action fires once _passedTime
-        /// goes above zero.
+        /// Starts at zero, so the first action fires once _passedTime goes above zero.
         /// </summary>
-        private decimal _nextActionTime = new decimal(0, 0, 0, false, 1);
+        private decimal _nextActionTime = 0.0m;
         private decimal _passedTime;
         private decimal _timeBetweenBeats;
         private bool _songStarted;
@@ -87,8 +86,8 @@ namespace Radar
             _clipCtrl = Finder.FindClipController();
             _timeBetweenBeats = _clipCtrl.BeatLengthInSeconds;
             
-            var themeIndex = ThemeReferencer.KoreographyThemes[NextTheme.ActiveSong];
-            var masterTrack = themeIndex.GetTrackByID("Master");
+            var koreography = ThemeReferencer.KoreographyThemes[NextTheme.ActiveSong];
+            var masterTrack = koreography.GetTrackByID("Master");
             _masterEvents = masterTrack.GetAllEvents();
             ClearMasterTimes();
 
@@ -237,8 +236,7 @@ namespace Radar
 
             if (cone[0] != "none")
             {
-                var result = 0;
-                int.TryParse(cone[1], out result);
+                int.TryParse(cone[1], out var result);
                 _masterSizeTimes.Add(time, result);
             }
 
@@ -478,8 +476,7 @@ namespace Radar
         {
             if (_currentSizeCone > _finalSizeCone)
             {
-                var tweenStop = _currentSizeCone - 1;
-                return "Compass" + tweenStop + "_Transition";
+                return "Compass" + (_currentSizeCone - 1) + "_Transition";
             }
             
             return CompassType + "_Transition";
@@ -501,14 +498,12 @@ namespace Radar
             if (clip.name.Contains("_Transition"))
             {
                 UpdateAnimationValues(true);
-                var idle = CompassType + "_Idle";
-                SpriteAnimator.Play(idle);
+                SpriteAnimator.Play(CompassType + "_Idle");
             }
             else
             {
                 UpdateAnimationValues(false);
-                var idle = CompassType + "_Transition";
-                SpriteAnimator.Play(idle);
+                SpriteAnimator.Play(CompassType + "_Transition");
             }
         }
 
@@ -563,7 +558,7 @@ namespace Radar
             // Starting one beat length below zero delays the first beat action by one beat,
             // because an action fires only once _passedTime exceeds _nextActionTime.
             _passedTime = -_clipCtrl.BeatLengthInSeconds;
-            _nextActionTime = new decimal(0, 0, 0, false, 1);
+            _nextActionTime = 0.0m;
             _songStarted = true;
         }
     }

@@ -13,9 +13,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs J23 (achievements kept in PlayerPrefs at their thresholds), J24 (the Twitter link of
-    /// the options window) and J25 (the Steam leaderboard tabs of the Ranking scene, with no Steam
-    /// running), played from scene 0 against the score-server stand-in.
+    /// Achievements kept in PlayerPrefs at their thresholds, the Twitter link of the options window
+    /// and the Steam leaderboard tabs of the Ranking scene (with no Steam running), played from scene 0 against the score-server stand-in.
     /// </summary>
     public class AchievementsShareTests : IClassFixture<ScoreServerFixture>, IDisposable
     {
@@ -31,10 +30,10 @@ namespace Game.Tests
             _host.Dispose();
         }
 
-        #region J23 Achievements
+        #region Achievements
 
         [Fact]
-        public void J23_EnteringTheRankingEarnsJustTheWayYouAreOnce()
+        public void EnteringTheRankingEarnsJustTheWayYouAreOnce()
         {
             using var run = new GameRun();
             SignUp(run, "J23Ach");

@@ -11,8 +11,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs J19, J20 and J22: the credits from the options window, the idle demo video and the exit
-    /// popup, played from scene 0 through a guest's main menu; J21: the debug menu in SonarScene.
+    /// The credits from the options window, the idle demo video and the exit popup, played from
+    /// scene 0 through a guest's main menu; the debug menu in SonarScene.
     /// </summary>
     public class CreditsVideoExitTests : IDisposable
     {
@@ -31,7 +31,7 @@ namespace Game.Tests
         #region Credits
 
         [Fact]
-        public void J19_CreditsShowIntroTitleAndSectionsThenReturnToTheMenuByThemselves()
+        public void CreditsShowIntroTitleAndSectionsThenReturnToTheMenuByThemselves()
         {
             using var run = new GameRun();
             ToGuestMenu(run);
@@ -70,7 +70,7 @@ namespace Game.Tests
         #region Idle demo
 
         [Fact]
-        public void J20_FortyFiveSecondsIdleOnTheMenuPlayTheDemoVideoAndATapGoesOnToTheGame()
+        public void FortyFiveSecondsIdleOnTheMenuPlayTheDemoVideoAndATapGoesOnToTheGame()
         {
             using var run = new GameRun();
             ToGuestMenu(run);
@@ -104,7 +104,7 @@ namespace Game.Tests
         #region Debug menu
 
         [Fact]
-        public void J21_DebugAutoplayDestroysTheNotesWithoutInput()
+        public void DebugAutoplayDestroysTheNotesWithoutInput()
         {
             using var run = new GameRun();
             run.StartTheme();
@@ -153,7 +153,7 @@ namespace Game.Tests
         #region Exit
 
         [Fact]
-        public void J22_CancelOnTheMenuAsksAndYesEndsTheRun()
+        public void CancelOnTheMenuAsksAndYesEndsTheRun()
         {
             using var run = new GameRun();
             ToGuestMenu(run);

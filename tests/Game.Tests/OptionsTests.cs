@@ -36,7 +36,7 @@ namespace Game.Tests
         #region Options
 
         [Fact]
-        public void J7_SpanishRetextsTheMenuAtOnceIsSavedAndTheNextStartIsInSpanish()
+        public void SpanishRetextsTheMenuAtOnceIsSavedAndTheNextStartIsInSpanish()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_VolumeStepsReachAudioManagerAndTheSoundsAndLastToTheNextStart()
+        public void VolumeStepsReachAudioManagerAndTheSoundsAndLastToTheNextStart()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -129,7 +129,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
+        public void FullscreenIsSavedInSettingsJsonAndTheNextStartAppliesIt()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -174,7 +174,7 @@ namespace Game.Tests
         #region Controls remap
 
         [Fact]
-        public void J8_TheNextKeyBecomesTheBindingTheDuplicateSwapsAndApplyKeepsIt()
+        public void TheNextKeyBecomesTheBindingTheDuplicateSwapsAndApplyKeepsIt()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -204,7 +204,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J8_ResetBringsTheBindingsAndGlyphsBack()
+        public void ResetBringsTheBindingsAndGlyphsBack()
         {
             using var run = new GameRun();
             ToControls(run);

@@ -35,7 +35,7 @@ namespace Game.Tests
         #region Start-up
 
         [Fact]
-        public void J1_FirstStartPlaysLogoThenNoticeThenAsksForAName()
+        public void FirstStartPlaysLogoThenNoticeThenAsksForAName()
         {
             using var run = new GameRun();
 
@@ -91,7 +91,7 @@ namespace Game.Tests
         #region Sign up
 
         [Fact]
-        public void J2_AFreeNameCreatesThePlayerAndTheNextStartGoesToTheMenu()
+        public void AFreeNameCreatesThePlayerAndTheNextStartGoesToTheMenu()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -151,7 +151,7 @@ namespace Game.Tests
         #region Player colour
 
         [Fact]
-        public void J3_TheChosenColourIsKeptForTheNextStart()
+        public void TheChosenColourIsKeptForTheNextStart()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -181,7 +181,7 @@ namespace Game.Tests
         #region Guest
 
         [Fact]
-        public void J4_WithoutAConnectionTheGuestBoxLeadsToTheMenuAsAGuest()
+        public void WithoutAConnectionTheGuestBoxLeadsToTheMenuAsAGuest()
         {
             _host.Offline();
             using var run = new GameRun();
@@ -204,7 +204,7 @@ namespace Game.Tests
         #region Recover an account
 
         [Fact]
-        public void J5_AKnownSecurityKeyRestoresTheAccount()
+        public void AKnownSecurityKeyRestoresTheAccount()
         {
             var securityKey = SignUpAndPost("J5Keeper");
 
@@ -240,7 +240,7 @@ namespace Game.Tests
         #region Log out, sign a guest up
 
         [Fact]
-        public void J6_LogOutRemovesTheSaveAndAsksForANameAgain()
+        public void LogOutRemovesTheSaveAndAsksForANameAgain()
         {
             string dataPath;
             using (var run = new GameRun())
@@ -267,7 +267,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J6_AGuestSignsUpFromTheOptionsOnceConnected()
+        public void AGuestSignsUpFromTheOptionsOnceConnected()
         {
             _host.Offline();
             using var run = new GameRun();

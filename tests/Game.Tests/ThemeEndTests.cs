@@ -13,10 +13,10 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// The end of a theme (J13: recap, next theme unlocked, saved and started; the finished game
-    /// after the last theme), the theme selector (J14) and Mode Plus (J15), then the rules they
-    /// rest on. Theme 0's chart: unplayable at 26 s, endsong at 27.75 s (a beat before the lap
-    /// ends); themes 1 to 11: unplayable at 14 s, endsong at 15.75 s; theme 12: endgame at 16 s.
+    /// The end of a theme (recap, next theme unlocked, saved and started; the finished game after
+    /// the last theme), the theme selector and Mode Plus, then the rules they rest on. Theme 0's
+    /// chart: unplayable at 26 s, endsong at 27.75 s (a beat before the lap ends); themes 1 to 11:
+    /// unplayable at 14 s, endsong at 15.75 s; theme 12: endgame at 16 s.
     /// </summary>
     public class ThemeEndTests
     {
@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_ThemeZeroPlayedToItsEndShowsTheRecapThenUnlocksSavesAndStartsThemeOne()
+        public void ThemeZeroPlayedToItsEndShowsTheRecapThenUnlocksSavesAndStartsThemeOne()
         {
             using var run = new GameRun();
             run.StartTheme(0, true);
@@ -76,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_TheLastThemesEndLeadsToTheFinishedGameScreenAndUnlocksModePlus()
+        public void TheLastThemesEndLeadsToTheFinishedGameScreenAndUnlocksModePlus()
         {
             using var run = new GameRun();
             run.StartTheme(11, true);
@@ -148,7 +148,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_TheSelectorShowsTheNewUnlockRefusesALockedThemeAndStartsAnUnlockedOne()
+        public void TheSelectorShowsTheNewUnlockRefusesALockedThemeAndStartsAnUnlockedOne()
         {
             using var run = new GameRun();
             // What the end of theme 0 leaves: theme 1 unlocked and new, the selector on.
@@ -187,7 +187,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_ModePlusStartsFromThemeZeroAndKeepsItsOwnScore()
+        public void ModePlusStartsFromThemeZeroAndKeepsItsOwnScore()
         {
             string dataPath;
             using (var run = new GameRun())

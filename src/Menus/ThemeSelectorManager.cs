@@ -714,16 +714,15 @@ namespace Menus
                 yield return null;
             }
             
-            LoadSonarScene();
+            LoadSynchScene();
         }
 
-        private void LoadSonarScene()
+        private void LoadSynchScene()
         {
             // Input is turned back on before the load. Otherwise it would stay disabled from
             // FadeOutAndStartGame into the next scene.
             InputHandler.SetInputState(true);
             BlackOpacity.raycastTarget = false;
-            // The loaded scene is "SynchScene", whatever the method name says.
             _loadScene.LoadNewScene("SynchScene");
         }
 

@@ -28,7 +28,7 @@ namespace Music
             {
                 _jsonResult = File.ReadAllText(PlatformPath.GetPersistentPath() + "/" + FileName);
 
-                SerializeData();
+                DeserializeData();
             }
         }
 
@@ -77,7 +77,7 @@ namespace Music
             }
         }
 
-        void SerializeData()
+        void DeserializeData()
         {
             // The JSON must match the ThemesCollection layout; missing fields keep their defaults.
             _themeList = JsonUtility.FromJson<TrackProbability.ThemesCollection>(_jsonResult);

@@ -99,7 +99,7 @@ namespace Game.UI
 			if (File.Exists(PlatformPath.GetPersistentPath() + "/" + FileName))
 			{
 				_jsonResult = File.ReadAllText(PlatformPath.GetPersistentPath() + "/" + FileName);
-				SerializeData();
+				DeserializeData();
 			}
 		}
 
@@ -146,7 +146,7 @@ namespace Game.UI
 			}
 		}
 
-		private void SerializeData()
+		private void DeserializeData()
 		{
 			_languagesList = JsonUtility.FromJson<LocalizationManager.LanguageStrings>(_jsonResult);
 			LocalizationManager.SetDataLanguage(_languagesList);

@@ -68,10 +68,10 @@ namespace Menus.Buttons
             {
                 yield return null; 
             }
-            LoadSonarScene();
+            LoadSynchScene();
         }
         
-        private void LoadSonarScene()
+        private void LoadSynchScene()
         {
             InputHandler.SetInputState(true);
             BlackOverlay.raycastTarget = false;
